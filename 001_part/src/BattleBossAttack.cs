@@ -1,0 +1,9 @@
+using UnityEngine;
+using System;
+[Serializable]
+public class BattleBossAttack {
+	/// <summary>
+	/// Attack target points for the boss.
+	/// </summary>
+	public Transform[] pointData;
+}

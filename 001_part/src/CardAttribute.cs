@@ -1,0 +1,15 @@
+using UnityEngine;
+using System;
+
+[Serializable]
+public class CardAttribute
+{
+    /// <summary>
+    /// Display name.
+    /// </summary>
+    public string name;
+    public int id;
+    public string label;
+    public BATTLE_BOMB_EFFECT damageEffect;
+    public int weakID;
+}
