@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using AppComExports;
-using BattleComExports;
 
 /// <summary>
 /// State for the player's own turn. It handles replies to its own attack, protector, weapon,

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SsAdpSample;
 using System;
 using System.Collections;
 

@@ -253,6 +253,12 @@ public class CommandResult : IEnumerable< ComValue >
 		return( false );
 	}
 
+	public bool TryGetInt( string key, out int value, int defaultValue = 0 )
+	{
+		value	= defaultValue;
+		return( TryGetInt( key, ref value ) );
+	}
+
     /// <summary>
     /// long型で取得する.
     /// </summary>

@@ -594,12 +594,6 @@ public enum PresentType
 	Avatar,
 }
 
-public enum Reclaim
-{
-	OnEmpty = 0,
-	OnDraw,
-}
-
 // アセットバンドルを再設計される際は、この値も合わせて修正を行います。
 public enum SceneID
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using TALVORA.Mst;
 
 /// <summary>
 /// Adds the earned count to a title's master data; an index that changes titleID refills the master

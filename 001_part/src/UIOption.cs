@@ -1,4 +1,3 @@
-using BattleParameters.MasterData;
 using System;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using BattleParameters.MasterData;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using System;
-using BattleParameters.MasterData;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using System.Security.Cryptography;
 using UnityEngine;
-using Extensions;
 
 public class UITakeOverPopup : TakeOverBase
 {

@@ -1,10 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Garvetra.Sling;
-using Wright;
-using Wright.UBF;
-using Garvetra.AssetSystem;
 using Garvetra.WT.WebApi;
 
 public static class Work

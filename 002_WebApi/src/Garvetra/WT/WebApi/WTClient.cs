@@ -8,8 +8,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using UnityEngine;
-using SimpleJson;
-using Garvetra.WT.GarvetraId;
 
 namespace Garvetra.WT.WebApi
 {
