@@ -54,6 +54,7 @@ public class AvatarDefine
 		battle_skill_1,
 		battle_skill_2,
 		battle_cutin,
-		battle_lose_out2
+		battle_lose_out2,
+		battle_back_damage
 	}
 }

@@ -742,7 +742,7 @@ public class BattleBoss : MonoBehaviour, IBoss
 				break;
 			case  "straight":
 				BattleCamera.Instance.ShakeCamera(-5); 
-				BattleEffect.Create(BATTLE_BOMB_EFFECT.BOSS_ATTACK, this.aimBase.vanguardPoint.position);
+				BattleEffect.Create(BATTLE_BOMB_EFFECT.BOSS_ATTACK, this.aimBase.vanguardPoint.position, Vector3.one, Quaternion.identity);
 				this._Coordinator.UpdateUIMenu(false, true, false, false);
 				break;
 			case  "damage":
@@ -751,7 +751,7 @@ public class BattleBoss : MonoBehaviour, IBoss
 			case  "toubatu_se":
 				break;
 			case  "death_dust":
-				BattleEffect.Create(BATTLE_BOMB_EFFECT.BOSS_DEATH_DUST, new Vector3(0, 0, 0));
+				BattleEffect.Create(BATTLE_BOMB_EFFECT.BOSS_DEATH_DUST, new Vector3(0, 0, 0), Vector3.one, Quaternion.identity);
 				break;
 			case "win_jingle":
 				// Kind 2 gets its own win jingle; all other kinds share the normal battle jingle.

@@ -205,4 +205,14 @@ public class BossSelectMaster {
   /// ステージバンドル名
   /// </summary>
   public string stageBundleName { get { return string.Format("Stage{0:D2}", stageID); } }
+
+  /// <summary>
+  /// ルーム状態 (room_status). explain は CSDEF.BATTLE に無い値
+  /// </summary>
+  public enum BattleRoomStatus { explain = 2, end = CSDEF.BATTLE.ROOM_STATUS_END }
+
+  /// <summary>
+  /// ボスの種類 (BattleInfo.bossKind). LAST（最終戦争）は CSDEF.BOSS に無い値
+  /// </summary>
+  public enum BossKind { NORMAL = CSDEF.BOSS.SELECT_KIND_NORMAL, LAST = 5 }
 }

@@ -16,6 +16,18 @@ public class WeaponStock
 	/// </summary>
 	public int status;			// 購入済みかどうか(0:未所有 1:装備中 2:所持中)
 	public DateTime launchTime;
+
+	/// <summary>
+	/// status の値 (CSDEF.WEAPON の STATUS_*)
+	/// </summary>
+	public enum WeaponStatus
+	{
+		Constructed = CSDEF.WEAPON.STATUS_BUILD,	// 建築中
+		Completed = CSDEF.WEAPON.STATUS_COMPLETE,	// 建築済み
+		Selected = CSDEF.WEAPON.STATUS_READY,		// 選択中
+		Prepare = CSDEF.WEAPON.STATUS_FIRE,			// 出撃準備
+		Running = CSDEF.WEAPON.STATUS_USED,			// 出撃中
+	}
 	
 	public WeaponStock() { Clear(); }
 

@@ -46,7 +46,7 @@ public class EquipStyle : AvatarContext
     /// Applies a plain avatar style and drops all serial links, since the style does not refer to
     /// owned items.
     /// </summary>
-    public void SetStyle(AvatarStyle style)
+    public void SetStyle(AvatarContext style)
     {
         Body = style.Body;
         Face = style.Face;

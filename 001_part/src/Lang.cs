@@ -244,7 +244,7 @@ public static class Lang {
 	// wrapper methods
 	public static string Get(Mission id) { return Get(Category.Mission, (int)id); }
 	public static string Format(Mission id, params object[] args) { return string.Format(Get(Category.Mission, (int)id), args); }
-	public enum Mission { MissionAnnounce, MissionRewardTitle, MissionRewardPresentTxt, MissionRewardDirectTxt, }
+	public enum Mission { MissionAnnounce, MissionRewardTitle, MissionRewardPresentTxt, MissionRewardDirectTxt, MissionEquipRewardGet, MissionItemRewardGet, }
 
 
 	// wrapper methods

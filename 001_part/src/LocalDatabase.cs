@@ -318,7 +318,7 @@ public class LocalDatabase : ScriptableObject
 		private RarityData[] m_rarities;
 	
 		[SerializeField]
-		private AvatarStyle m_defaultStyle;
+		private AvatarContext m_defaultStyle;
 	
 		/// <summary>
 		/// タイプを取得する.
@@ -364,7 +364,7 @@ public class LocalDatabase : ScriptableObject
 		/// デフォルトスタイル
 		/// </summary>
 		/// <value>The default style.</value>
-		public AvatarStyle defaultStyle {
+		public AvatarContext defaultStyle {
 			get { return m_defaultStyle; }
 		}
 
@@ -674,7 +674,7 @@ public class LocalDatabase : ScriptableObject
 		/// 招待URL
 		/// </summary>
 		/// <returns></returns>
-		public string GetInviteURL(int id)
+		public string GetInviteURL(int id = 0)
 		{
 			string ret = null;
 

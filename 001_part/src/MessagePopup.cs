@@ -108,7 +108,7 @@ public class MessagePopup : MonoBehaviour
 
         if(string.IsNullOrEmpty(title))
         {
-            title = Lang.Get(m_type == Type.YesNo ? Lang.System.Confirm : Lang.System.Information);
+            title = Lang.Get(m_type == Type.YesNo ? Lang.System.DefaultYesNoPopupTitle : Lang.System.DefaultCheckPopupTitle);
         }
         m_title = title ?? string.Empty;
         m_message = message ?? string.Empty;

@@ -3,8 +3,9 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// Values are implicit, so inserting an entry shifts every later one. Num must stay last and counts
-/// the entries before it (31 here).
+/// Values are implicit, so inserting an entry shifts every later one. Num counts the entries before
+/// it (34 here); the names after it are other names of entries (boss animations use die, appear and
+/// MAX).
 /// </summary>
 public enum AnimationList
 {
@@ -39,7 +40,13 @@ public enum AnimationList
 	down_loop,	// ダウンループ
 	down_recover,// ダウン解除
 	violent, 
+	cooperate_idle,	// 協力待機
+	myself_idle,	// 単独待機
+	NPC,		// NPCの行動（ボスのモーション無し）
 	Num,
+	die = down,
+	appear = entry,
+	MAX = Num,
 }
 
 
@@ -61,6 +68,7 @@ public struct AvatarStyle
 public enum BATTLE_BOMB_EFFECT
 {
 	UNKNOWN = 0,			///< 不明なもの
+	NONE = UNKNOWN,			///< 無し
 	DAMAGE_BASE,			///< ダメージ
 	DAMAGE_FIRE,			///< ダメージ(炎)
 	DAMAGE_ICE,				///< ダメージ(氷)
@@ -230,6 +238,7 @@ public enum BATTLE_PLAYER_MOVE_TYPE
 // プレイヤーの状態
 public enum BATTLE_PLAYER_STATE
 {
+	NONE = -1,		//!< 無し（毎フレームの処理を止める）
 	START = 0,		//!< 開始処理
 	STICK,      	//!< 忠誠を誓う
 	DIE,        	//!< 死亡
@@ -386,7 +395,8 @@ public enum EquipType
 {
 	Unknown = 0,
 	Arms,
-	Protector
+	Protector,
+	Avatar
 }
 
 [Serializable]

@@ -99,4 +99,12 @@ public class RecommendUser : UserBase
 			return retStr;
 		}
 	}
+
+	/// <summary>
+	/// type の区分 (type は int なので定数). 認識外ユーザー = フォローをすすめられたユーザー
+	/// </summary>
+	public static class Type
+	{
+		public const int Unrecognized = CSDEF.USER.RECOMMEND_USER_FOLLOW;
+	}
 }

@@ -393,7 +393,7 @@ public class UIAvatarSetting : MonoBehaviour
 		switch (m_currentInfo.category )
 		{
 			case UIAvatarPartList.Category.Face:
-				if ( equip.equipType == EquipMaster.EquipType.Protector )
+				if ( equip.equipType == EquipType.Protector )
 				{
 					m_context.Face = equip.equipID;
 					SetThumb( equip, UIAvatarPartList.Category.Face );

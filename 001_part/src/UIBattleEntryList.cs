@@ -309,7 +309,7 @@ public class UIBattleEntryList : MonoBehaviour, IBattleBossList
         roomInfo.name = Work.userData.name;
         roomInfo.userNum = 1;
         // The match mode from the popup is stored on the new one-player room.
-        roomInfo.matchMode = (GameGlobal.MATCH_MODE)matchMode;
+        roomInfo.matchMode = (int)(GameGlobal.MATCH_MODE)matchMode;
 
         CreateEntry(battleInfo, roomInfo);
     }

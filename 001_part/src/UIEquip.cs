@@ -396,7 +396,7 @@ public class UIEquip : MonoBehaviour
 	/*--------------------------------------------------------
    * 装備合成
 	--------------------------------------------------------*/
-  public void OnBuildup(UIEquipItem item)
+  public void OnBuildup(UIEquipListItem item)
   {
     if (m_lock) { return; }
 

@@ -46,7 +46,7 @@ public class UIHelp : MonoBehaviour {
 	GameObject m_detailPrefab;
 
 	[SerializeField]
-	string helpTop;
+	string helpTop = "top";
 
 	string currentPath;
 

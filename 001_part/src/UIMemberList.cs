@@ -148,7 +148,7 @@ public class UIMemberList : MonoBehaviour {
             // when the skit reaches its wait_back event.
             if (Work.tutorial.Step == 1104)
             {
-                MenuDock.SetActiveBack(true, null);
+                MenuDock.SetActiveBack(true);
                 MenuDock.SetActiveAllBtn(false);
                 m_skit = SkitPlayer.Create("friend03", null, TutorialMenuDock.GetBackBtnLayout());
                 m_skit.AddEventHandler("wait_friend_list", cb => { });
@@ -177,7 +177,7 @@ public class UIMemberList : MonoBehaviour {
             // follower bonus detail button.
             if (TutorialManager.isFollowTutorialRunning())
             {
-                MenuDock.SetActiveBack(false, null);
+                MenuDock.SetActiveBack(false);
                 MenuDock.SetActiveAllBtn(false);
                 m_skit = SkitPlayer.Create("follow06", null, TutorialMenuDock.GetBackBtnLayout());
                 m_skit.AddEventHandler("wait_select_status_btn", cb =>

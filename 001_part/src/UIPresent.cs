@@ -200,6 +200,19 @@ public partial class UIPresent : MonoBehaviour
 		CommonConfirm( Lang.Present.ConfirmGetAllTitle2);
 	}
 
+	/// <summary>
+	/// 選んだプレゼント (m_selected) を受け取るか確認する. 無ければその旨だけ出す.
+	/// </summary>
+	void CommonConfirm(Lang.Present title)
+	{
+		if(m_selected.Count == 0)
+		{
+			m_popupLock = MessagePopup.Check(Lang.Get(Lang.Present.AlertNoPresent), null, Lang.Get(title), false, true);
+			return;
+		}
+		m_popupLock = MessagePopup.YesNo(Lang.Get(Lang.Present.ConfirmGetAllMessage), OnGetAll, () => m_selected.Clear(), Lang.Get(title));
+	}
+
 	void OnGetAll()
 	{
 		if(m_lock)

@@ -1218,7 +1218,7 @@ public class UIScrollList : MonoBehaviour, IEnumerable, IEnumerable<UIListItem>
 	/// <summary>
 	/// リストの削除
 	/// </summary>
-	public void ClearList(bool destroy)
+	public void ClearList(bool destroy = false)
 	{
 		// キャッシュ
 		if(unawake)Awake();

@@ -5,6 +5,11 @@ public class UITips : MonoBehaviour
 {
     private const string kDefaultAssetPath = "Settings/TipsData";
 
+    // 開始するTipsのID (Open の tipsID, TipsData の id)
+    public static class Category { public const int Battle = 1; }
+    public static class Genre { public const int Battle = 1; }
+    public static class MissionMode { public const int SkillCard = 2; }
+
     [SerializeField]
     private LWFObjectEx m_layout;
 

@@ -739,6 +739,14 @@ public static class Utility
 		return go.GetComponent<T>();
 	}
 
+	public static GameObject CreateGameObject(string name, UnityEngine.Object prefab, Transform parent)
+	{
+		GameObject go = UnityEngine.Object.Instantiate(prefab) as GameObject;
+		go.name = name;
+		go.transform.parent = parent;
+		return go;
+	}
+
 	private static Transform FindChild(this Transform transform, string name)
 	{
 		// まずは直下で探す

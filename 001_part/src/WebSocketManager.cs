@@ -61,16 +61,6 @@ public class WebSocketManager : MonoBehaviour, IWampListener
 
 
     // Topics
-    private struct Payload
-    {
-        public string topic;
-        public object data;
-        public Payload(string topic, object data)
-        {
-            this.topic = topic;
-            this.data = data;
-        }
-    }
     private Dictionary<string, Action<object>> m_subscribeMap = null;
     private Queue m_payloads = null;
 
@@ -296,7 +286,7 @@ public class WebSocketManager : MonoBehaviour, IWampListener
         {
             while (m_payloads.Count > 0)
             {
-                var pl = (Payload)m_payloads.Dequeue();
+                var pl = (WebSocketPayload)m_payloads.Dequeue();
                 Action<object> calb;
                 if (m_subscribeMap.TryGetValue(pl.topic, out calb) && calb != null)
                 {
@@ -396,7 +386,7 @@ public class WebSocketManager : MonoBehaviour, IWampListener
     {
         lock (m_payloads.SyncRoot)
         {
-            m_payloads.Enqueue(new Payload(topic, payload));
+            m_payloads.Enqueue(new WebSocketPayload(topic, payload));
         }
     }
 

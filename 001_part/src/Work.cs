@@ -1013,7 +1013,7 @@ public static class Work
 	//-----------------------------
 	private static List<BtBossData> m_btBossData;
 
-	public static BtBossData GetBossData(int index_id)
+	public static BtBossData GetBossData(int index_id = 0)
 	{
 		return m_btBossData.Find( i => i.indexID == index_id );
 	}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Defeat of the final battle: waits for the battle result like the ordinary defeat state.
+/// </summary>
+public class LastBattleStateLose : BattleStateLose
+{
+}

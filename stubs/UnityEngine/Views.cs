@@ -1,0 +1,136 @@
+// Part of the Unity engine stand-in: the views table (what the missing scenes and prefabs hold) and the serialized-field wiring.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	internal static class Views
+	{
+		internal static Dictionary<string, string[]> s_views = new Dictionary<string, string[]>();
+		static readonly Dictionary<string, GameObject> s_prefabs = new Dictionary<string, GameObject>();
+		class LevelLoad { public string name; public bool additive; public AsyncOperation op; }
+		static readonly List<LevelLoad> s_loads = new List<LevelLoad>();
+		internal static string s_loadedLevelName = "";
+		internal static int s_loadedLevel;
+		const int MaxDepth = 4;
+
+		internal static void Clear() { s_views = new Dictionary<string, string[]>(); s_prefabs.Clear(); s_loads.Clear(); s_loadedLevelName = ""; s_loadedLevel = 0; }
+		internal static bool Has(string key) => key != null && s_views.ContainsKey(key);
+		internal static void Forget(GameObject go) { foreach (var k in s_prefabs.Where(p => p.Value == go).Select(p => p.Key).ToList()) s_prefabs.Remove(k); }
+
+		// ---- levels -----------------------------------------------------------------------------
+		internal static AsyncOperation RequestLoad(string name, bool additive)
+		{
+			var op = new AsyncOperation();
+			s_loads.Add(new LevelLoad { name = name, additive = additive, op = op });
+			return op;
+		}
+
+		internal static void RunLoads()
+		{
+			while (s_loads.Count > 0)
+			{
+				var l = s_loads[0]; s_loads.RemoveAt(0);
+				if (!l.additive)
+				{
+					foreach (var go in Engine.s_objects.ToArray())
+						if (!go.m_destroyed && go.m_transform.m_parent == null && !KeptOnLoad(go)) Engine.DestroyNow(go);
+					s_loadedLevelName = l.name;
+					s_loadedLevel = Math.Max(0, s_views.Keys.ToList().IndexOf(l.name));
+					Time.s_levelLoadTime = Time.time;
+				}
+				var root = new GameObject(l.name);
+				Build(root, l.name);
+				Engine.ActivateTree(root);
+				l.op.m_done = true;
+				Engine.Broadcast("OnLevelWasLoaded", s_views.Keys.ToList().IndexOf(l.name) is int i && i >= 0 ? i : 0);
+			}
+		}
+
+		static bool KeptOnLoad(GameObject go)
+		{
+			if (go.m_dontDestroy) return true;
+			foreach (Transform t in go.m_transform) if (KeptOnLoad(t.m_gameObject)) return true;
+			return false;
+		}
+
+		// ---- prefab assets ----------------------------------------------------------------------
+		// The prefab asset of a views entry (built once), or null if there is no entry.
+		internal static GameObject Prefab(string key, string name)
+		{
+			if (!Has(key)) return null;
+			if (s_prefabs.TryGetValue(key, out var go) && go) return go;
+			go = new GameObject(name, true);
+			s_prefabs[key] = go;
+			Build(go, key);
+			return go;
+		}
+
+		internal static GameObject Blank(string name) => new GameObject(name, true);
+
+		static void Build(GameObject root, string key)
+		{
+			if (s_views.TryGetValue(key, out var names))
+				foreach (var n in names)
+				{
+					var t = Engine.FindType(n);
+					if (t == null || !typeof(Component).IsAssignableFrom(t)) { Debug.LogError("views: '" + key + "' names an unknown component type '" + n + "'"); continue; }
+					Engine.AddComponent(root, t, false);
+				}
+			Wire(root, new List<GameObject> { root }, 0);
+		}
+
+		static void Wire(GameObject go, List<GameObject> made, int depth)
+		{
+			foreach (var c in go.m_components.ToArray())
+			{
+				if (Serialization.IsEngineType(c.GetType())) continue;
+				foreach (var f in Serialization.Fields(c.GetType()))
+				{
+					var ft = f.FieldType;
+					if (!typeof(Object).IsAssignableFrom(ft) || Object.Alive(f.GetValue(c) as Object)) continue;
+					Object v = null;
+					if (ft == typeof(GameObject)) v = FieldPrefab(c.GetType(), f) ?? Blank(Short(f.Name));
+					else if (typeof(Component).IsAssignableFrom(ft))
+					{
+						var p = FieldPrefab(c.GetType(), f);
+						v = p != null ? p.GetComponentsInChildren(ft, true).FirstOrDefault() : Find(go, ft, made);
+						if (v == null && depth < MaxDepth && !ft.IsAbstract)
+						{
+							var child = new GameObject(Short(f.Name), go.m_isAsset);
+							child.m_transform.SetParent(go.m_transform, false);
+							made.Add(child);
+							v = Engine.AddComponent(child, ft, false);
+							Wire(child, made, depth + 1);
+						}
+					}
+					else if (Serialization.IsEngineType(ft) && !typeof(ScriptableObject).IsAssignableFrom(ft) && ft != typeof(Object))
+						v = Resources.Placeholder(ft, Short(f.Name));
+					if (v != null) f.SetValue(c, v);
+				}
+			}
+		}
+
+		static GameObject FieldPrefab(Type type, FieldInfo f)
+		{
+			string k1 = f.DeclaringType.Name + "." + f.Name, k2 = type.Name + "." + f.Name;
+			return Prefab(k1, Short(f.Name)) ?? Prefab(k2, Short(f.Name));
+		}
+
+		// The T on the object itself, then on its ancestors, then on the objects already made below it for this view.
+		static Component Find(GameObject go, Type t, List<GameObject> made)
+		{
+			for (var tr = go.m_transform; tr != null && made.Contains(tr.m_gameObject); tr = tr.m_parent)
+			{
+				var c = tr.m_gameObject.GetComponent(t); if (c != null) return c;
+			}
+			foreach (var m in made)
+				if (m != go && m.m_transform.IsChildOf(go.m_transform)) { var c = m.GetComponent(t); if (c != null) return c; }
+			return null;
+		}
+
+		static string Short(string field) => field.StartsWith("m_") && field.Length > 2 ? field.Substring(2) : field;
+	}
+}
