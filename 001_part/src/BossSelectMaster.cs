@@ -212,7 +212,7 @@ public class BossSelectMaster {
   public enum BattleRoomStatus { explain = 2, end = CSDEF.BATTLE.ROOM_STATUS_END }
 
   /// <summary>
-  /// ボスの種類 (BattleInfo.bossKind). LAST（最終戦争）は CSDEF.BOSS に無い値
+  /// ボスの種類 (BattleInfo.bossKind). LAST（最終戦争）は kind 2 (HomePortal, BattleBase と同じ)
   /// </summary>
-  public enum BossKind { NORMAL = CSDEF.BOSS.SELECT_KIND_NORMAL, LAST = 5 }
+  public enum BossKind { NORMAL = CSDEF.BOSS.SELECT_KIND_NORMAL, LAST = CSDEF.BOSS.SELECT_KIND_SUPER }
 }

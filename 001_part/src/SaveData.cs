@@ -409,10 +409,9 @@ static class SaveLoadManager
 		CryptoStream crypto_stream = new CryptoStream( memory_stream , decryptor , CryptoStreamMode.Read );
 		// 複号化されたデータを取得する
 		byte[] plain = new byte[decData.Length];
-		// A single Read may return fewer bytes than requested, and plain is sized to the
-		// ciphertext, so trailing zero bytes follow the padded-off data; BinaryFormatter stops at
-		// the end of its object.
-		crypto_stream.Read( plain , 0 , plain.Length );
+		// plain is sized to the ciphertext, so trailing zero bytes follow the padded-off data;
+		// BinaryFormatter stops at the end of its object.
+		crypto_stream.ReadAtLeast( plain , plain.Length , false );
 
 		// 複号化されたデータを返す
 		return plain;

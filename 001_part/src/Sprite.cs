@@ -64,6 +64,8 @@ public class Sprite : MonoBehaviour
 		{
 			m_spr = gameObject.AddComponent<SsSprite>();
 		}
+		// Plays only once set up (and after dispWait).
+		m_spr.Pause();
 	}
 
 	protected virtual void OnDestroy()

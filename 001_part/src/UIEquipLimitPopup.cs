@@ -42,7 +42,9 @@ public class UIEquipLimitPopup : MonoBehaviour
 	void OnEquip()
 	{
 		if (m_lock) return;
-		Close();
+		// Going to the equipment screen replaces whatever the close callback would have opened.
+		m_closeCallback = null;
+		Destroy(gameObject);
 		SceneManager.Load("Equip");
 	}
 

@@ -8,17 +8,13 @@ namespace UnityEngine
 {
 	public sealed class Time
 	{
-		internal static float s_time, s_deltaTime, s_levelLoadTime;
+		internal static float s_time, s_deltaTime;
 		internal static int s_frameCount;
 		internal static readonly Stopwatch s_clock = Stopwatch.StartNew();
 		public static float time => s_time;
 		public static float deltaTime => s_deltaTime;
-		public static float unscaledDeltaTime => EngineHost.frameTime;
-		public static float smoothDeltaTime => s_deltaTime;
-		public static float timeSinceLevelLoad => s_time - s_levelLoadTime;
 		public static float realtimeSinceStartup => (float)s_clock.Elapsed.TotalSeconds;
 		public static int frameCount => s_frameCount;
-		public static float timeScale { get; set; } = 1f;
 	}
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
@@ -55,14 +51,9 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) => button == 0 && s_pressed;
 		public static bool GetMouseButtonUp(int button) => button == 0 && s_released;
 		public static bool GetKeyDown(KeyCode key) => (key == KeyCode.Escape && s_escape) || (key == KeyCode.Mouse0 && s_pressed);
-		public static bool GetKey(KeyCode key) => (key == KeyCode.Escape && s_escape) || (key == KeyCode.Mouse0 && s_down);
-		public static bool GetKeyUp(KeyCode key) => key == KeyCode.Mouse0 && s_released;
 		public static Vector3 mousePosition => s_pos;
 		public static string inputString => s_inputString;
-		public static bool anyKeyDown => s_pressed || s_escape || s_inputString.Length > 0;
-		public static bool multiTouchEnabled { get; set; }
 		public static int touchCount => s_down || s_released ? 1 : 0;
-		public static Touch[] touches => touchCount == 0 ? new Touch[0] : new[] { GetTouch(0) };
 		public static Touch GetTouch(int index)
 		{
 			if (index != 0 || touchCount == 0) throw new ArgumentException("Index out of bounds.");
@@ -75,29 +66,17 @@ namespace UnityEngine
 	}
 
 	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
 	public sealed class Application
 	{
 		public static RuntimePlatform platform => RuntimePlatform.Android;
 		public static bool isPlaying => true;
-		public static bool isEditor => false;
-		public static bool isMobilePlatform => true;
 		public static string unityVersion => "4.6.9f1";
 		public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
 		public static string persistentDataPath => EngineHost.dataPath;
-		public static string temporaryCachePath => System.IO.Path.Combine(EngineHost.dataPath, "cache");
-		public static string streamingAssetsPath => System.IO.Path.Combine(dataPath, "StreamingAssets");
-		public static int targetFrameRate { get; set; } = 30;
-		public static bool runInBackground { get; set; }
-		public static SystemLanguage systemLanguage => SystemLanguage.Japanese;
-		public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static string loadedLevelName => Views.s_loadedLevelName;
-		public static int loadedLevel => Views.s_loadedLevel;
-		public static bool isLoadingLevel => false;
 		public static bool CanStreamedLevelBeLoaded(string levelName) => Views.Has(levelName);
 		public static void LoadLevel(string name) => Views.RequestLoad(name, false);
-		public static AsyncOperation LoadLevelAsync(string name) => Views.RequestLoad(name, false);
 		public static void LoadLevelAdditive(string name) => Views.RequestLoad(name, true);
 		public static AsyncOperation LoadLevelAdditiveAsync(string name) => Views.RequestLoad(name, true);
 		public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
@@ -108,11 +87,10 @@ namespace UnityEngine
 		}
 	}
 
-	public enum SystemLanguage { English = 10, Japanese = 22, Unknown = 42 }
-
 	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
 
-	// 640x1136 portrait by default; the host may set width and height. Turning the device swaps them.
+	// 640x1136 portrait by default; the host may set width and height. Turning the screen swaps them; reading the
+	// orientation gives the one the screen has (never AutoRotation).
 	public sealed class Screen
 	{
 		internal static int s_width = 640, s_height = 1136;
@@ -120,13 +98,12 @@ namespace UnityEngine
 		internal static void Clear() { s_width = 640; s_height = 1136; s_orientation = ScreenOrientation.Portrait; }
 		public static int width { get => s_width; set => s_width = value; }
 		public static int height { get => s_height; set => s_height = value; }
-		public static float dpi => 326f;
-		public static void SetResolution(int width, int height, bool fullscreen) { s_width = width; s_height = height; }
 		public static ScreenOrientation orientation
 		{
 			get => s_orientation;
 			set
 			{
+				if (value == ScreenOrientation.AutoRotation || value == ScreenOrientation.Unknown) return; // the device stays as it is held
 				s_orientation = value;
 				bool landscape = value == ScreenOrientation.LandscapeLeft || value == ScreenOrientation.LandscapeRight;
 				bool portrait = value == ScreenOrientation.Portrait || value == ScreenOrientation.PortraitUpsideDown;
@@ -137,29 +114,19 @@ namespace UnityEngine
 		public static bool autorotateToPortraitUpsideDown { get; set; } = true;
 		public static bool autorotateToLandscapeLeft { get; set; } = true;
 		public static bool autorotateToLandscapeRight { get; set; } = true;
-		public static int sleepTimeout { get; set; }
-		public static bool fullScreen { get; set; } = true;
 	}
-
-	public sealed class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
 	public sealed class SystemInfo
 	{
 		public static string deviceModel => "EngineStandIn";
-		public static string deviceName => "EngineStandIn";
-		public static string deviceUniqueIdentifier => "00000000000000000000000000000000";
 		public static string operatingSystem => "Android OS 4.4.2 / API-19";
 		public static string graphicsDeviceName => "StandIn Renderer";
-		public static int systemMemorySize => 2048;
-		public static int graphicsMemorySize => 512;
-		public static int processorCount => Environment.ProcessorCount;
 	}
 
 	public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
 
 	public sealed class Debug
 	{
-		public static bool isDebugBuild => true;
 		public static void Log(object message) => EngineHost.Write(message, LogType.Log);
 		public static void Log(object message, Object context) => EngineHost.Write(message, LogType.Log);
 		public static void LogWarning(object message) => EngineHost.Write(message, LogType.Warning);
@@ -171,16 +138,12 @@ namespace UnityEngine
 		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void Break() { }
 	}
 
 	public enum AndroidActivityIndicatorStyle { DontShow = -1, Large = 0, InversedLarge = 1, Small = 2, InversedSmall = 3 }
 
 	public sealed class Handheld
 	{
-		public static void Vibrate() { }
 		public static void ClearShaderCache() { }
 		public static void SetActivityIndicatorStyle(AndroidActivityIndicatorStyle style) { }
 		public static void StartActivityIndicator() { }
@@ -193,8 +156,6 @@ namespace UnityEngine
 		sealed class LocalUser : ILocalUser
 		{
 			public bool authenticated { get; private set; }
-			public string id => "local";
-			public string userName => "local";
 			public void Authenticate(Action<bool> callback) { authenticated = true; callback?.Invoke(true); }
 		}
 		static ILocalUser s_user = new LocalUser();
@@ -210,7 +171,5 @@ namespace UnityEngine.SocialPlatforms
 	{
 		void Authenticate(Action<bool> callback);
 		bool authenticated { get; }
-		string id { get; }
-		string userName { get; }
 	}
 }

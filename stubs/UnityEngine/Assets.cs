@@ -14,7 +14,18 @@ namespace UnityEngine
 	{
 		internal static readonly Dictionary<string, Object> s_cache = new Dictionary<string, Object>();
 		internal static string Root => Path.Combine(AppContext.BaseDirectory, "Resources");
-		internal static void Clear() { s_cache.Clear(); }
+		static HashSet<string> s_names;
+		internal static void Clear() { s_cache.Clear(); s_names = null; }
+		// Whether Resources/ has a file (or the views a prefab) of that name, in any folder.
+		internal static bool Known(string name)
+		{
+			if (s_names == null)
+			{
+				s_names = new HashSet<string>();
+				if (Directory.Exists(Root)) foreach (var f in Directory.EnumerateFiles(Root, "*", SearchOption.AllDirectories)) s_names.Add(Path.GetFileNameWithoutExtension(f));
+			}
+			return s_names.Contains(name) || Views.s_views.Keys.Any(k => LastSegment(k) == name);
+		}
 		internal static void Forget(Object o)
 		{
 			foreach (var k in s_cache.Where(p => p.Value == (object)o).Select(p => p.Key).ToList()) s_cache.Remove(k);
@@ -37,7 +48,6 @@ namespace UnityEngine
 	public sealed class Resources
 	{
 		public static Object Load(string path) => Load(path, typeof(Object));
-		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			if (path == null) return null;
@@ -140,12 +150,12 @@ namespace UnityEngine
 		public override string ToString() => text;
 	}
 
-	// A downloaded bundle is a placeholder: it names nothing it holds, and Load gives a blank object of the asked type.
+	// A downloaded bundle is a placeholder for the missing art: it holds every name that Resources/ and the views do not
+	// (so data and view prefabs are read from there), and Load gives a blank object of the asked type.
 	public sealed class AssetBundle : Object
 	{
 		internal string m_url;
-		public Object mainAsset => null;
-		public bool Contains(string name) => false;
+		public bool Contains(string name) => !Assets.Known(name);
 		public Object Load(string name) => Load(name, typeof(Object));
 		public Object Load(string name, Type type)
 		{
@@ -153,7 +163,6 @@ namespace UnityEngine
 			if (type == typeof(GameObject)) return Views.Prefab(name, name) ?? Views.Blank(name);
 			return Resources.Placeholder(type, name);
 		}
-		public T Load<T>(string name) where T : Object => Load(name, typeof(T)) as T;
 		public AssetBundleRequest LoadAsync(string name, Type type) => new AssetBundleRequest { m_done = true, m_asset = Load(name, type) };
 		public Object[] LoadAll() => new Object[0];
 		public Object[] LoadAll(Type type) => new Object[0];
@@ -232,7 +241,6 @@ namespace UnityEngine
 		public string url => m_url;
 		public bool isDone => m_done;
 		public float progress => m_progress;
-		public float uploadProgress => m_done ? 1f : 0f;
 		public string error => m_done ? m_error : null;
 		public byte[] bytes => m_done ? m_bytes ?? new byte[0] : new byte[0];
 		public string text => m_done && m_bytes != null ? Encoding.UTF8.GetString(m_bytes) : "";
@@ -245,7 +253,6 @@ namespace UnityEngine
 				return m_bundle ?? (m_bundle = new AssetBundle { m_url = m_url, name = Assets.LastSegment(m_url) });
 			}
 		}
-		public Texture2D texture => new Texture2D(2, 2);
 		public void Dispose() { if (!m_done) m_cancel.Cancel(); }
 
 		public static string EscapeURL(string s) => EscapeURL(s, Encoding.UTF8);
@@ -262,7 +269,6 @@ namespace UnityEngine
 			}
 			return sb.ToString();
 		}
-		public static string UnEscapeURL(string s) => Uri.UnescapeDataString((s ?? "").Replace('+', ' '));
 
 		public static WWW LoadFromCacheOrDownload(string url, int version) => new WWW(url, Caching.FileOf(url, version));
 	}
@@ -278,9 +284,6 @@ namespace UnityEngine
 		}
 		static string StripQuery(string url) { int i = url.IndexOf('?'); return i < 0 ? url : url.Substring(0, i); }
 		public static bool ready => true;
-		public static bool enabled { get; set; } = true;
-		public static long maximumAvailableDiskSpace { get; set; } = 4L << 30;
-		public static long spaceOccupied => Directory.Exists(Folder) ? new DirectoryInfo(Folder).GetFiles().Sum(f => f.Length) : 0;
 		public static bool IsVersionCached(string url, int version) => System.IO.File.Exists(FileOf(url, version));
 		public static bool MarkAsUsed(string url, int version)
 		{

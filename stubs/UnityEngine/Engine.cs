@@ -38,7 +38,7 @@ namespace UnityEngine
 				foreach (var mb in list)
 				{
 					mb.m_startQueued = false;
-					if (mb.m_destroyed || mb.m_started || !mb.isActiveAndEnabled) continue;
+					if (mb.m_destroyed || mb.m_started || !mb.isActiveAndEnabled || s_destroyQueue.Contains(mb) || s_destroyQueue.Contains(mb.m_gameObject)) continue;
 					mb.m_started = true;
 					var m = FindMessage(mb.GetType(), "Start");
 					if (m == null) continue;
@@ -237,7 +237,7 @@ namespace UnityEngine
 		static readonly Dictionary<(Type, string, Type), MethodInfo> s_methods = new Dictionary<(Type, string, Type), MethodInfo>();
 		static readonly Type s_noArg = typeof(void);
 
-		internal static MethodInfo FindMessage(Type type, string name) => FindMethod(type, name, null, false);
+		internal static MethodInfo FindMessage(Type type, string name) { var m = FindMethod(type, name, null, false); return m != null && m.GetParameters().Length == 0 ? m : null; }
 
 		// Finds the most derived method of that name (private ones too) taking no argument or one that accepts the value.
 		internal static MethodInfo FindMethod(Type type, string name, object value, bool coroutine)
@@ -255,9 +255,8 @@ namespace UnityEngine
 						if (coroutine && !typeof(IEnumerator).IsAssignableFrom(m.ReturnType)) continue;
 						var ps = m.GetParameters();
 						if (ps.Length == 0) zero = zero ?? m;
-						else if (ps.Length == 1 && (value == null ? true : ps[0].ParameterType.IsInstanceOfType(value))) one = one ?? m;
+						else if (ps.Length == 1 && (value == null || ps[0].ParameterType.IsInstanceOfType(value))) one = one ?? m;
 					}
-					if (zero != null || one != null) break;
 				}
 				found = value != null ? one ?? zero : zero ?? one;
 				s_methods[key] = found;
@@ -314,7 +313,7 @@ namespace UnityEngine
 			{
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!"); return null;
 			}
-			var co = new Coroutine { m_owner = mb, m_name = name, m_routine = routine };
+			var co = new Coroutine { m_owner = mb, m_name = name };
 			co.m_stack.Push(routine);
 			mb.m_coroutines.Add(co); s_coroutines.Add(co);
 			Step(co);
@@ -351,10 +350,10 @@ namespace UnityEngine
 			co.m_owner.m_coroutines.Remove(co); s_dirty = true;
 		}
 
-		internal static void StopCoroutines(MonoBehaviour mb, object which)
+		internal static void StopCoroutines(MonoBehaviour mb, string which)
 		{
 			foreach (var co in mb.m_coroutines.ToArray())
-				if (which == null || (which is string s && co.m_name == s) || ReferenceEquals(co.m_routine, which) || ReferenceEquals(co, which)) Finish(co);
+				if (which == null || co.m_name == which) Finish(co);
 		}
 
 		internal static void AddInvoke(MonoBehaviour mb, string name, float time, float rate)
@@ -363,7 +362,6 @@ namespace UnityEngine
 			s_invokes.Add(new InvokeEntry { mb = mb, name = name, at = Time.time + time, rate = rate, frame = Time.frameCount });
 		}
 		internal static void CancelInvoke(MonoBehaviour mb, string name) => s_invokes.RemoveAll(e => ReferenceEquals(e.mb, mb) && (name == null || e.name == name));
-		internal static bool IsInvoking(MonoBehaviour mb, string name) => s_invokes.Any(e => ReferenceEquals(e.mb, mb) && e.name == name);
 
 		// ---- lookups ----------------------------------------------------------------------------
 		internal static IEnumerable<Object> FindObjects(Type type, bool first)
@@ -412,8 +410,10 @@ namespace UnityEngine
 				t = Search(name) ?? Search("UnityEngine." + name);
 				if (t == null)
 				{
-					var entry = Assembly.GetEntryAssembly();
-					if (entry != null) foreach (var an in entry.GetReferencedAssemblies()) try { Assembly.Load(an); } catch { }
+					// The game's assembly may not be loaded yet: load the assemblies beside the program.
+					var loaded = new HashSet<string>(AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetName().Name));
+					foreach (var dll in System.IO.Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
+						try { var an = AssemblyName.GetAssemblyName(dll); if (!loaded.Contains(an.Name)) Assembly.Load(an); } catch { }
 					t = Search(name) ?? Search("UnityEngine." + name);
 				}
 				if (t != null) s_types[name] = t;
@@ -442,7 +442,7 @@ namespace UnityEngine
 			return so;
 		}
 
-		internal static Object Instantiate(Object original, Vector3? position, Quaternion? rotation)
+		internal static Object Instantiate(Object original)
 		{
 			if (ReferenceEquals(original, null)) throw new ArgumentException("The thing you want to instantiate is null.");
 			if (original.m_destroyed) throw new MissingReferenceException("The object of type '" + original.GetType().Name + "' has been destroyed but you are still trying to access it.");
@@ -454,8 +454,8 @@ namespace UnityEngine
 				var root = CloneTree(src, null, map, pairs);
 				foreach (var p in pairs) Serialization.CopyComponent(p.Key, p.Value, map);
 				root.name = src.name + "(Clone)";
-				root.m_transform.position = position ?? src.m_transform.position;
-				root.m_transform.rotation = rotation ?? src.m_transform.rotation;
+				root.m_transform.position = src.m_transform.position;
+				root.m_transform.rotation = src.m_transform.rotation;
 				root.m_transform.localScale = src.m_transform.localScale;
 				ActivateTree(root);
 				return original is Component ? map[original] : root;

@@ -33,13 +33,20 @@ namespace UnityEngine
 			Animation.s_playing.Clear();
 			while (s_posted.TryDequeue(out _)) { }
 			s_input.Clear(); s_typed = null; s_back = false;
-			Time.s_time = Time.s_deltaTime = Time.s_levelLoadTime = 0f; Time.s_frameCount = 0; Time.timeScale = 1f;
+			Time.s_time = Time.s_deltaTime = 0f; Time.s_frameCount = 0;
 			Random.Reseed(1);
 		}
 
 		public static void SetViews(IDictionary<string, string[]> views)
 		{
 			Views.s_views = new Dictionary<string, string[]>(views ?? new Dictionary<string, string[]>());
+		}
+
+		// Serialized values the missing scenes and prefabs set: class name -> JSON object of its fields
+		// ("enabled": false adds it switched off), applied to each such component that a view makes.
+		public static void SetViewValues(IDictionary<string, string> values)
+		{
+			Views.s_values = new Dictionary<string, string>(values ?? new Dictionary<string, string>());
 		}
 
 		// Queues an action to run on the frame thread at the start of the next frame (safe from any thread).
@@ -53,7 +60,7 @@ namespace UnityEngine
 			Input.s_inputString = s_typed ?? ""; s_typed = null;
 			Input.s_escape = s_back; s_back = false;
 			Time.s_frameCount++;
-			Time.s_deltaTime = frameTime * Time.timeScale;
+			Time.s_deltaTime = frameTime;
 			Time.s_time += Time.s_deltaTime;
 			Views.RunLoads();
 			Engine.RunStarts();

@@ -7,7 +7,6 @@ using System.Linq;
 namespace UnityEngine
 {
 	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
-	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 
 	public class Object
 	{
@@ -48,9 +47,7 @@ namespace UnityEngine
 		public static Object FindObjectOfType(Type type) => Engine.FindObjects(type, true).FirstOrDefault();
 		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
 		public static Object[] FindObjectsOfType(Type type) => Engine.FindObjects(type, false).ToArray();
-		public static T[] FindObjectsOfType<T>() where T : Object => Engine.FindObjects(typeof(T), false).Cast<T>().ToArray();
-		public static Object Instantiate(Object original) => Engine.Instantiate(original, null, null);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Engine.Instantiate(original, position, rotation);
+		public static Object Instantiate(Object original) => Engine.Instantiate(original);
 	}
 
 	public sealed class GameObject : Object
@@ -96,7 +93,6 @@ namespace UnityEngine
 		public Animation animation => GetComponent<Animation>();
 		public ParticleSystem particleSystem => GetComponent<ParticleSystem>();
 		public Camera camera => GetComponent<Camera>();
-		public Collider collider => GetComponent<Collider>();
 
 		public Component AddComponent(Type componentType) => Engine.AddComponent(this, componentType, true);
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
@@ -126,13 +122,7 @@ namespace UnityEngine
 		public void BroadcastMessage(string methodName, SendMessageOptions options) => Engine.SendMessage(this, methodName, null, options, true);
 
 		public static GameObject Find(string name) => Engine.FindGameObject(name);
-		public static GameObject FindWithTag(string tag) => Engine.SceneObjects().FirstOrDefault(g => g.m_tag == tag && g.activeInHierarchy);
-		public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
 		public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.SceneObjects().Where(g => g.m_tag == tag && g.activeInHierarchy).ToArray();
-		public static GameObject CreatePrimitive(PrimitiveType type)
-		{
-			var go = new GameObject(type.ToString()); go.AddComponent<MeshFilter>(); go.AddComponent<MeshRenderer>(); return go;
-		}
 	}
 
 	public class Component : Object
@@ -147,7 +137,6 @@ namespace UnityEngine
 		public Animation animation => m_gameObject?.animation;
 		public ParticleSystem particleSystem => m_gameObject?.particleSystem;
 		public Camera camera => m_gameObject?.camera;
-		public Collider collider => m_gameObject?.collider;
 		public Component GetComponent(Type type) => m_gameObject?.GetComponent(type);
 		public T GetComponent<T>() where T : Component => m_gameObject?.GetComponent<T>();
 		public Component[] GetComponents(Type type) => m_gameObject?.GetComponents(type);
@@ -176,7 +165,7 @@ namespace UnityEngine
 			get => m_enabled;
 			set { if (m_enabled == value) return; m_enabled = value; if (this is MonoBehaviour mb) Engine.EnabledChanged(mb); }
 		}
-		public bool isActiveAndEnabled => m_enabled && m_gameObject != null && m_gameObject.activeInHierarchy;
+		internal bool isActiveAndEnabled => m_enabled && m_gameObject != null && m_gameObject.activeInHierarchy;
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -186,7 +175,6 @@ namespace UnityEngine
 		internal Action m_update, m_lateUpdate;
 		internal bool m_messagesBound;
 
-		public bool useGUILayout { get; set; } = true;
 		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine, null);
 		public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
 		public Coroutine StartCoroutine(string methodName, object value)
@@ -196,17 +184,12 @@ namespace UnityEngine
 			var e = Engine.Invoke(this, m, value) as IEnumerator;
 			return e == null ? null : Engine.StartCoroutine(this, e, methodName);
 		}
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) => StartCoroutine(routine);
 		public void StopCoroutine(string methodName) => Engine.StopCoroutines(this, methodName);
-		public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(this, routine);
-		public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(this, routine);
 		public void StopAllCoroutines() => Engine.StopCoroutines(this, null);
 		public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time, -1f);
 		public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.AddInvoke(this, methodName, time, repeatRate);
 		public void CancelInvoke() => Engine.CancelInvoke(this, null);
 		public void CancelInvoke(string methodName) => Engine.CancelInvoke(this, methodName);
-		public bool IsInvoking(string methodName) => Engine.IsInvoking(this, methodName);
-		public static void print(object message) => Debug.Log(message);
 	}
 
 	public class ScriptableObject : Object
@@ -222,12 +205,10 @@ namespace UnityEngine
 		internal float m_seconds;
 		public WaitForSeconds(float seconds) { m_seconds = seconds; }
 	}
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour m_owner;
 		internal string m_name;
-		internal IEnumerator m_routine;
 		internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
 		internal object m_wait;
 		internal float m_resumeAt;
@@ -239,8 +220,6 @@ namespace UnityEngine
 		internal bool m_done;
 		public bool isDone => m_done;
 		public float progress => m_done ? 1f : 0f;
-		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; } = true;
 	}
 
 	// Attributes of the serializer and the editor.
@@ -249,9 +228,6 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class PropertyAttribute : Attribute { }
 	public sealed class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
 	public sealed class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
-	public sealed class MultilineAttribute : PropertyAttribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
-	public sealed class TextAreaAttribute : PropertyAttribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
-	public sealed class TooltipAttribute : PropertyAttribute { public TooltipAttribute(string tooltip) { } }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
@@ -262,6 +238,4 @@ namespace UnityEngine
 	}
 	[AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } public AddComponentMenu(string menuName, int order) { } }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-	[AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string name) { } }
 }

@@ -16,11 +16,9 @@ namespace UnityEngine
 		public float orthographicSize { get; set; } = 5f;
 		public float depth { get; set; }
 		public int cullingMask { get; set; } = -1;
-		public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
-		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 		public RenderTexture targetTexture { get; set; }
 		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
-		public float aspect => pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight;
+		float aspect => pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight;
 		public Rect pixelRect
 		{
 			get { float w = ScreenW, h = ScreenH; return new Rect(rect.x * w, rect.y * h, rect.width * w, rect.height * h); }
@@ -44,7 +42,6 @@ namespace UnityEngine
 			}
 		}
 		public static Camera[] allCameras => Engine.FindObjects(typeof(Camera), false).Cast<Camera>().Where(c => c.enabled).OrderBy(c => c.depth).ToArray();
-		public static Camera current => main;
 
 		// Viewport (0..1, z = distance along the view) <-> world.
 		public Vector3 ViewportToWorldPoint(Vector3 v)
@@ -66,18 +63,14 @@ namespace UnityEngine
 		}
 		public Vector3 ScreenToWorldPoint(Vector3 s) { var r = pixelRect; return ViewportToWorldPoint(new Vector3((s.x - r.x) / r.width, (s.y - r.y) / r.height, s.z)); }
 		public Vector3 WorldToScreenPoint(Vector3 p) { var v = WorldToViewportPoint(p); var r = pixelRect; return new Vector3(r.x + v.x * r.width, r.y + v.y * r.height, v.z); }
-		public Vector3 ScreenToViewportPoint(Vector3 s) { var r = pixelRect; return new Vector3((s.x - r.x) / r.width, (s.y - r.y) / r.height, s.z); }
-		public Vector3 ViewportToScreenPoint(Vector3 v) { var r = pixelRect; return new Vector3(r.x + v.x * r.width, r.y + v.y * r.height, v.z); }
-		public Ray ViewportPointToRay(Vector3 v)
+		public Ray ScreenPointToRay(Vector3 s)
 		{
+			var r = pixelRect; var v = new Vector2((s.x - r.x) / r.width, (s.y - r.y) / r.height);
 			if (orthographic) { var o = ViewportToWorldPoint(new Vector3(v.x, v.y, nearClipPlane)); return new Ray(o, transform.forward); }
 			var p = ViewportToWorldPoint(new Vector3(v.x, v.y, 1f));
 			return new Ray(transform.position, p - transform.position);
 		}
-		public Ray ScreenPointToRay(Vector3 s) => ViewportPointToRay(ScreenToViewportPoint(s));
-		public void Render() { }
 	}
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 
 	public class Renderer : Component
 	{
@@ -85,12 +78,9 @@ namespace UnityEngine
 		public bool enabled { get; set; } = true;
 		public bool castShadows { get; set; }
 		public bool receiveShadows { get; set; }
-		public int sortingOrder { get; set; }
 		public bool isVisible => enabled && gameObject != null && gameObject.activeInHierarchy;
 		public Material sharedMaterial { get => m_material; set => m_material = value; }
 		public Material material { get => m_material ?? (m_material = new Material((Shader)null)); set => m_material = value; }
-		public Material[] sharedMaterials { get => m_material == null ? new Material[0] : new[] { m_material }; set => m_material = value?.FirstOrDefault(); }
-		public Material[] materials { get => new[] { material }; set => m_material = value?.FirstOrDefault(); }
 		public Bounds bounds
 		{
 			get
@@ -104,7 +94,6 @@ namespace UnityEngine
 	public class MeshRenderer : Renderer { }
 	public class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh { get; set; } }
 	public class TrailRenderer : Renderer { public float time { get; set; } = 5f; public float startWidth { get; set; } = 1f; public float endWidth { get; set; } }
-	public class ParticleSystemRenderer : Renderer { }
 
 	public class Shader : Object
 	{
@@ -124,24 +113,17 @@ namespace UnityEngine
 		public Shader shader { get; set; }
 		public int renderQueue { get; set; } = 2000;
 		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-		public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
+		public Texture mainTexture { get => Get<Texture>("_MainTex", null); set => m_props["_MainTex"] = value; }
 		public Vector2 mainTextureOffset { get => Get("_MainTex_ST_offset", Vector2.zero); set => m_props["_MainTex_ST_offset"] = value; }
 		public Vector2 mainTextureScale { get => Get("_MainTex_ST_scale", Vector2.one); set => m_props["_MainTex_ST_scale"] = value; }
 		T Get<T>(string k, T def) => m_props.TryGetValue(k, out var v) && v is T t ? t : def;
 		static string Key(int id) => "#" + id;
-		public bool HasProperty(string name) => m_props.ContainsKey(name);
 		public void SetColor(string name, Color c) => m_props[name] = c;
 		public void SetColor(int id, Color c) => m_props[Key(id)] = c;
 		public Color GetColor(string name) => Get(name, Color.white);
 		public void SetFloat(string name, float v) => m_props[name] = v;
 		public void SetFloat(int id, float v) => m_props[Key(id)] = v;
-		public float GetFloat(string name) => Get(name, 0f);
-		public void SetInt(string name, int v) => m_props[name] = v;
 		public void SetInt(int id, int v) => m_props[Key(id)] = v;
-		public int GetInt(string name) => Get(name, 0);
-		public void SetTexture(string name, Texture t) => m_props[name] = t;
-		public Texture GetTexture(string name) => Get<Texture>(name, null);
-		public void SetVector(string name, Vector4 v) => m_props[name] = v;
 		internal override Object CloneAsset() => new Material(this);
 	}
 
@@ -151,25 +133,17 @@ namespace UnityEngine
 		public virtual int width { get => m_width; set => m_width = value; }
 		public virtual int height { get => m_height; set => m_height = value; }
 		public int anisoLevel { get; set; } = 1;
-		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-		public TextureWrapMode wrapMode { get; set; }
 	}
-	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum TextureWrapMode { Repeat, Clamp }
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 	public class Texture2D : Texture
 	{
 		public Texture2D() { }
 		public Texture2D(int width, int height) { m_width = width; m_height = height; }
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
-		public bool LoadImage(byte[] data) => data != null && data.Length > 0;
 		public void Apply() { }
 		public void SetPixel(int x, int y, Color c) { }
 		public Color GetPixel(int x, int y) => Color.white;
 		public void SetPixels(Color[] colors) { }
 		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors) { }
 		public Color[] GetPixels() => Enumerable.Repeat(Color.white, width * height).ToArray();
-		public byte[] EncodeToPNG() => new byte[0];
 	}
 	public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, RGB565 = 4, ARGB4444 = 5, Default = 7 }
 	public class RenderTexture : Texture
@@ -177,16 +151,14 @@ namespace UnityEngine
 		bool m_created;
 		RenderTexture() { }
 		public RenderTexture(int width, int height, int depth) { m_width = width; m_height = height; this.depth = depth; }
-		public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { this.format = format; }
+		public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { }
 		public int depth { get; set; }
-		public RenderTextureFormat format { get; set; }
 		public int antiAliasing { get; set; } = 1;
 		public bool generateMips { get; set; }
 		public bool useMipMap { get; set; }
 		public bool Create() { m_created = true; return true; }
 		public bool IsCreated() => m_created;
 		public void Release() { m_created = false; }
-		public static RenderTexture active { get; set; }
 	}
 
 	public sealed class Mesh : Object
@@ -197,14 +169,12 @@ namespace UnityEngine
 		public Color[] colors { get; set; } = new Color[0];
 		public int[] triangles { get; set; } = new int[0];
 		public Bounds bounds { get; set; }
-		public int vertexCount => vertices.Length;
 		public void RecalculateBounds()
 		{
 			if (vertices.Length == 0) { bounds = new Bounds(); return; }
 			var b = new Bounds(vertices[0], Vector3.zero); foreach (var v in vertices) b.Encapsulate(v); bounds = b;
 		}
-		public void RecalculateNormals() { normals = vertices.Select(v => Vector3.back).ToArray(); }
-		public void Clear() { vertices = new Vector3[0]; normals = new Vector3[0]; uv = new Vector2[0]; colors = new Color[0]; triangles = new int[0]; }
+		public void RecalculateNormals() { normals = vertices.Select(v => -Vector3.forward).ToArray(); }
 		internal override Object CloneAsset()
 		{
 			var m = (Mesh)base.CloneAsset(); m.vertices = (Vector3[])vertices.Clone(); m.uv = (Vector2[])uv.Clone(); m.colors = (Color[])colors.Clone(); m.triangles = (int[])triangles.Clone(); m.normals = (Vector3[])normals.Clone(); return m;
@@ -218,7 +188,6 @@ namespace UnityEngine
 	}
 	public class Skybox : Behaviour { public Material material { get; set; } }
 	public sealed class AudioListener : Behaviour { public static float volume { get; set; } = 1f; public static bool pause { get; set; } }
-	public sealed class AudioClip : Object { public float length => 0f; }
 
 	public enum FogMode { Linear = 1, Exponential = 2, ExponentialSquared = 3 }
 	public sealed class RenderSettings
@@ -230,14 +199,12 @@ namespace UnityEngine
 		public static float fogEndDistance { get; set; } = 300f;
 		public static FogMode fogMode { get; set; } = FogMode.ExponentialSquared;
 		public static Color ambientLight { get; set; } = new Color(0.2f, 0.2f, 0.2f, 1f);
-		public static Material skybox { get; set; }
 	}
 	public sealed class QualitySettings
 	{
 		static readonly string[] s_names = { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" };
 		static int s_level = 3;
 		public static string[] names => (string[])s_names.Clone();
-		public static int GetQualityLevel() => s_level;
 		public static void SetQualityLevel(int index) => s_level = index;
 		public static void SetQualityLevel(int index, bool applyExpensiveChanges) => s_level = index;
 	}
@@ -248,11 +215,8 @@ namespace UnityEngine
 	public sealed class Gizmos
 	{
 		public static Color color { get; set; } = Color.white;
-		public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
 		public static void DrawLine(Vector3 from, Vector3 to) { }
 		public static void DrawSphere(Vector3 center, float radius) { }
-		public static void DrawWireSphere(Vector3 center, float radius) { }
-		public static void DrawCube(Vector3 center, Vector3 size) { }
 		public static void DrawWireCube(Vector3 center, Vector3 size) { }
 	}
 
@@ -262,11 +226,7 @@ namespace UnityEngine
 		public int index;
 		public float width;
 		public int size;
-		public FontStyle style;
-		public Rect uv, vert;
-		public bool flipped;
 	}
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
 	public sealed class Font : Object
 	{
 		public Font() { name = "Arial"; }
@@ -274,16 +234,13 @@ namespace UnityEngine
 		internal static readonly Font s_default = new Font();
 		public string[] fontNames { get; set; } = { "Arial" };
 		public Material material { get; set; } = new Material((Shader)null) { name = "Font Material" };
-		public bool HasCharacter(char c) => true;
-		public void RequestCharactersInTexture(string characters, int size = 0, FontStyle style = FontStyle.Normal) { }
 		// Half a size for ASCII, a full size for other characters.
-		public bool GetCharacterInfo(char ch, out CharacterInfo info, int size = 0, FontStyle style = FontStyle.Normal)
+		public bool GetCharacterInfo(char ch, out CharacterInfo info, int size)
 		{
 			int s = size > 0 ? size : 16;
-			info = new CharacterInfo { index = ch, size = s, style = style, width = ch < 128 ? s * 0.5f : s };
+			info = new CharacterInfo { index = ch, size = s, width = ch < 128 ? s * 0.5f : s };
 			return true;
 		}
-		public bool GetCharacterInfo(char ch, out CharacterInfo info) => GetCharacterInfo(ch, out info, 0, FontStyle.Normal);
 	}
 	public enum TextAlignment { Left = 0, Center = 1, Right = 2 }
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
@@ -293,13 +250,9 @@ namespace UnityEngine
 		public string text { get; set; } = "Hello World";
 		public Font font { get; set; } = Font.s_default;
 		public int fontSize { get; set; }
-		public FontStyle fontStyle { get; set; }
 		public float characterSize { get; set; } = 1f;
-		public float lineSpacing { get; set; } = 1f;
-		public float offsetZ { get; set; }
 		public TextAnchor anchor { get; set; } = TextAnchor.UpperLeft;
 		public TextAlignment alignment { get; set; } = TextAlignment.Left;
-		public float tabSize { get; set; } = 4f;
 		public bool richText { get; set; } = true;
 		public Color color { get; set; } = Color.white;
 	}
@@ -316,26 +269,15 @@ namespace UnityEngine
 		public float startDelay { get; set; }
 		public float startSize { get; set; } = 1f;
 		public float startSpeed { get; set; } = 5f;
-		public float startLifetime { get; set; } = 1f;
-		public Color startColor { get; set; } = Color.white;
-		public float playbackSpeed { get; set; } = 1f;
-		public bool enableEmission { get; set; } = true;
-		public int particleCount => isPlaying ? 1 : 0;
 		public float time { get => float.IsNaN(Started) ? 0f : Time.time - Started; set => m_started = Time.time - value; }
 		float Started => float.IsNaN(m_started) && playOnAwake && !m_stopped ? (m_started = Time.time) : m_started;
 		public bool isPlaying => !m_stopped && !float.IsNaN(Started) && (loop || Time.time - Started < startDelay + duration) && gameObject != null && gameObject.activeInHierarchy;
-		public bool isStopped => !isPlaying;
-		public bool isPaused => false;
 		IEnumerable<ParticleSystem> Tree(bool withChildren) => withChildren && gameObject != null ? gameObject.GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
 		public void Play() => Play(true);
 		public void Play(bool withChildren) { foreach (var p in Tree(withChildren)) { p.m_started = Time.time; p.m_stopped = false; } }
 		public void Stop() => Stop(true);
 		public void Stop(bool withChildren) { foreach (var p in Tree(withChildren)) p.m_stopped = true; }
-		public void Pause() { }
-		public void Clear() { }
-		public void Clear(bool withChildren) { }
 		public void Emit(int count) { }
-		public void Simulate(float t) { }
 		public bool IsAlive() => IsAlive(true);
 		public bool IsAlive(bool withChildren) => Tree(withChildren).Any(p => p.isPlaying);
 	}
@@ -343,14 +285,10 @@ namespace UnityEngine
 	// ---- legacy animation ---------------------------------------------------------------------
 	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
 	public enum AnimationCullingType { AlwaysAnimate = 0, BasedOnRenderers = 1, BasedOnClipBounds = 2, BasedOnUserBounds = 3 }
-	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 	public sealed class AnimationEvent
 	{
 		public string functionName { get; set; } = "";
 		public string stringParameter { get; set; } = "";
-		public float floatParameter { get; set; }
-		public int intParameter { get; set; }
-		public Object objectReferenceParameter { get; set; }
 		public float time { get; set; }
 		public AnimationState animationState { get; internal set; }
 	}
@@ -359,10 +297,8 @@ namespace UnityEngine
 		internal readonly List<AnimationEvent> m_events = new List<AnimationEvent>();
 		float m_length = 1f;
 		public float length { get => Math.Max(m_length, m_events.Count == 0 ? 0f : m_events.Max(e => e.time)); set => m_length = value; }
-		public float frameRate { get; set; } = 60f;
 		public WrapMode wrapMode { get; set; }
 		public void AddEvent(AnimationEvent evt) { if (evt != null) m_events.Add(evt); }
-		public AnimationEvent[] events { get => m_events.ToArray(); set { m_events.Clear(); if (value != null) m_events.AddRange(value); } }
 	}
 	public sealed class AnimationState
 	{
@@ -372,15 +308,11 @@ namespace UnityEngine
 		public string name { get; internal set; }
 		public AnimationClip clip { get; internal set; }
 		public float length => clip != null ? clip.length : 1f;
-		public float speed { get; set; } = 1f;
-		public float weight { get; set; } = 1f;
-		public bool enabled { get => m_playing; set => m_playing = value; }
 		public WrapMode wrapMode { get; set; }
-		public float normalizedTime { get => length > 0 ? time / length : 0f; set => time = value * length; }
 		public float time
 		{
-			get => !m_playing || float.IsNaN(m_start) ? m_lastTime : (Time.time - m_start) * speed;
-			set { m_start = Time.time - (speed != 0 ? value / speed : 0f); m_lastTime = value; }
+			get => !m_playing || float.IsNaN(m_start) ? m_lastTime : Time.time - m_start;
+			set { m_start = Time.time - value; m_lastTime = value; }
 		}
 		WrapMode Wrap => wrapMode != WrapMode.Default ? wrapMode : m_owner != null && m_owner.wrapMode != WrapMode.Default ? m_owner.wrapMode : clip?.wrapMode ?? WrapMode.Default;
 		internal bool Running => m_playing && (Wrap == WrapMode.Loop || Wrap == WrapMode.PingPong || Wrap == WrapMode.ClampForever || time < length);
@@ -393,16 +325,10 @@ namespace UnityEngine
 		readonly Dictionary<string, AnimationState> m_states = new Dictionary<string, AnimationState>();
 		AnimationClip m_clip;
 		public AnimationClip clip { get => m_clip ?? (m_clip = new AnimationClip { name = "clip" }); set => m_clip = value; }
-		public bool playAutomatically { get; set; } = true;
 		public WrapMode wrapMode { get; set; }
 		public AnimationCullingType cullingType { get; set; }
-		public bool animatePhysics { get; set; }
 		public AnimationState this[string name] => State(name);
-		public int GetClipCount() => m_states.Count;
 		public IEnumerator GetEnumerator() => m_states.Values.ToList().GetEnumerator();
-		public AnimationClip GetClip(string name) => State(name).clip;
-		public void AddClip(AnimationClip clip, string newName) { var s = State(newName); s.clip = clip; }
-		public void RemoveClip(string clipName) => m_states.Remove(clipName);
 
 		AnimationState State(string name)
 		{
@@ -413,11 +339,8 @@ namespace UnityEngine
 		}
 
 		public bool isPlaying => enabled && gameObject != null && gameObject.activeInHierarchy && m_states.Values.Any(s => s.Running);
-		public bool IsPlaying(string name) => m_states.TryGetValue(name, out var s) && s.Running;
 		public bool Play() => Play(clip.name);
-		public bool Play(PlayMode mode) => Play();
-		public bool Play(string animation) => Play(animation, PlayMode.StopSameLayer);
-		public bool Play(string animation, PlayMode mode)
+		public bool Play(string animation)
 		{
 			foreach (var o in m_states.Values) o.m_playing = false;
 			var s = State(animation);
@@ -426,14 +349,8 @@ namespace UnityEngine
 			return true;
 		}
 		public void CrossFade(string animation) => Play(animation);
-		public void CrossFade(string animation, float fadeLength) => Play(animation);
-		public void CrossFade(string animation, float fadeLength, PlayMode mode) => Play(animation);
-		public AnimationState PlayQueued(string animation) { Play(animation); return State(animation); }
-		public void Blend(string animation) { }
 		public void Stop() { foreach (var s in m_states.Values) { s.m_lastTime = 0f; s.m_playing = false; } }
 		public void Stop(string name) { if (m_states.TryGetValue(name, out var s)) { s.m_lastTime = 0f; s.m_playing = false; } }
-		public void Rewind() { foreach (var s in m_states.Values) s.time = 0f; }
-		public void Sample() { }
 
 		// Sends the events the playing states passed this frame, after Update as Unity does.
 		internal static void Tick()
@@ -471,8 +388,7 @@ namespace UnityEngine
 				if (ps.Length == 1)
 				{
 					var t = ps[0].ParameterType;
-					v = t == typeof(string) ? e.stringParameter : t == typeof(float) ? e.floatParameter : t == typeof(int) ? (object)e.intParameter
-						: t == typeof(AnimationEvent) ? e : (object)e.objectReferenceParameter;
+					v = t == typeof(string) ? e.stringParameter : t == typeof(AnimationEvent) ? (object)e : null;
 				}
 				Engine.Invoke(mb, m, v);
 			}
@@ -483,17 +399,12 @@ namespace UnityEngine
 	// No physics engine: rays hit nothing.
 	public class Collider : Component
 	{
-		public bool enabled { get; set; } = true;
-		public bool isTrigger { get; set; }
 		public bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { hitInfo = new RaycastHit(); return false; }
 	}
-	public class MeshCollider : Collider { public Mesh sharedMesh { get; set; } }
-	public class BoxCollider : Collider { public Vector3 size { get; set; } = Vector3.one; public Vector3 center { get; set; } }
+	public class MeshCollider : Collider { }
 	public sealed class Physics
 	{
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance) { hitInfo = new RaycastHit(); return false; }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask) { hitInfo = new RaycastHit(); return false; }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { hitInfo = new RaycastHit(); return false; }
 	}
 
 	// ---- immediate-mode GUI (never drawn; OnGUI is not called) --------------------------------
@@ -502,14 +413,12 @@ namespace UnityEngine
 	public class GUI
 	{
 		public static void Box(Rect position, string text) { }
-		public static void Label(Rect position, string text) { }
 		public static bool Button(Rect position, string text) => false;
 	}
 	public class GUILayout
 	{
 		public static bool Button(string text, params GUILayoutOption[] options) => false;
 		public static bool Button(GUIContent content, params GUILayoutOption[] options) => false;
-		public static void Label(string text, params GUILayoutOption[] options) { }
 		public static GUILayoutOption Width(float width) => new GUILayoutOption();
 		public static GUILayoutOption Height(float height) => new GUILayoutOption();
 	}

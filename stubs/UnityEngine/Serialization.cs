@@ -63,14 +63,15 @@ namespace UnityEngine
 			catch (Exception ex) { Debug.LogWarning("cannot create " + t + ": " + (ex.InnerException ?? ex).Message); return null; }
 		}
 
-		// Unity never leaves a serialized [Serializable] class, array or List<T> null.
+		// Unity never leaves a serialized string, [Serializable] class, array or List<T> null.
 		internal static void FillNeverNull(object o, int depth)
 		{
 			if (o == null || depth > MaxDepth) return;
 			foreach (var f in Fields(o.GetType()))
 			{
 				var ft = f.FieldType;
-				if (typeof(Object).IsAssignableFrom(ft) || ft.IsPrimitive || ft.IsEnum || ft == typeof(string) || !IsSerializable(ft)) continue;
+				if (ft == typeof(string)) { if (f.GetValue(o) == null) f.SetValue(o, ""); continue; }
+				if (typeof(Object).IsAssignableFrom(ft) || ft.IsPrimitive || ft.IsEnum || !IsSerializable(ft)) continue;
 				var v = f.GetValue(o);
 				if (v == null)
 				{
@@ -148,6 +149,9 @@ namespace UnityEngine
 			{ typeof(Color32), new[] { "r", "g", "b", "a" } }, { typeof(Rect), new[] { "x", "y", "width", "height" } },
 		};
 
+		// While a view's values are set: the object whose children the names of object references mean.
+		[ThreadStatic] internal static GameObject s_viewObject;
+
 		internal static void FillFromJson(object target, JsonElement obj, int depth)
 		{
 			if (obj.ValueKind != JsonValueKind.Object || depth > 32) return;
@@ -189,7 +193,10 @@ namespace UnityEngine
 				if (t == typeof(float) || t == typeof(double)) return Convert.ChangeType(j.GetDouble(), t, CultureInfo.InvariantCulture);
 				return j.TryGetInt64(out var l) ? Convert.ChangeType(l, t, CultureInfo.InvariantCulture) : Convert.ChangeType(Math.Round(j.GetDouble()), t, CultureInfo.InvariantCulture);
 			}
-			if (typeof(Object).IsAssignableFrom(t)) return j.ValueKind == JsonValueKind.String ? Resources.Load(j.GetString(), t) : null;
+			if (typeof(Object).IsAssignableFrom(t))
+				return j.ValueKind != JsonValueKind.String ? null
+					: s_viewObject != null && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)) ? Views.Child(s_viewObject, j.GetString(), t)
+					: Resources.Load(j.GetString(), t);
 			if (t.IsArray || IsList(t))
 			{
 				var et = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];

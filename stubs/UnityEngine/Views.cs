@@ -9,14 +9,14 @@ namespace UnityEngine
 	internal static class Views
 	{
 		internal static Dictionary<string, string[]> s_views = new Dictionary<string, string[]>();
+		internal static Dictionary<string, string> s_values = new Dictionary<string, string>();
 		static readonly Dictionary<string, GameObject> s_prefabs = new Dictionary<string, GameObject>();
 		class LevelLoad { public string name; public bool additive; public AsyncOperation op; }
 		static readonly List<LevelLoad> s_loads = new List<LevelLoad>();
 		internal static string s_loadedLevelName = "";
-		internal static int s_loadedLevel;
 		const int MaxDepth = 4;
 
-		internal static void Clear() { s_views = new Dictionary<string, string[]>(); s_prefabs.Clear(); s_loads.Clear(); s_loadedLevelName = ""; s_loadedLevel = 0; }
+		internal static void Clear() { s_views = new Dictionary<string, string[]>(); s_values = new Dictionary<string, string>(); s_prefabs.Clear(); s_loads.Clear(); s_loadedLevelName = ""; }
 		internal static bool Has(string key) => key != null && s_views.ContainsKey(key);
 		internal static void Forget(GameObject go) { foreach (var k in s_prefabs.Where(p => p.Value == go).Select(p => p.Key).ToList()) s_prefabs.Remove(k); }
 
@@ -38,8 +38,6 @@ namespace UnityEngine
 					foreach (var go in Engine.s_objects.ToArray())
 						if (!go.m_destroyed && go.m_transform.m_parent == null && !KeptOnLoad(go)) Engine.DestroyNow(go);
 					s_loadedLevelName = l.name;
-					s_loadedLevel = Math.Max(0, s_views.Keys.ToList().IndexOf(l.name));
-					Time.s_levelLoadTime = Time.time;
 				}
 				var root = new GameObject(l.name);
 				Build(root, l.name);
@@ -77,7 +75,7 @@ namespace UnityEngine
 				{
 					var t = Engine.FindType(n);
 					if (t == null || !typeof(Component).IsAssignableFrom(t)) { Debug.LogError("views: '" + key + "' names an unknown component type '" + n + "'"); continue; }
-					Engine.AddComponent(root, t, false);
+					Values(Engine.AddComponent(root, t, false));
 				}
 			Wire(root, new List<GameObject> { root }, 0);
 		}
@@ -102,15 +100,42 @@ namespace UnityEngine
 							var child = new GameObject(Short(f.Name), go.m_isAsset);
 							child.m_transform.SetParent(go.m_transform, false);
 							made.Add(child);
-							v = Engine.AddComponent(child, ft, false);
+							v = Values(Engine.AddComponent(child, ft, false));
 							Wire(child, made, depth + 1);
 						}
 					}
-					else if (Serialization.IsEngineType(ft) && !typeof(ScriptableObject).IsAssignableFrom(ft) && ft != typeof(Object))
+					else if (Serialization.IsEngineType(ft) && !typeof(ScriptableObject).IsAssignableFrom(ft) && ft != typeof(Object) && ft != typeof(AssetBundle))
 						v = Resources.Placeholder(ft, Short(f.Name));
 					if (v != null) f.SetValue(c, v);
 				}
 			}
+		}
+
+		static Component Values(Component c)
+		{
+			if (c == null || !s_values.TryGetValue(c.GetType().Name, out var json)) return c;
+			using var doc = System.Text.Json.JsonDocument.Parse(json);
+			Serialization.s_viewObject = c.gameObject;
+			try { Serialization.FillFromJson(c, doc.RootElement, 0); }
+			finally { Serialization.s_viewObject = null; }
+			if (c is Behaviour b && doc.RootElement.TryGetProperty("enabled", out var e) && e.ValueKind == System.Text.Json.JsonValueKind.False) b.enabled = false;
+			return c;
+		}
+
+		// A reference given by name in the values: the child of that name (made if missing), with its component
+		// of type t; "name:Type1,Type2" also adds those components to the child.
+		internal static Object Child(GameObject owner, string spec, Type t)
+		{
+			var parts = spec.Split(':');
+			var tr = owner.m_transform.Find(parts[0]);
+			GameObject go;
+			if (tr != null) go = tr.m_gameObject;
+			else { go = new GameObject(parts[0], owner.m_isAsset); go.m_transform.SetParent(owner.m_transform, false); }
+			if (parts.Length > 1)
+				foreach (var n in parts[1].Split(','))
+					if (Engine.FindType(n) is Type ct && go.GetComponent(ct) == null) Engine.AddComponent(go, ct, false);
+			if (t == typeof(GameObject)) return go;
+			return go.GetComponent(t) ?? Engine.AddComponent(go, t, false);
 		}
 
 		static GameObject FieldPrefab(Type type, FieldInfo f)

@@ -152,8 +152,9 @@ public class LWFObject : MonoBehaviour
 	/// would: finds the active, loaded LWFObject that handles such a button (front-most: smallest world z,
 	/// then the newest), presses the pointer on the next frame and releases it on the frame after
 	/// (EngineHost.Press/Release), and makes that object's hit test land on the button until the release
-	/// (or for 10 updates), so its press/release handlers run through Update -> UpdateLWF. A button that only raises an event (an event handler of that name)
-	/// counts too. False when no such button exists.
+	/// (or for 10 updates), so its press/release handlers run through Update -> UpdateLWF. A button that
+	/// only raises an event (an event handler of that name) counts too. False when no such button exists.
+	/// Run at least two frames before the next Touch.
 	/// </summary>
 	public static bool Touch(string buttonInstanceName)
 	{

@@ -1,0 +1,141 @@
+// The host's part of the program, which the Unity player and the missing scenes did: starts the engine
+// stand-in, gives it the view table (views.json), makes the objects that stay for the whole run, loads the
+// first scene (StartUp) and runs frames. Tests drive the game through these same calls.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Reflection.Emit;
+using System.Text.Json;
+using UnityEngine;
+
+public static class Host
+{
+	public const int MaxFrames = 10000;
+
+	static string s_scene = "";
+
+	/// <summary>Raised when a scene has finished loading (its name).</summary>
+	public static event Action<string> sceneLoaded;
+
+	/// <summary>The scene shown now, or "" while a scene is loading.</summary>
+	public static string scene { get { return SceneManager.isLoading ? "" : SceneManager.currentSceneName; } }
+
+	/// <summary>The view table: scene name, prefab path or Class.field -> component class names.</summary>
+	public static Dictionary<string, string[]> ReadViews(string path = null)
+	{
+		path = path ?? Path.Combine(AppContext.BaseDirectory, "views.json");
+		return JsonSerializer.Deserialize<Dictionary<string, string[]>>(File.ReadAllText(path));
+	}
+
+	/// <summary>The serialized values the missing scenes and prefabs set: class name -> its fields (values.json).</summary>
+	public static Dictionary<string, string> ReadValues(string path = null)
+	{
+		path = path ?? Path.Combine(AppContext.BaseDirectory, "values.json");
+		var values = new Dictionary<string, string>();
+		foreach (var p in JsonDocument.Parse(File.ReadAllText(path)).RootElement.EnumerateObject())
+			values[p.Name] = p.Value.GetRawText();
+		return values;
+	}
+
+	/// <summary>
+	/// Starts the program: a clean engine whose saved data (PlayerPrefs, save file) lives in dataPath,
+	/// the persistent objects "Managers" (GameManager, SceneManager, ...) and "Common" (the UI camera,
+	/// which SceneRoot looks for by name), then the first scene, StartUp.
+	/// </summary>
+	public static void Boot(string dataPath = null, IDictionary<string, string[]> views = null)
+	{
+		EngineHost.Reset();
+		if (dataPath != null) EngineHost.dataPath = dataPath;
+		if (s_booted)
+			foreach (var name in s_runState) Restart(typeof(GameManager).Assembly.GetType(name));
+		s_booted = true;
+		EngineHost.SetViews(views ?? ReadViews());
+		EngineHost.SetViewValues(ReadValues());
+		s_scene = "";
+		Persistent("Managers");
+		Persistent("Common");
+		Application.LoadLevel("StartUp");
+	}
+
+	// The game keeps the state of a run in statics of these classes (the save data with the token, the data
+	// lists, the data version, the scene being loaded, the NG words, the prefabs). A second Boot in one process
+	// (tests) starts them again as a new process would: fields cleared, static constructor run again (through
+	// IL, as reflection does not run it twice), so the save data is read again from dataPath.
+	static readonly string[] s_runState = { "SaveLoadManager", "Work", "GameManager", "SceneManager", "NgWord", "PrefabCache" };
+	static bool s_booted;
+
+	static void Restart(Type type)
+	{
+		foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+			if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+		if (type.TypeInitializer == null) return;
+		var cctor = new DynamicMethod("Restart" + type.Name, null, System.Type.EmptyTypes, type, true);
+		var il = cctor.GetILGenerator();
+		il.Emit(OpCodes.Call, type.TypeInitializer);
+		il.Emit(OpCodes.Ret);
+		((Action)cctor.CreateDelegate(typeof(Action)))();
+	}
+
+	static GameObject Persistent(string name)
+	{
+		var go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(name, typeof(GameObject)));
+		go.name = name;
+		go.tag = "DontDestroyOnLoad";	// SceneManager destroys the other top-level objects on a scene change
+		UnityEngine.Object.DontDestroyOnLoad(go);
+		return go;
+	}
+
+	public static void Frame()
+	{
+		EngineHost.Frame();
+		var now = scene;
+		if (now != s_scene && now != "") {
+			s_scene = now;
+			if (sceneLoaded != null) sceneLoaded(now);
+		}
+	}
+
+	public static void RunFrames(int n)
+	{
+		for (int i = 0; i < n; i++) Frame();
+	}
+
+	/// <summary>Runs frames until done() holds; false if it still does not after maxFrames.</summary>
+	public static bool RunUntil(Func<bool> done, int maxFrames = MaxFrames)
+	{
+		for (int i = 0; i < maxFrames; i++) {
+			if (done()) return true;
+			Frame();
+		}
+		return done();
+	}
+
+	/// <summary>Runs until the scene name is loaded and no other load is pending.</summary>
+	public static bool RunUntilScene(string name, int maxFrames = MaxFrames)
+	{
+		return RunUntil(() => scene == name, maxFrames);
+	}
+
+	/// <summary>Runs until an LWF button of that instance name takes touches, then taps it (press, release).</summary>
+	public static bool Tap(string button, int maxFrames = MaxFrames)
+	{
+		if (!RunUntil(() => LWFObject.Touch(button), maxFrames)) return false;
+		RunFrames(3);
+		return true;
+	}
+
+	/// <summary>Types into the soft keyboard: text, then newline to end the entry ('\b' deletes).</summary>
+	public static void Type(string text)
+	{
+		EngineHost.Type(text + "\n");
+		RunFrames(2);
+	}
+
+	/// <summary>The Android back key.</summary>
+	public static void Back()
+	{
+		EngineHost.Back();
+		RunFrames(2);
+	}
+}

@@ -1,0 +1,18 @@
+// Game-server stand-in: `dotnet run --project stubs/GameServer` listens on 127.0.0.1 at the port of webRoot in the
+// client's settings file (Resources/Settings/Config.txt) until Ctrl+C.
+using System;
+
+namespace GameServer
+{
+	static class Program
+	{
+		static void Main()
+		{
+			using (var server = Server.Start())
+			{
+				Console.WriteLine("Game-server stand-in listening on " + server.WebRoot + " (Ctrl+C to stop)");
+				server.WaitForShutdown();
+			}
+		}
+	}
+}

@@ -1,0 +1,222 @@
+// Game-server stand-in: the HTTP side. One POST per command ({"command_name","ssid","params"}) is answered in the
+// envelope the client reads ({"resultCode","result","gameState"}) from the in-memory state (Store). GET /ab/... gives a
+// placeholder asset bundle, any other GET a tiny web page. Listens on 127.0.0.1 only. Tests start it in-process
+// (Server.Start), may force the answer of a command (result code, system status, data version) and reset the state.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Text.Encodings.Web;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Hosting.Server;
+using Microsoft.AspNetCore.Hosting.Server.Features;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
+using Microsoft.Extensions.Logging;
+
+namespace GameServer
+{
+	public partial class Server : IDisposable
+	{
+		/// <summary>Result codes of the envelope (the client's WTResultCodes).</summary>
+		public const int Success = 200, SessionError = 401, MaintenanceError = 503, Other = 999;
+
+		static readonly JsonSerializerOptions s_json = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+
+		class Rule { public string command; public bool always; public int? resultCode, systemStatus, dataVersion; public string message, url; }
+
+		WebApplication m_app;
+		readonly List<Rule> m_rules = new List<Rule>();
+		readonly HashSet<string> m_sessions = new HashSet<string>();
+		readonly List<string> m_received = new List<string>();
+
+		/// <summary>The player state, shared with the WebSocket side.</summary>
+		public Store Store { get; private set; }
+		public int Port { get; private set; }
+		public string WebRoot { get { return "http://127.0.0.1:" + Port; } }
+		public string WebSocketUrl { get { return "ws://127.0.0.1:" + Port + "/ws"; } }
+		public string AssetUrl { get { return WebRoot + "/ab"; } }
+
+		/// <summary>Command names received so far (HTTP and anything passed to Call), oldest first.</summary>
+		public string[] Received { get { lock (m_received) return m_received.ToArray(); } }
+
+		/// <summary>The port of webRoot in the client's settings file (Resources/Settings/Config.txt).</summary>
+		public static int ConfigPort
+		{
+			get
+			{
+				var path = Path.Combine(AppContext.BaseDirectory, "Resources", "Settings", "Config.txt");
+				var settings = JsonNode.Parse(File.ReadAllText(path));
+				return new Uri((string)settings["webRoot"]).Port;
+			}
+		}
+
+		public static string DefaultDataDir { get { return Path.Combine(AppContext.BaseDirectory, "GameServerData"); } }
+
+		public static Server Start() { return Start(ConfigPort); }
+
+		/// <summary>Starts listening on 127.0.0.1:port (0: any free port) with the state read from dataDir.</summary>
+		public static Server Start(int port, string dataDir = null)
+		{
+			var server = new Server { Store = new Store(dataDir ?? DefaultDataDir) };
+			var builder = WebApplication.CreateSlimBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
+			builder.Logging.ClearProviders();
+			builder.WebHost.UseKestrel(o => o.Listen(IPAddress.Loopback, port));
+			var app = builder.Build();
+			app.UseWebSockets();
+			server.MapWebSocket(app);
+			app.MapPost("/{**path}", server.Api);
+			app.MapGet("/ab/{**path}", () => Results.Bytes(Encoding.ASCII.GetBytes("UnityFS placeholder"), "application/octet-stream"));
+			app.MapGet("/{**path}", (string path) => Results.Content(Page(path), "text/html; charset=utf-8"));
+			app.StartAsync().GetAwaiter().GetResult();
+			server.m_app = app;
+			server.Port = new Uri(app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First()).Port;
+			return server;
+		}
+
+		/// <summary>The WAMP side (/ws) maps itself here, in its own file of this partial class.</summary>
+		partial void MapWebSocket(WebApplication app);
+
+		public void Stop()
+		{
+			if (m_app == null) return;
+			m_app.StopAsync().GetAwaiter().GetResult();
+			((IDisposable)m_app).Dispose();
+			m_app = null;
+		}
+
+		public void Dispose() { Stop(); }
+
+		/// <summary>Blocks until Ctrl+C or SIGTERM.</summary>
+		public void WaitForShutdown() { m_app.WaitForShutdown(); }
+
+		/// <summary>State back to the data files; forced answers forgotten. Sessions stay valid.</summary>
+		public void Reset()
+		{
+			Store.Reset();
+			lock (m_rules) m_rules.Clear();
+			lock (m_received) m_received.Clear();
+		}
+
+		// ---- test hooks: command null or "*" = any command; always false = the next call only ----
+
+		/// <summary>Answers the command with this resultCode (503: with maintenance_info) without running it.</summary>
+		public void SetResultCode(string command, int resultCode, bool always = false, string message = "")
+		{
+			AddRule(new Rule { command = command, always = always, resultCode = resultCode, message = message });
+		}
+
+		/// <summary>Answers the command with success and result.system {status,message,url} without running it.</summary>
+		public void SetSystemStatus(string command, int status, string message = "", string url = "", bool always = false)
+		{
+			AddRule(new Rule { command = command, always = always, systemStatus = status, message = message, url = url });
+		}
+
+		/// <summary>Runs the command and adds gameState.data_version to its answer.</summary>
+		public void SetDataVersion(string command, int dataVersion, bool always = false)
+		{
+			AddRule(new Rule { command = command, always = always, dataVersion = dataVersion });
+		}
+
+		public void ClearRules() { lock (m_rules) m_rules.Clear(); }
+
+		void AddRule(Rule rule) { lock (m_rules) m_rules.Add(rule); }
+
+		/// <summary>True for a session id given by account.SignIn / account.Transit.</summary>
+		public bool HasSession(string ssid) { lock (m_sessions) return ssid != null && m_sessions.Contains(ssid); }
+
+		internal string NewSession()
+		{
+			var ssid = Guid.NewGuid().ToString("N");
+			lock (m_sessions) m_sessions.Add(ssid);
+			return ssid;
+		}
+
+		/// <summary>Runs one command on the state and gives its result object (no envelope, no rules).</summary>
+		public JsonObject Call(string command, JsonObject param)
+		{
+			lock (m_received) m_received.Add(command);
+			lock (Store.Lock) return Commands.Run(new Call(this, command, param ?? new JsonObject()));
+		}
+
+		/// <summary>The whole answer of one request: the envelope.</summary>
+		public JsonObject Answer(string command, string ssid, JsonObject param)
+		{
+			List<Rule> rules;
+			lock (m_rules)
+			{
+				rules = m_rules.Where(r => r.command == null || r.command == "*" || r.command == command).ToList();
+				m_rules.RemoveAll(r => !r.always && rules.Contains(r));
+			}
+			var env = new JsonObject { ["resultCode"] = Success, ["result"] = new JsonObject(), ["gameState"] = new JsonObject() };
+			var code = rules.Where(r => r.resultCode != null).Select(r => r.resultCode).FirstOrDefault();
+			var system = rules.FirstOrDefault(r => r.systemStatus != null);
+			if (code != null)
+			{
+				lock (m_received) m_received.Add(command);
+				env["resultCode"] = code;
+				env["errorCode"] = "Code:" + code;
+				env["errorMessage"] = rules.First(r => r.resultCode != null).message ?? string.Empty;
+				if (code == MaintenanceError)
+				{
+					var now = DateTime.Now;
+					env["result"] = new JsonObject { ["maintenance_info"] = new JsonObject { ["start_time"] = Store.Time(now), ["end_time"] = Store.Time(now.AddHours(1)), ["title"] = "メンテナンス", ["body"] = "ただいまメンテナンス中です。" } };
+				}
+				return env;
+			}
+			if (system != null)
+			{
+				lock (m_received) m_received.Add(command);
+				env["result"] = new JsonObject { ["system"] = new JsonObject { ["status"] = system.systemStatus, ["message"] = system.message ?? string.Empty, ["url"] = system.url ?? string.Empty } };
+				return env;
+			}
+			if (!HasSession(ssid) && !Commands.Sessionless(command))
+			{
+				lock (m_received) m_received.Add(command);
+				env["resultCode"] = SessionError;
+				env["errorCode"] = "Code:" + SessionError;
+				env["errorMessage"] = string.Empty;
+				return env;
+			}
+			try { env["result"] = Call(command, param); }
+			catch (Exception e)
+			{
+				Console.Error.WriteLine("GameServer: " + command + ": " + e);
+				env["resultCode"] = Other;
+				env["errorCode"] = "Code:" + Other;
+				env["errorMessage"] = e.Message;
+				env["result"] = new JsonObject();
+			}
+			var version = rules.FirstOrDefault(r => r.dataVersion != null);
+			if (version != null) env["gameState"]["data_version"] = version.dataVersion;
+			return env;
+		}
+
+		async Task Api(HttpContext context)
+		{
+			string body;
+			using (var reader = new StreamReader(context.Request.Body, Encoding.UTF8)) body = await reader.ReadToEndAsync();
+			JsonObject request = null;
+			try { request = JsonNode.Parse(body) as JsonObject; } catch (JsonException) { }
+			request = request ?? new JsonObject();
+			var env = Answer((string)request["command_name"] ?? string.Empty, request["ssid"] as JsonValue != null ? (string)request["ssid"] : null, request["params"] as JsonObject);
+			context.Response.ContentType = "application/json";
+			await context.Response.WriteAsync(env.ToJsonString(s_json));
+		}
+
+		/// <summary>A help / information page: a title and one link the client's web view handles (scene://).</summary>
+		static string Page(string path)
+		{
+			var title = WebUtility.HtmlEncode(string.IsNullOrEmpty(path) ? "top" : path);
+			return "<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>" + title + "</title></head><body><h1>" + title +
+				"</h1><p>ゲームサーバーの代役のページです。</p><p><a href=\"scene://Shop\">ショップへ</a></p></body></html>";
+		}
+	}
+}
