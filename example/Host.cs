@@ -1,5 +1,5 @@
 // The host's part of the program, which the Unity player and the missing scenes did: starts the engine
-// stand-in, gives it the view table (views.json), makes the objects that stay for the whole run, loads the
+// stand-in, gives it the view table (views*.json), makes the objects that stay for the whole run, loads the
 // first scene (StartUp) and runs frames. Tests drive the game through these same calls.
 using System;
 using System.Collections.Generic;
@@ -22,19 +22,22 @@ public static class Host
 	public static string scene { get { return SceneManager.isLoading ? "" : SceneManager.currentSceneName; } }
 
 	/// <summary>The view table: scene name, prefab path or Class.field -> component class names.</summary>
-	public static Dictionary<string, string[]> ReadViews(string path = null)
+	public static Dictionary<string, string[]> ReadViews()
 	{
-		path = path ?? Path.Combine(AppContext.BaseDirectory, "views.json");
-		return JsonSerializer.Deserialize<Dictionary<string, string[]>>(File.ReadAllText(path));
+		var views = new Dictionary<string, string[]>();
+		foreach (var path in Directory.GetFiles(AppContext.BaseDirectory, "views*.json"))
+			foreach (var p in JsonSerializer.Deserialize<Dictionary<string, string[]>>(File.ReadAllText(path)))
+				views[p.Key] = p.Value;
+		return views;
 	}
 
-	/// <summary>The serialized values the missing scenes and prefabs set: class name -> its fields (values.json).</summary>
-	public static Dictionary<string, string> ReadValues(string path = null)
+	/// <summary>The serialized values the missing scenes and prefabs set: class name -> its fields (values*.json).</summary>
+	public static Dictionary<string, string> ReadValues()
 	{
-		path = path ?? Path.Combine(AppContext.BaseDirectory, "values.json");
 		var values = new Dictionary<string, string>();
-		foreach (var p in JsonDocument.Parse(File.ReadAllText(path)).RootElement.EnumerateObject())
-			values[p.Name] = p.Value.GetRawText();
+		foreach (var path in Directory.GetFiles(AppContext.BaseDirectory, "values*.json"))
+			foreach (var p in JsonDocument.Parse(File.ReadAllText(path)).RootElement.EnumerateObject())
+				values[p.Name] = p.Value.GetRawText();
 		return values;
 	}
 
@@ -43,7 +46,7 @@ public static class Host
 	/// the persistent objects "Managers" (GameManager, SceneManager, ...) and "Common" (the UI camera,
 	/// which SceneRoot looks for by name), then the first scene, StartUp.
 	/// </summary>
-	public static void Boot(string dataPath = null, IDictionary<string, string[]> views = null)
+	public static void Boot(string dataPath = null, IDictionary<string, string[]> views = null, bool newPlayer = false)
 	{
 		EngineHost.Reset();
 		if (dataPath != null) EngineHost.dataPath = dataPath;
@@ -52,6 +55,9 @@ public static class Host
 		s_booted = true;
 		EngineHost.SetViews(views ?? ReadViews());
 		EngineHost.SetViewValues(ReadValues());
+		// A data folder without save data is a player who has played the opening tutorial on this device before;
+		// newPlayer: a brand-new player, whom the game sends into the tutorial (TutorialManager, step 0).
+		if (!newPlayer && Work.token == "" && Work.tutorial.Step == 0) Work.tutorial.SetStep(CSDEF.TUTORIAL.TUTORIAL_STEP_OVER);
 		s_scene = "";
 		Persistent("Managers");
 		Persistent("Common");
@@ -59,10 +65,10 @@ public static class Host
 	}
 
 	// The game keeps the state of a run in statics of these classes (the save data with the token, the data
-	// lists, the data version, the scene being loaded, the NG words, the prefabs). A second Boot in one process
+	// lists, the data version, the scene being loaded, the NG words, the prefabs, the session id, the home's one-time info page). A second Boot in one process
 	// (tests) starts them again as a new process would: fields cleared, static constructor run again (through
 	// IL, as reflection does not run it twice), so the save data is read again from dataPath.
-	static readonly string[] s_runState = { "SaveLoadManager", "Work", "GameManager", "SceneManager", "NgWord", "PrefabCache" };
+	static readonly string[] s_runState = { "SaveLoadManager", "Work", "GameManager", "SceneManager", "NgWord", "PrefabCache", "Garvetra.WT.WebApi.WTClientConfig", "HomePortal", "UIShop", "InputEvent", "UIControl", "LWFObjectEx", "UIEquip", "UIMypageSubMenu", "UserBank" };
 	static bool s_booted;
 
 	static void Restart(Type type)

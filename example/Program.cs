@@ -1,6 +1,6 @@
 // The start of the program: boots the game in the engine stand-in (Host) and plays the user's part from a
 // step file, printing the engine log, each text the screens set and each scene load.
-//   dotnet run --project example -- <step file> [data folder]
+//   dotnet run --project example -- <step file> [data folder] [new]   (new: a new player, who plays the tutorial first)
 // Step lines: wait <frames> | until <scene> [frames] | tap <button> | type <text> | back | load <scene> | # comment
 using System;
 using System.IO;
@@ -17,7 +17,7 @@ static class Program
 		var steps = File.ReadAllLines(args[0]);
 		LWFObject.textSet += (o, name, text) => Console.WriteLine("[text] " + Root(o.transform) + "/" + o.name + " " + name + " = " + text);
 		Host.sceneLoaded += name => Console.WriteLine("[scene] " + name);
-		Host.Boot(args.Length > 1 ? Path.GetFullPath(args[1]) : null);
+		Host.Boot(args.Length > 1 ? Path.GetFullPath(args[1]) : null, null, args.Length > 2 && args[2] == "new");
 
 		foreach (var raw in steps) {
 			var line = raw.Trim();

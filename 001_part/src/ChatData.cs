@@ -123,7 +123,7 @@ public class ChatData
 			}
 		}
 		m_logs.Add( log );
-		if ( kLogMax <= m_logs.Count ) {
+		if ( kLogMax < m_logs.Count ) {
 			m_logs.RemoveAt( 0 );
 		}
 

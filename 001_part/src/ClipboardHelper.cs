@@ -1,12 +1,17 @@
+using UnityEngine;
+
 /// <summary>
-/// 端末のクリップボード. 端末が無いので書いた文字列をここに持つ。
+/// 端末のクリップボード (Android の ClipboardManager) に文字列を書く。
 /// </summary>
 public static class ClipboardHelper
 {
-	static string s_text;
-
 	public static void SetText(string text)
 	{
-		s_text = text;
+		using (var player = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+		using (var activity = player.GetStatic<AndroidJavaObject>("currentActivity"))
+		using (var clipboard = activity.Call<AndroidJavaObject>("getSystemService", "clipboard"))
+		{
+			clipboard.Call("setText", text);
+		}
 	}
 }

@@ -160,7 +160,7 @@ public class HomePortal : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Imports the home data, then reads the unread counts and the navi boss id. ShowMarquee runs
+	/// Imports the home data (the unread counts with it), then reads the navi boss id. ShowMarquee runs
 	/// even when result is null, so a failed request still puts text in the ticker.
 	/// </summary>
 	private void OnGetHomeInfo(CommandResult result, CommandError error)
@@ -172,9 +172,6 @@ public class HomePortal : MonoBehaviour
 			{
 				switch (item.Key)
 				{
-				case "count":
-					item.Export((CommandResult val) => Work.homeInfo.Import(val));
-					break;
 				case "navi":
 				{
 					CommandResult child = item.GetChild();

@@ -55,6 +55,7 @@ public class MemberData : UserBase
 			case "next_help_time":	m_nextHelpTime = value.GetDate();	break;
 			case "can_yell":		m_canYell = value.GetBool();		break;
 			case "title_list":		m_titleList = value.GetIntArray();	break;
+			case "request_id":		requestID = value.GetInt();			break;
 			}
 		}
 	}

@@ -4,6 +4,7 @@ using UnityEngine;
 /// <summary>
 /// バトル中のチャットを同期する. 発言とスタンプはチャットのトピック "chat.{chat_id}" に WebSocket で
 /// publish し、自分の分はすぐ Work.chat に載せる. ほかの人の publish は受けて Work.chat に取り込む.
+/// 過去の発言 (chat.GetComments) は部屋に入った時と、抜けを見つけた時に取り直す.
 /// 中身は comment_list と同じ {comment_id, pre_comment_id, user_id, name, body, stamp_id}.
 /// </summary>
 public class UIChatSync : MonoBehaviour
@@ -20,6 +21,12 @@ public class UIChatSync : MonoBehaviour
 	{
 		Work.chat.changeChatID -= OnChangeChatID;
 		Unsubscribe();
+	}
+
+	// The log is fetched when the room is entered and again after a gap (ChatData.needRefresh).
+	void Update()
+	{
+		if (Work.chat.needRefresh) Work.chat.Refresh(gameObject);
 	}
 
 	void OnChangeChatID(ChatData chat)

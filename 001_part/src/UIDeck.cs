@@ -495,6 +495,50 @@ public class UIDeck : MonoBehaviour
         StartCoroutine("DrawAttackConcrete");
     }
 
+    /// <summary>
+    /// Puts the cards the hand drew into the empty slots, one every m_appearStep seconds. The first
+    /// draw of a player turn also plays the arms emission.
+    /// </summary>
+    System.Collections.IEnumerator DrawAttackConcrete()
+    {
+        if (m_armsDrawCounter++ == 0)
+        {
+            m_armsEmission.gameObject.SetActive(true);
+            m_armsEmission.lwf.Init();
+            m_armsEmission.lwf.rootMovie.Play();
+        }
+        foreach (Card card in NewCards(Work.handAttack, m_attackCard))
+        {
+            UICommandAttack slot = Array.Find(m_attackCard, i => i.IsEmpty());
+            if (slot == null) break;
+            slot.SetCard(card);
+            slot.Appear(m_appearScale, m_appearTime);
+            yield return new WaitForSeconds(m_appearStep);
+        }
+    }
+
+    System.Collections.IEnumerator DrawEnchantConcrete()
+    {
+        foreach (Card card in NewCards(Work.handEnchant, m_enchantCard))
+        {
+            UICommandSkill slot = Array.Find(m_enchantCard, i => i.IsEmpty());
+            if (slot == null) break;
+            slot.SetCard(card);
+            slot.Appear(m_appearScale, m_appearTime);
+            yield return new WaitForSeconds(m_appearStep);
+        }
+    }
+
+    /// <summary>
+    /// The cards of the hand that no slot shows yet.
+    /// </summary>
+    static List<Card> NewCards(Hand hand, UICard[] slots)
+    {
+        List<Card> cards = new List<Card>();
+        hand.Inspect(c => { if (Array.FindIndex(slots, i => i.data == c) < 0) cards.Add(c); });
+        return cards;
+    }
+
     void TraceMovie(LWFObjectEx layout, string movieName, Transform trans)
     {
         System.Action<LWF.Movie> handler = m =>

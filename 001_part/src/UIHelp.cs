@@ -94,7 +94,8 @@ public class UIHelp : MonoBehaviour {
 				}
 			}
 
-			m_scrollList.ClearList();
+			// The rows of the page left are destroyed; they are not kept for reuse.
+			m_scrollList.ClearList(true);
 
 			foreach (HelpData item in m_helpList) {
 				// Types ending in _ios show only when platformInfo is 1, types ending in _and only

@@ -38,6 +38,8 @@ public class UILoginBonus : MonoBehaviour
 		}
 		Work.loginBonus.bLooked = true;
 		m_CurrentBonusIndex = 0;
+		foreach(BonusLayout l in m_bonusLayoutArr)
+			l.layout.AddButtonReleaseHandler("in_hit_btn_ok", Next);	// 次のボーナスへ(最後なら閉じる)
 		
 		UpdateBonusLayout();
 	}

@@ -461,7 +461,7 @@ public class UIMemberList : MonoBehaviour {
 
 		// Clear the rows immediately so the old type's members are not shown while the new request
 		// is loading.
-		m_scrollList.ClearList();
+		m_scrollList.ClearList(true);
 
 		Refresh();
 		RequestMemberList();
@@ -475,7 +475,7 @@ public class UIMemberList : MonoBehaviour {
         // Re-sort the members already held, with no new request, after the sort settings change.
         m_memberList = Work.SortList(m_memberList);
 
-        m_scrollList.ClearList();
+        m_scrollList.ClearList(true);
         m_scrollList.ScrollTo(0.0f);
         foreach (MemberData member in m_memberList)
         {
@@ -849,7 +849,7 @@ public class UIMemberList : MonoBehaviour {
 			}
 		}
 
-		m_scrollList.ClearList();
+		m_scrollList.ClearList(true);
         m_scrollList.ScrollTo(0.0f);
         foreach (MemberData member in m_memberList)
 		{
@@ -993,6 +993,7 @@ public class UIMemberList : MonoBehaviour {
                     return;
                 }
                 _fr.CopyTo(Work.friendRoom);
+                Work.chat.chatID = _fr.chatID;	// the room's chat, which OnRoomFallOut leaves
                 SceneManager.Load("Friend");
                 OnClose(ResultType.CreateRoom);
             });
@@ -1066,7 +1067,7 @@ public class UIMemberList : MonoBehaviour {
 
     private void RemoveSelectItem()
     {
-        m_scrollList.RemoveItem(m_selected);
+        m_scrollList.RemoveItem(m_selected, true);
         m_selected = null;
     }
 

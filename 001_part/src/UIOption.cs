@@ -496,7 +496,7 @@ public class UIOption : MonoBehaviour
         }
 
         // This returns a popup object on failure, which also acts as the lock; null means success.
-        m_lock = Utility.CheckTakeOverError(result, error);
+        m_lock = Utility.CheckSetPasswardError(result, error);
         if (m_lock == null) {
             SetMode(Mode.InheritResult);
         }

@@ -37,6 +37,11 @@ public class UIResultFriend : MonoBehaviour
 		m_endInvoke.Invoke();
 	}
 
+	public void Open()
+	{
+		gameObject.SetActive(true);
+	}
+
 	void OnFriendRequest(BtPlayerData player, int no)
 	{
 		if (m_lock || m_tutorialLock || player.isFriend) return;

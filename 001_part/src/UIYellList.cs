@@ -105,7 +105,7 @@ public class UIYellList : MonoBehaviour
 				m_lock = ApiCommand.DeleteYell(this.gameObject, yell.yellID, (r,e) => {
 					if(e == null){
 						// The row is removed only after the server confirms the delete.
-						m_scrollList.RemoveItem(item);
+						m_scrollList.RemoveItem(item, true);
 					}
 				});
 				LoadingIcon.Add(m_lock);

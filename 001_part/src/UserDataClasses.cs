@@ -269,12 +269,14 @@ public class FriendList : IEnumerable<MemberData>
 
 	/// <summary>
 	/// New entries are fetched before the old list is released, so users present in both lists
-	/// never drop to zero references and are never evicted in between.
+	/// never drop to zero references and are never evicted in between. The new list is put in
+	/// place at the end: a member whose friend_status adds him to this list while he is imported
+	/// goes to the old one, and is not listed twice.
 	/// </summary>
 	public void Import(CommandResult[] friendParams)
 	{
 		List<MemberData> oldList = m_list;
-		m_list = new List<MemberData>();
+		List<MemberData> list = new List<MemberData>();
 
 		MemberData memberData;
 		foreach (CommandResult param in friendParams) {
@@ -282,8 +284,9 @@ public class FriendList : IEnumerable<MemberData>
 			// UserBank.Get(CommandResult) has already imported param, so this is a second import
 			// of the same data.
 			memberData.Import(param);
-			m_list.Add(memberData);
+			list.Add(memberData);
 		}
+		m_list = list;
 		oldList.ForEach(UserBank.Release);
 		Work.userData.friendNum = m_list.Count;
 		m_isLoaded = true;
@@ -544,14 +547,15 @@ public class FollowList : IEnumerable<MemberData>
 	public void Import(CommandResult[] followParams)
 	{
 		List<MemberData> oldList = m_list;
-		m_list = new List<MemberData>();
+		List<MemberData> list = new List<MemberData>();
 
 		MemberData memberData;
 		foreach (CommandResult param in followParams) {
 			memberData = UserBank.Get(param);
 			memberData.Import(param);
-			m_list.Add(memberData);
+			list.Add(memberData);
 		}
+		m_list = list;
 		oldList.ForEach(UserBank.Release);
 		m_isLoaded = true;
 	}

@@ -281,7 +281,7 @@ public static class Work
 
 				// サーバー側で返却先シーン指定
 				case "return_title":
-					SceneManager.Load("Startup");
+					SceneManager.Load("StartUp");
 					break;
 
 				// 認証用トークン
@@ -433,6 +433,11 @@ public static class Work
 				// NPCのみのバトルモードで使用
 				case "npc_list":
 					providableValue.Export(battleData.ImportNPCList);
+					break;
+
+				// 中断したバトルの部屋(ホームで復帰するか聞く)
+				case "return_room":
+					providableValue.Export(returnRoomInfo.Import);
 					break;
 
 				// 掲示板
@@ -1625,6 +1630,10 @@ public static class Work
 
 			case MemberOrder.Power:
 				compare = new PowerMemberSort(bAscending);
+				break;
+
+			case MemberOrder.Follow:
+				compare = new FollowMemberSort(bAscending);
 				break;
 
 			case MemberOrder.Follower:

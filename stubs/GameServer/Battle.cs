@@ -39,7 +39,7 @@ namespace GameServer
 		sealed class Room
 		{
 			public int Id, ChatId, Owner, Status, BattleStatus = Running, Turn = 1, MatchMode, HelpUser;
-			public int BossStatusId, BossHp, BossMaxHp, UpdateId = 1, Gauge, Tension, NextLog = 1, NextNpc, LastUser, LastNpc, ForcedRank, WeaponTurn;
+			public int BossStatusId, BossHp, BossMaxHp, UpdateId = 1, Gauge, Posture, Tension, NextLog = 1, NextNpc, LastUser, LastNpc, ForcedRank, WeaponTurn;
 			public JsonObject Info, Select, Boss, Rule, Weapon;
 			public List<Member> Members = new List<Member>();
 			public List<Npc> Npcs = new List<Npc>();
@@ -159,6 +159,7 @@ namespace GameServer
 				case "boss_battle.ContinueBattle": return Continue(r, m);
 				case "boss_battle.Retire":
 					m.Status = Gone;
+					m_userRoom.Remove(userId);
 					Broadcast(r, userId, new JsonObject { ["command_name"] = proc, ["leave_user_id"] = userId, ["npc_list"] = new JsonArray() });
 					EndIfEmpty(r);
 					return new JsonObject { ["leave_user_id"] = userId, ["npc_list"] = new JsonArray() };
@@ -358,7 +359,7 @@ namespace GameServer
 			if (first)
 			{
 				if (r.BattleStatus != Running) return Error(r.BattleStatus == Win ? 101 : 103);
-				int recover, use = I(r.Select["use_stamina"]);
+				int recover, use = r.MatchMode == 2 ? 0 : I(r.Select["use_stamina"]);
 				if (m.UserId == S.UserID)
 				{
 					int stamina = S.Stamina(out recover);
@@ -449,7 +450,7 @@ namespace GameServer
 			int damage = I(card["offense_para"]);
 			bool weak = Weak(I(r.Boss["attribute"])) == I(card["attribute"]);
 			if (weak) damage = damage * 3 / 2;
-			var skill = S.Master("skill", "skill_id", I(card["skill_id"]));
+			var skill = I(card["skill_id"]) == 0 ? null : S.Master("skill", "skill_id", I(card["skill_id"]));	// row 0: no skill
 			bool skilled = skill != null && r.Tension >= I(card["skill_tension_conditions"]);
 			if (skilled) damage = damage * I(skill["skill_value_1"], 100) / 100;
 			damage = Math.Min(damage, r.BossHp);
@@ -598,6 +599,7 @@ namespace GameServer
 				});
 			}
 			r.Turn = Math.Max(r.Turn, turn + 1);
+			r.Posture = 0;	// a knock-down lasts to the end of the turn
 			r.UpdateId++;
 			reply = new JsonObject
 			{
@@ -738,8 +740,8 @@ namespace GameServer
 			var scores = S.Obj("ranking")?["scores"] as JsonObject;
 			if (scores != null)
 			{
-				AddScore(scores, "1", v => v + score);
-				AddScore(scores, "2", v => Math.Max(v, damage));
+				AddScore(scores, "2", v => v + score);
+				AddScore(scores, "3", v => Math.Max(v, damage));
 			}
 		}
 
@@ -819,7 +821,7 @@ namespace GameServer
 			{
 				["boss_status_id"] = r.BossStatusId, ["name"] = b["name"]?.DeepClone(), ["hp"] = r.BossHp, ["max_hp"] = r.BossMaxHp,
 				["attribute"] = I(b["attribute"], 4), ["category"] = I(b["category"], 1), ["management_id"] = I(b["management_id"], 1),
-				["kind"] = I(r.Select?["kind"]) == 4 ? 4 : I(b["kind"], 1), ["mode"] = 1, ["idle_type"] = 0, ["posture_status"] = 0,
+				["kind"] = I(r.Select?["kind"]) == 4 ? 4 : I(b["kind"], 1), ["mode"] = 1, ["idle_type"] = 0, ["posture_status"] = r.Posture,
 				["parts_id"] = 1, ["parts_hp"] = partsHp, ["parts_max_hp"] = partsHp, ["knock_down_gauge"] = r.Gauge, ["knock_down_num"] = 0,
 				["knock_down_just_before_flag"] = false, ["texture"] = b["texture"]?.DeepClone() ?? "01", ["update_id"] = r.UpdateId, ["buff_id"] = 0,
 			});
@@ -942,6 +944,32 @@ namespace GameServer
 			}
 		}
 
+		/// <summary>"return_room" of the home: the room of a battle the player left unfinished (still fighting in it), or null.</summary>
+		internal JsonObject ReturnRoom(int userId)
+		{
+			lock (S.Lock)
+			{
+				Sync();
+				Room r;
+				var m = Find(userId, out r);
+				return m != null && m.Status == Fighting && r.Status != Ended ? Store.Clone(r.Info) : null;
+			}
+		}
+
+		/// <summary>The opening tutorial's battle (its steps 1100-1103): a room of match mode 2 (no helpers, no stamina) made
+		/// for the player (or the one he has not finished), whose info the home is given as "return_room" to send him to it.</summary>
+		internal JsonObject TutorialRoom(int userId, int bossSelectId)
+		{
+			lock (S.Lock)
+			{
+				Sync();
+				Room r;
+				var m = Find(userId, out r);
+				if (m == null || m.Status == Gone || r.MatchMode != 2 || r.Status == Ended) Create(userId, new JsonObject { ["boss_select_id"] = bossSelectId, ["match_mode"] = 2 });
+				return Find(userId, out r) != null && r.MatchMode == 2 ? Store.Clone(r.Info) : null;
+			}
+		}
+
 		// ---- test hooks (userId 0: the Store's player) ----
 
 		/// <summary>The room the player is in (0: none).</summary>
@@ -977,6 +1005,12 @@ namespace GameServer
 
 		/// <summary>Sets the damage of the boss's attack in the player's room.</summary>
 		public void SetBossAttack(int attack, int userId = 0) { Change(userId, r => { r.Rule = Store.Clone(r.Rule); r.Rule["attack"] = attack; }); }
+
+		/// <summary>Sets the boss's posture_status (1: knocked down, the players' chance, until its next action).</summary>
+		public void SetPosture(int posture, int userId = 0) { Change(userId, r => { r.Posture = posture; r.UpdateId++; }); }
+
+		/// <summary>Sets the tension of the player's room (shown with its next command log).</summary>
+		public void SetTension(int tension, int userId = 0) { Change(userId, r => r.Tension = tension); }
 
 		/// <summary>Ends the battle of the player's room: battle_status 2 (boss hp 0, last blow his) or 3 (every player hp 0);
 		/// resultRank &gt; 0 forces the result_rank.</summary>

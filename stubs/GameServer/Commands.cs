@@ -67,9 +67,8 @@ namespace GameServer
 			["db.CheckRevisionList"] = new[] { "ms_revision_list" },
 			["db.CheckCsDefineList"] = new[] { "cs_define_list" },
 			["db.GetNgWordList"] = new[] { "ng_word_list" },
-			["mypage.GetCount"] = new[] { "count" },
 			["info.GetMdsList"] = new[] { "mds_list" },
-			["boss_select.GetBossSelect"] = new[] { "war_info", "area_list", "boss_list" },
+			["boss_select.GetBossSelect"] = new[] { "user", "equip_list", "equip_set", "equip_deck", "equip_deck_no", "follow_list", "war_info", "area_list", "boss_list" },
 			["boss_select.GetMatchAlertRoomList"] = new[] { "alert_list" },
 			["equip.GetEquipData"] = new[] { "equip_list", "equip_set", "equip_deck", "equip_deck_no" },
 			["equip.GetEquipExpList"] = new[] { "rarity" },
@@ -80,7 +79,6 @@ namespace GameServer
 			["invite.GetSuccessInviteList"] = new[] { "success_list" },
 			["user.GetUserStatus"] = new[] { "user" },
 			["user.GetPushStatus"] = new[] { "send_flag" },
-			["user.GetTitleHistory"] = new[] { "title_list" },
 			["tutorial.GetUserStatus"] = new[] { "user" },
 			["gacha.GetGachaList"] = new[] { "gacha_list", "user" },
 			["medal.GetLineup"] = new[] { "medal_shop_list", "user" },
@@ -103,10 +101,10 @@ namespace GameServer
 			["account.Regist"] = c => { c.S.Obj("account")["token"] = Token(); return new JsonObject { ["token"] = c.S.Obj("account")["token"].DeepClone() }; },
 			["account.SignIn"] = c =>
 			{
-				c.S.Data["login_bonus_due"] = true;
+				c.S.Data["mypage_due"] = true;
 				var r = new JsonObject { ["ssid"] = c.Server.NewSession() };
-				foreach (var pair in c.Reply("server_time", "user")) r[pair.Key] = pair.Value.DeepClone();
-				r["system"] = new JsonObject { ["status"] = 0, ["enable_payment"] = true };
+				foreach (var pair in c.Reply("server_time", "user", "banner_list")) r[pair.Key] = pair.Value.DeepClone();	// バナーはホームを開く前に要る
+				r["system"] = new JsonObject { ["status"] = 0, ["enable_payment"] = c.S.Data["enable_payment"]?.DeepClone() ?? true };	// 課金を止めるのは state の enable_payment: false
 				return r;
 			},
 			["account.SetPassword"] = c =>
@@ -153,20 +151,37 @@ namespace GameServer
 			// ---- home ----
 			["mypage.GetMyPage"] = c =>
 			{
-				var r = c.Reply("server_time", "user", "count", "daily_mission", "effect_list", "banner_list", "recommend_user", "war_info", "area_list", "navi");
-				if (Store.I(c.S.Data["login_bonus_due"]) != 0)
+				// ボーナスは他のキーより前: クライアントは count 等の取り込みで CheckOpenBonus を始める
+				var r = new JsonObject();
+				var today = c.S.Now.ToString("yyyy-MM-dd");
+				if (Store.I(c.S.Data["mypage_due"]) != 0 && Store.S(c.S.Data["login_bonus_date"]) != today)
 				{
-					// ログインボーナス: サインインの後の最初のマイページで一度だけ. 報酬はそのまま受け取る.
-					c.S.Data["login_bonus_due"] = false;
+					// ログインボーナス: その日の最初のサインインの後のマイページで一度だけ. 報酬はそのまま受け取る.
+					c.S.Data["login_bonus_date"] = today;
 					var bonus = c.S.Arr("login_bonus");
 					foreach (var reward in Store.Objs(bonus).SelectMany(b => Store.Objs(b["reward_list"])))
 					{
 						c.S.Grant(Store.I(reward["reward_kind"]), Store.I(reward["in_kind_id"]), Store.I(reward["value"]), null);
 					}
-					if (bonus.Count > 0) { r["login_bonus"] = bonus.DeepClone(); r["user"] = c.S.UserOut(); }
+					if (bonus.Count > 0) r["login_bonus"] = bonus.DeepClone();
 				}
+				// フォロワーボーナス: フォロワー数が follower_num に届いたボーナスを一度だけ
+				var given = c.S.Arr("follow_bonus_given");
+				var due = Store.Objs(c.S.Arr("follow_bonus_list")).Where(b => Store.I(b["follower_num"]) <= c.S.Ids("followers").Count && !given.Any(n => Store.I(n) == Store.I(b["bonus_id"]))).ToList();
+				foreach (var b in due) given.Add(Store.I(b["bonus_id"]));
+				if (due.Count > 0) r["follow_incentive"] = Store.A(due.Select(b => (JsonNode)new JsonObject { ["kind"] = Store.I(b["kind"]), ["value"] = Store.I(b["value"]) }));
+				c.S.Data["mypage_due"] = false;
+				foreach (var pair in c.Reply("server_time", "user", "count", "daily_mission", "effect_list", "banner_list", "recommend_user", "war_info", "area_list", "navi")) r[pair.Key] = pair.Value.DeepClone();
+				c.S.Data.Remove("navi");	// 新しいステージの案内は一度だけ
+				int step = Store.I(c.S.Obj("tutorial")["step"]);	// チュートリアルのバトル待ち (1100-1103) ならその部屋へ
+				var room = c.Server.Battle.ReturnRoom(c.S.UserID) ?? (step >= 1100 && step <= 1103 ? c.Server.Battle.TutorialRoom(c.S.UserID, 1) : null);
+				if (room != null) r["return_room"] = room;
 				return r;
 			},
+			// 称号の一覧を見たら新しい称号の数は 0
+			["user.GetTitleHistory"] = c => { c.S.Obj("count")["title"] = 0; return c.Reply("title_list"); },
+			// サインインが求めたマイページ (mypage.all) がまだなら数はそちらで届く
+			["mypage.GetCount"] = c => Store.I(c.S.Data["mypage_due"]) != 0 ? new JsonObject() : c.Reply("count"),
 
 			// ---- battle select (rooms are made and joined on the WebSocket side) ----
 			["boss_select.GetMatchRoomList"] = c =>
@@ -183,9 +198,9 @@ namespace GameServer
 				result["room_count"] = ((JsonArray)result["room_list"]).Count;
 				return result;
 			},
-			// 戦闘中の部屋に戻る: 部屋は WebSocket 側が持つ. 無ければ終わったバトル.
-			["boss_battle.GetStartStatus"] = c => c.Error(101),
-			["boss_battle.Retire"] = c => { c.S.Data["room"] = null; return new JsonObject(); },
+			// 中断したバトル (ホームの return_room) に戻る / やめる: 部屋は WebSocket 側が持つ. 無ければ終わったバトル.
+			["boss_battle.GetStartStatus"] = c => c.Server.Battle.Call(c.S.UserID, c.Name, c.P),
+			["boss_battle.Retire"] = c => c.Server.Battle.Call(c.S.UserID, c.Name, c.P),
 
 			// ---- equipment ----
 			["equip.SetEquip"] = c =>
@@ -348,9 +363,7 @@ namespace GameServer
 				var room = new JsonObject { ["chat_id"] = c.S.NextId(), ["room_name"] = Store.S(c.S.User["name"]) + "のルーム", ["members"] = Store.A(members.Select(id => (JsonNode)id)) };
 				c.S.Arr("chat_rooms").Add(room);
 				AddComment(c.S, Store.I(room["chat_id"]), 3);
-				var result = c.Error(0);
-				result["friend_chat"] = FriendChat(c.S, room);
-				return result;
+				return new JsonObject { ["friend_chat"] = FriendChat(c.S, room) };	// no "error" key: UIMemberList.OnDecide takes any as a failure
 			},
 			["friend.InviteChatRoom"] = c =>
 			{
@@ -457,10 +470,10 @@ namespace GameServer
 				}
 				var profile = c.S.Obj("profile");
 				var ranks = new JsonObject();
-				foreach (var kind in new[] { "1", "2" })
+				foreach (var kind in new[] { "2", "3" })
 				{
 					var order = Ranking(c.S, kind).FindIndex(p => p.Key == id);
-					ranks[kind == "1" ? "point_ranking_rank" : "damage_ranking_rank"] = order < 0 ? 0 : order + 1;
+					ranks[kind == "2" ? "point_ranking_rank" : "damage_ranking_rank"] = order < 0 ? 0 : order + 1;
 				}
 				return new JsonObject { ["user"] = user, ["equip"] = equip, ["result"] = profile["result"].DeepClone(), ["war_info"] = ranks };
 			},
@@ -497,7 +510,7 @@ namespace GameServer
 			["user.DeleteYell"] = c =>
 			{
 				var yell = Store.Find(c.S.Arr("yells"), "yell_id", c.Int("yell_id"));
-				if (yell == null || Store.I(yell["to"]) != c.S.UserID) return c.Error(1);
+				if (yell == null || Store.I(yell["from"]) != c.S.UserID) return c.Error(1);	// one's own yells (UIYellList.Delete)
 				c.S.Arr("yells").Remove(yell);
 				return c.Error(0);
 			},
@@ -621,7 +634,7 @@ namespace GameServer
 			["ranking.GetRanking"] = c =>
 			{
 				var ranking = c.S.Obj("ranking");
-				var order = Ranking(c.S, c.Int("collect_kind", 1).ToString());
+				var order = Ranking(c.S, c.Int("collect_kind", 2).ToString());
 				int limit = c.Int("limit", 20), start = Math.Max(1, c.Int("rank", 1));
 				if (c.Int("myself") != 0)
 				{
@@ -688,7 +701,9 @@ namespace GameServer
 				var tutorial = c.S.Obj("tutorial");
 				if (step >= 1000) tutorial["step"] = step;
 				else if (!((JsonArray)tutorial["start_flags"]).Any(n => Store.I(n) == step)) ((JsonArray)tutorial["start_flags"]).Add(step);
-				return new JsonObject();
+				// バトル1待ち: チュートリアルのボス (boss_select 1) の部屋へホームから送る
+				var room = step == 1100 ? c.Server.Battle.TutorialRoom(c.S.UserID, 1) : null;
+				return room == null ? new JsonObject() : new JsonObject { ["return_room"] = room };
 			},
 			["tutorial.CompleteStep"] = c =>
 			{
@@ -821,7 +836,7 @@ namespace GameServer
 			log.Add(new JsonObject { ["comment_id"] = s.NextId(), ["pre_comment_id"] = last, ["user_id"] = s.UserID, ["name"] = s.User["name"].DeepClone(), ["system_id"] = systemID, ["stamp_id"] = 0, ["body"] = string.Empty, ["created"] = Store.Time(s.Now) });
 		}
 
-		/// <summary>A ranking (collect_kind "1" point, "2" damage): user id and score, best first.</summary>
+		/// <summary>A ranking (collect_kind "2" point, "3" damage, as UIRanking sends): user id and score, best first.</summary>
 		static List<KeyValuePair<int, int>> Ranking(Store s, string kind)
 		{
 			var scores = s.Obj("ranking")["scores"]?[kind] as JsonArray ?? new JsonArray();

@@ -1,7 +1,8 @@
 // Game-server stand-in: the HTTP side. One POST per command ({"command_name","ssid","params"}) is answered in the
 // envelope the client reads ({"resultCode","result","gameState"}) from the in-memory state (Store). GET /ab/... gives a
 // placeholder asset bundle, any other GET a tiny web page. Listens on 127.0.0.1 only. Tests start it in-process
-// (Server.Start), may force the answer of a command (result code, system status, data version) and reset the state.
+// (Server.Start), may force the answer of a command (result code, system status, game error, data version) or fail a bundle, and
+// reset the state. Every success carries gameState.data_version, the state's "data_version".
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -30,12 +31,13 @@ namespace GameServer
 
 		static readonly JsonSerializerOptions s_json = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
-		class Rule { public string command; public bool always; public int? resultCode, systemStatus, dataVersion; public string message, url; }
+		class Rule { public string command; public bool always; public int? resultCode, systemStatus, dataVersion, error; public string message, url; }
 
 		WebApplication m_app;
 		readonly List<Rule> m_rules = new List<Rule>();
 		readonly HashSet<string> m_sessions = new HashSet<string>();
 		readonly List<string> m_received = new List<string>();
+		readonly List<JsonObject> m_requests = new List<JsonObject>();
 
 		/// <summary>The player state, shared with the WebSocket side.</summary>
 		public Store Store { get; private set; }
@@ -46,6 +48,9 @@ namespace GameServer
 
 		/// <summary>Command names received so far (HTTP and anything passed to Call), oldest first.</summary>
 		public string[] Received { get { lock (m_received) return m_received.ToArray(); } }
+
+		/// <summary>The HTTP requests ({command_name, ssid, params}) of that command received so far, oldest first.</summary>
+		public JsonObject[] Requests(string command) { lock (m_requests) return m_requests.Where(r => (string)r["command_name"] == command).ToArray(); }
 
 		/// <summary>The port of webRoot in the client's settings file (Resources/Settings/Config.txt).</summary>
 		public static int ConfigPort
@@ -73,7 +78,7 @@ namespace GameServer
 			app.UseWebSockets();
 			server.MapWebSocket(app);
 			app.MapPost("/{**path}", server.Api);
-			app.MapGet("/ab/{**path}", () => Results.Bytes(Encoding.ASCII.GetBytes("UnityFS placeholder"), "application/octet-stream"));
+			app.MapGet("/ab/{**path}", (string path) => server.Bundle(path));
 			app.MapGet("/{**path}", (string path) => Results.Content(Page(path), "text/html; charset=utf-8"));
 			app.StartAsync().GetAwaiter().GetResult();
 			server.m_app = app;
@@ -103,6 +108,7 @@ namespace GameServer
 			Store.Reset();
 			lock (m_rules) m_rules.Clear();
 			lock (m_received) m_received.Clear();
+			lock (m_requests) m_requests.Clear();
 		}
 
 		// ---- test hooks: command null or "*" = any command; always false = the next call only ----
@@ -119,10 +125,22 @@ namespace GameServer
 			AddRule(new Rule { command = command, always = always, systemStatus = status, message = message, url = url });
 		}
 
-		/// <summary>Runs the command and adds gameState.data_version to its answer.</summary>
+		/// <summary>Answers the command with success and result {"error": error} (a game-level failure) without running it.</summary>
+		public void SetError(string command, int error, bool always = false)
+		{
+			AddRule(new Rule { command = command, always = always, error = error });
+		}
+
+		/// <summary>Runs the command and answers this gameState.data_version instead of the state's.</summary>
 		public void SetDataVersion(string command, int dataVersion, bool always = false)
 		{
 			AddRule(new Rule { command = command, always = always, dataVersion = dataVersion });
+		}
+
+		/// <summary>Answers the download of that asset bundle (its name) with HTTP 404.</summary>
+		public void FailBundle(string name, bool always = false)
+		{
+			AddRule(new Rule { command = "ab/" + name, always = always, resultCode = 404 });
 		}
 
 		public void ClearRules() { lock (m_rules) m_rules.Clear(); }
@@ -167,7 +185,9 @@ namespace GameServer
 				if (code == MaintenanceError)
 				{
 					var now = DateTime.Now;
-					env["result"] = new JsonObject { ["maintenance_info"] = new JsonObject { ["start_time"] = Store.Time(now), ["end_time"] = Store.Time(now.AddHours(1)), ["title"] = "メンテナンス", ["body"] = "ただいまメンテナンス中です。" } };
+					JsonNode info;
+					lock (Store.Lock) info = Store.Data["maintenance_info"]?.DeepClone();	// the state's, else one hour from now
+					env["result"] = new JsonObject { ["maintenance_info"] = info ?? new JsonObject { ["start_time"] = Store.Time(now), ["end_time"] = Store.Time(now.AddHours(1)), ["title"] = "メンテナンス", ["body"] = "ただいまメンテナンス中です。" } };
 				}
 				return env;
 			}
@@ -175,6 +195,13 @@ namespace GameServer
 			{
 				lock (m_received) m_received.Add(command);
 				env["result"] = new JsonObject { ["system"] = new JsonObject { ["status"] = system.systemStatus, ["message"] = system.message ?? string.Empty, ["url"] = system.url ?? string.Empty } };
+				return env;
+			}
+			var failure = rules.FirstOrDefault(r => r.error != null);
+			if (failure != null)
+			{
+				lock (m_received) m_received.Add(command);
+				env["result"] = new JsonObject { ["error"] = failure.error };
 				return env;
 			}
 			if (!HasSession(ssid) && !Commands.Sessionless(command))
@@ -196,6 +223,8 @@ namespace GameServer
 			}
 			var version = rules.FirstOrDefault(r => r.dataVersion != null);
 			if (version != null) env["gameState"]["data_version"] = version.dataVersion;
+			else lock (Store.Lock) if (Store.Data["data_version"] != null) env["gameState"]["data_version"] = Store.I(Store.Data["data_version"]);
+			if (command == "account.SignIn") env["gameState"]["refresh_name"] = "mypage.all";	// the first home after a sign-in reads the whole my page
 			return env;
 		}
 
@@ -206,9 +235,21 @@ namespace GameServer
 			JsonObject request = null;
 			try { request = JsonNode.Parse(body) as JsonObject; } catch (JsonException) { }
 			request = request ?? new JsonObject();
+			lock (m_requests) m_requests.Add((JsonObject)request.DeepClone());
 			var env = Answer((string)request["command_name"] ?? string.Empty, request["ssid"] as JsonValue != null ? (string)request["ssid"] : null, request["params"] as JsonObject);
 			context.Response.ContentType = "application/json";
 			await context.Response.WriteAsync(env.ToJsonString(s_json));
+		}
+
+		IResult Bundle(string path)
+		{
+			Rule rule;
+			lock (m_rules)
+			{
+				rule = m_rules.FirstOrDefault(r => r.command == "ab/" + Path.GetFileNameWithoutExtension(path));
+				if (rule != null && !rule.always) m_rules.Remove(rule);
+			}
+			return rule != null ? Results.StatusCode(404) : Results.Bytes(Encoding.ASCII.GetBytes("UnityFS placeholder"), "application/octet-stream");
 		}
 
 		/// <summary>A help / information page: a title and one link the client's web view handles (scene://).</summary>

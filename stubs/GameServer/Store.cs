@@ -218,11 +218,11 @@ namespace GameServer
 			switch (kind)
 			{
 			case 1: AddItem(id, num); break;
-			case 2: for (int i = 0; i < Math.Max(1, num); i++) newEquips?.Add(EquipOut(NewEquip(id))); break;
+			case 2: for (int i = 0; i < Math.Max(1, num); i++) { var e = EquipOut(NewEquip(id)); newEquips?.Add(e); } break;
 			case 5:
 				if (Find(Arr("avatar_list"), "avatar_id", id) == null)
 				{
-					Arr("avatar_list").Add(new JsonObject { ["avatar_id"] = id, ["kind"] = I(Master("avatar", "avatar_id", id)?["kind"]), ["set_flag"] = 0, ["user_id"] = UserID, ["ab_name"] = "avatar" });
+					Arr("avatar_list").Add(new JsonObject { ["avatar_id"] = id, ["kind"] = I(Master("avatar", "avatar_id", id)?["kind"]), ["equip_kind"] = 2, ["set_flag"] = 0, ["user_id"] = UserID, ["ab_name"] = "avatar" });
 				}
 				break;
 			}
@@ -281,15 +281,13 @@ namespace GameServer
 			}
 		}
 
-		/// <summary>"count": the home counters; present, mission and request are counted from the state. The same object is
-		/// also under its own "count" key, as HomePortal reads the child of count again.</summary>
+		/// <summary>"count": the home counters; present, mission and request are counted from the state.</summary>
 		public JsonObject Count()
 		{
 			var c = Clone(Obj("count")) ?? new JsonObject();
 			c["present"] = Arr("present_list").Count;
 			c["mission"] = Objs(Arr("mission_list")).SelectMany(m => Objs(m["mission_select_list"])).Count(m => I(m["status"]) == 1);
 			c["request"] = Arr("requests_received").Count;
-			c["count"] = c.DeepClone();
 			return c;
 		}
 

@@ -55,10 +55,25 @@ namespace GameServer
 			return ssid;
 		}
 
+		readonly List<string> m_dropped = new List<string>();
+
+		/// <summary>Test hook: the next call of that procedure is run but its CALLRESULT is lost on the way.</summary>
+		public void DropReply(string proc) { lock (m_dropped) m_dropped.Add(proc); }
+
 		/// <summary>True while a connection is signed in as this player.</summary>
 		public bool Connected(int userId) { lock (m_peers) return m_peers.Any(p => p.UserId == userId); }
 
 		/// <summary>EVENT [8,topic,payload] to every connection of these players.</summary>
+		/// <summary>Publishes on a topic as another player's client would: a chat.&lt;chat_id&gt; line joins that chat's log, the subscribers get it.</summary>
+		public void Publish(string topic, JsonNode payload) { Relay(null, topic, payload); }
+
+		void Relay(Peer from, string topic, JsonNode payload)
+		{
+			if (topic.StartsWith("chat.") && payload is JsonObject) Battle.Chat(topic, (JsonObject)payload);
+			var text = new JsonArray(8, topic, payload.DeepClone()).ToJsonString(s_json);
+			lock (m_peers) foreach (var p in m_peers.Where(p => p != from && p.Topics.Contains(topic))) p.Send(text);
+		}
+
 		internal void SendEvent(IEnumerable<int> userIds, string topic, JsonObject payload)
 		{
 			var ids = new HashSet<int>(userIds);
@@ -118,6 +133,7 @@ namespace GameServer
 					var callId = Store.S(m[1]);
 					var proc = m.Count > 2 ? Store.S(m[2]) : string.Empty;
 					var env = WampCall(peer, proc, m.Count > 3 ? m[3] as JsonObject : null);
+					lock (m_dropped) if (m_dropped.Remove(proc)) break;	// run, but its answer lost
 					peer.Send(new JsonArray(3, callId, new JsonArray(env.ToJsonString(s_json))).ToJsonString(s_json));
 				}
 				break;
@@ -125,12 +141,8 @@ namespace GameServer
 			case 6: lock (m_peers) peer.Topics.Remove(Store.S(m[1])); break;	// UNSUBSCRIBE
 			case 7:	// PUBLISH
 				{
-					var topic = Store.S(m[1]);
 					var payload = m.Count > 2 ? m[2] : null;
-					if (payload == null) break;
-					if (topic.StartsWith("chat.") && payload is JsonObject) Battle.Chat(topic, (JsonObject)payload);
-					var text = new JsonArray(8, topic, payload.DeepClone()).ToJsonString(s_json);
-					lock (m_peers) foreach (var p in m_peers.Where(p => p != peer && p.Topics.Contains(topic))) p.Send(text);
+					if (payload != null) Relay(peer, Store.S(m[1]), payload);
 				}
 				break;
 			}

@@ -139,8 +139,39 @@ namespace com.unity3d.player
 	// The Unity player activity, for plug-ins that ask for UnityPlayer.currentActivity.
 	public class UnityPlayer
 	{
-		public static readonly object currentActivity = new object();
+		public static readonly object currentActivity = new android.app.Activity();
 		public static void UnitySendMessage(string gameObjectName, string methodName, string message) =>
 			UnityEngine.EngineHost.Post(() => UnityEngine.GameObject.Find(gameObjectName)?.SendMessage(methodName, message, UnityEngine.SendMessageOptions.DontRequireReceiver));
+	}
+}
+
+namespace android.app
+{
+	// The player's activity: the device's package manager (the apps installed) and its clipboard.
+	public class Activity
+	{
+		readonly android.content.ClipboardManager m_clipboard = new android.content.ClipboardManager();
+		public android.content.pm.PackageManager getPackageManager() => new android.content.pm.PackageManager();
+		public object getSystemService(string name) => name == "clipboard" ? m_clipboard : null;
+	}
+}
+
+namespace android.content
+{
+	public class ClipboardManager
+	{
+		string m_text;
+		public void setText(string text) { m_text = text; }
+		public string getText() => m_text;
+	}
+}
+
+namespace android.content.pm
+{
+	// The stand-in device has the share apps (LINE, Facebook, Twitter) installed; a test may take them off.
+	public class PackageManager
+	{
+		public static readonly System.Collections.Generic.HashSet<string> installed = new System.Collections.Generic.HashSet<string> { "jp.naver.line.android", "com.facebook.katana", "com.twitter.android" };
+		public object getLaunchIntentForPackage(string packageName) => installed.Contains(packageName) ? packageName : null;
 	}
 }

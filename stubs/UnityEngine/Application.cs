@@ -42,7 +42,8 @@ namespace UnityEngine
 		internal static bool s_down, s_pressed, s_released, s_escape;
 		internal static Vector2 s_pos, s_lastPos;
 		internal static string s_inputString = "";
-		internal static void Clear() { s_down = s_pressed = s_released = s_escape = false; s_pos = s_lastPos = Vector2.zero; s_inputString = ""; }
+		internal static Vector2? s_second;	// a second finger on the screen (pinch)
+		internal static void Clear() { s_down = s_pressed = s_released = s_escape = false; s_pos = s_lastPos = Vector2.zero; s_inputString = ""; s_second = null; }
 
 		public static bool GetButton(string buttonName) => buttonName == "Fire1" && s_down;
 		public static bool GetButtonDown(string buttonName) => buttonName == "Fire1" && s_pressed;
@@ -53,9 +54,10 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode key) => (key == KeyCode.Escape && s_escape) || (key == KeyCode.Mouse0 && s_pressed);
 		public static Vector3 mousePosition => s_pos;
 		public static string inputString => s_inputString;
-		public static int touchCount => s_down || s_released ? 1 : 0;
+		public static int touchCount => (s_down || s_released ? 1 : 0) + (s_second != null ? 1 : 0);
 		public static Touch GetTouch(int index)
 		{
+			if (index == 1 && touchCount == 2) return new Touch { fingerId = 1, position = s_second.Value, deltaTime = Time.deltaTime, tapCount = 1, phase = TouchPhase.Moved };
 			if (index != 0 || touchCount == 0) throw new ArgumentException("Index out of bounds.");
 			return new Touch
 			{

@@ -51,7 +51,9 @@ namespace UnityEngine
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			if (path == null) return null;
-			path = path.Replace('\\', '/').Trim('/');
+			path = path.Replace('\\', '/');
+			if (path.EndsWith("/")) return null;	// a folder, as a path built from an empty name: nothing
+			path = path.Trim('/');
 			var type = systemTypeInstance ?? typeof(Object);
 			string key = type.FullName + "|" + path;
 			if (Assets.s_cache.TryGetValue(key, out var cached) && cached) return cached;
@@ -161,6 +163,8 @@ namespace UnityEngine
 		{
 			if (type == null || type == typeof(Object)) type = Assets.Guess(name);
 			if (type == typeof(GameObject)) return Views.Prefab(name, name) ?? Views.Blank(name);
+			// a data asset of the bundle (ScriptableObject) is read from Resources/<name>.json when there is one
+			if (typeof(ScriptableObject).IsAssignableFrom(type) && Assets.File(name, ".json") != null) return Resources.Load(name, type);
 			return Resources.Placeholder(type, name);
 		}
 		public AssetBundleRequest LoadAsync(string name, Type type) => new AssetBundleRequest { m_done = true, m_asset = Load(name, type) };

@@ -21,7 +21,9 @@ namespace UnityEngine
 
 		internal static void Clear()
 		{
-			foreach (var go in s_objects.ToArray()) if (go.m_transform.m_parent == null) DestroyNow(go);
+			// objects that OnDisable/OnDestroy handlers make while the others go are destroyed too
+			for (int pass = 0; pass < 10 && s_objects.Exists(g => !g.m_destroyed && g.m_transform.m_parent == null); pass++)
+				foreach (var go in s_objects.ToArray()) if (go.m_transform.m_parent == null) DestroyNow(go);
 			s_objects.Clear(); s_behaviours.Clear(); s_startQueue.Clear(); s_coroutines.Clear();
 			s_destroyQueue.Clear(); s_timedDestroy.Clear(); s_invokes.Clear();
 		}
@@ -54,6 +56,7 @@ namespace UnityEngine
 				if (!mb.m_started || mb.m_destroyed || !mb.m_enabled || !mb.m_gameObject.activeInHierarchy) continue;
 				if (!mb.m_messagesBound) Bind(mb);
 				var a = late ? mb.m_lateUpdate : mb.m_update;
+				if (late && mb.m_onGUI != null) a += mb.m_onGUI;	// OnGUI after LateUpdate (GUI: what it draws and the host's clicks)
 				if (a == null) continue;
 				try { a(); } catch (Exception ex) { Debug.LogException(ex); }
 			}
@@ -64,6 +67,7 @@ namespace UnityEngine
 			mb.m_messagesBound = true;
 			var u = FindMessage(mb.GetType(), "Update"); if (u != null && u.ReturnType == typeof(void)) mb.m_update = (Action)Delegate.CreateDelegate(typeof(Action), mb, u);
 			var l = FindMessage(mb.GetType(), "LateUpdate"); if (l != null && l.ReturnType == typeof(void)) mb.m_lateUpdate = (Action)Delegate.CreateDelegate(typeof(Action), mb, l);
+			var g = FindMessage(mb.GetType(), "OnGUI"); if (g != null && g.ReturnType == typeof(void)) mb.m_onGUI = (Action)Delegate.CreateDelegate(typeof(Action), mb, g);
 		}
 
 		internal static void RunInvokes()

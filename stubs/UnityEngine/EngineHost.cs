@@ -68,7 +68,9 @@ namespace UnityEngine
 			Engine.RunInvokes();
 			Engine.RunCoroutines();
 			Animation.Tick();
+			Engine.RunStarts();	// objects made during Update start before LateUpdate, as Unity's delayed start does
 			Engine.RunUpdates(true);
+			GUI.NextFrame();
 			Engine.RunDestroys();
 			if (realMillisecondsPerFrame > 0) Thread.Sleep(realMillisecondsPerFrame);
 		}
@@ -94,6 +96,11 @@ namespace UnityEngine
 		{
 			s_input.Enqueue(() => { if (Input.s_down) { Input.s_down = false; Input.s_released = true; } });
 		}
+		// The texts of the GUI boxes and buttons drawn in the last frame; a click on the GUI button of that text next frame.
+		public static IList<string> gui => GUI.s_shown.AsReadOnly();
+		public static void ClickGUI(string text) { s_input.Enqueue(() => GUI.s_click = text); }
+		// A second finger at screenPos from the next frame (another call moves it; null lifts it): two fingers pinch.
+		public static void SecondFinger(Vector2? screenPos) { s_input.Enqueue(() => Input.s_second = screenPos); }
 		public static void Type(string text) { s_typed = (s_typed ?? "") + text; }
 		public static void Back() { s_back = true; }
 
@@ -104,7 +111,7 @@ namespace UnityEngine
 
 		internal static void Write(object message, LogType type)
 		{
-			string text = message is Exception ex ? ex.GetType().Name + ": " + ex.Message + "\n" + ex.StackTrace : message?.ToString() ?? "Null";
+			string text = message is Exception ex ? ex.GetType().Name + ": " + ex.Message + "\n" + ex.StackTrace + (ex.InnerException != null ? "\n---> " + ex.InnerException : "") : message?.ToString() ?? "Null";
 			Action<string, LogType> h;
 			lock (s_logLock)
 			{

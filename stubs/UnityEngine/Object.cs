@@ -172,7 +172,7 @@ namespace UnityEngine
 	{
 		internal bool m_awoken, m_onEnabled, m_started, m_startQueued;
 		internal readonly List<Coroutine> m_coroutines = new List<Coroutine>();
-		internal Action m_update, m_lateUpdate;
+		internal Action m_update, m_lateUpdate, m_onGUI;
 		internal bool m_messagesBound;
 
 		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine, null);

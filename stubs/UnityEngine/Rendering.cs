@@ -30,6 +30,7 @@ namespace UnityEngine
 		float ScreenH => targetTexture != null ? targetTexture.height : Screen.height;
 
 		// The first enabled camera tagged MainCamera; a scene always has one, so a default one is made if none is there.
+		// That one renders no layer: the screens (layer 0 here) are drawn by the UI camera, which the code finds by mask.
 		public static Camera main
 		{
 			get
@@ -38,7 +39,9 @@ namespace UnityEngine
 				if (c != null) return c;
 				var go = new GameObject("Main Camera") { tag = "MainCamera" };
 				go.transform.position = new Vector3(0, 1, -10);
-				return go.AddComponent<Camera>();
+				c = go.AddComponent<Camera>();
+				c.cullingMask = 0;
+				return c;
 			}
 		}
 		public static Camera[] allCameras => Engine.FindObjects(typeof(Camera), false).Cast<Camera>().Where(c => c.enabled).OrderBy(c => c.depth).ToArray();
@@ -79,7 +82,8 @@ namespace UnityEngine
 		public bool castShadows { get; set; }
 		public bool receiveShadows { get; set; }
 		public bool isVisible => enabled && gameObject != null && gameObject.activeInHierarchy;
-		public Material sharedMaterial { get => m_material; set => m_material = value; }
+		// A renderer of the missing prefabs had its material: a blank one until one is set.
+		public Material sharedMaterial { get => m_material ?? (m_material = new Material((Shader)null)); set => m_material = value; }
 		public Material material { get => m_material ?? (m_material = new Material((Shader)null)); set => m_material = value; }
 		public Bounds bounds
 		{
@@ -396,10 +400,20 @@ namespace UnityEngine
 	}
 
 	// ---- physics ------------------------------------------------------------------------------
-	// No physics engine: rays hit nothing.
+	// No physics engine: Physics rays hit nothing; a collider (its mesh is missing art) is the ground plane through its
+	// position across its up axis, so a touch on a room's floor lands somewhere.
 	public class Collider : Component
 	{
-		public bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { hitInfo = new RaycastHit(); return false; }
+		public bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
+		{
+			hitInfo = new RaycastHit();
+			Vector3 n = transform.up;
+			float d = Vector3.Dot(ray.direction, n), t = d == 0f ? -1f : Vector3.Dot(transform.position - ray.origin, n) / d;
+			if (t < 0f || t > distance) return false;
+			hitInfo.point = ray.origin + ray.direction * t;
+			hitInfo.normal = n;
+			return true;
+		}
 	}
 	public class MeshCollider : Collider { }
 	public sealed class Physics
@@ -407,18 +421,29 @@ namespace UnityEngine
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance) { hitInfo = new RaycastHit(); return false; }
 	}
 
-	// ---- immediate-mode GUI (never drawn; OnGUI is not called) --------------------------------
+	// ---- immediate-mode GUI (never drawn; OnGUI runs after LateUpdate): the texts of the boxes and buttons drawn in the
+	// frame (EngineHost.gui) and a click the host gives a button by its text (EngineHost.ClickGUI) ---------------------
 	public class GUIContent { public string text; public GUIContent() { } public GUIContent(string text) { this.text = text; } }
 	public sealed class GUILayoutOption { internal GUILayoutOption() { } }
 	public class GUI
 	{
-		public static void Box(Rect position, string text) { }
-		public static bool Button(Rect position, string text) => false;
+		internal static List<string> s_drawn = new List<string>(), s_shown = new List<string>();
+		internal static string s_click;
+		internal static void NextFrame() { s_shown = s_drawn; s_drawn = new List<string>(); s_click = null; }
+		internal static bool Draw(string text, bool button)
+		{
+			s_drawn.Add(text);
+			if (!button || text != s_click) return false;
+			s_click = null;
+			return true;
+		}
+		public static void Box(Rect position, string text) { Draw(text, false); }
+		public static bool Button(Rect position, string text) => Draw(text, true);
 	}
 	public class GUILayout
 	{
-		public static bool Button(string text, params GUILayoutOption[] options) => false;
-		public static bool Button(GUIContent content, params GUILayoutOption[] options) => false;
+		public static bool Button(string text, params GUILayoutOption[] options) => GUI.Draw(text, true);
+		public static bool Button(GUIContent content, params GUILayoutOption[] options) => GUI.Draw(content.text, true);
 		public static GUILayoutOption Width(float width) => new GUILayoutOption();
 		public static GUILayoutOption Height(float height) => new GUILayoutOption();
 	}

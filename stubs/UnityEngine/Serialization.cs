@@ -193,8 +193,17 @@ namespace UnityEngine
 				if (t == typeof(float) || t == typeof(double)) return Convert.ChangeType(j.GetDouble(), t, CultureInfo.InvariantCulture);
 				return j.TryGetInt64(out var l) ? Convert.ChangeType(l, t, CultureInfo.InvariantCulture) : Convert.ChangeType(Math.Round(j.GetDouble()), t, CultureInfo.InvariantCulture);
 			}
+			// {"$child": name, field: value...}: that child (as its name alone gives it) with values of its own.
+			if (typeof(Object).IsAssignableFrom(t) && j.ValueKind == JsonValueKind.Object && s_viewObject != null && j.TryGetProperty("$child", out var cn))
+			{
+				var o = Views.Child(s_viewObject, cn.GetString(), t);
+				var outer = s_viewObject;
+				if (o is Component c) { s_viewObject = c.gameObject; try { FillFromJson(c, j, depth); } finally { s_viewObject = outer; } }
+				return o;
+			}
 			if (typeof(Object).IsAssignableFrom(t))
 				return j.ValueKind != JsonValueKind.String ? null
+					: Views.Has(j.GetString()) ? Resources.Load(j.GetString(), t)	// a views key: that prefab asset
 					: s_viewObject != null && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)) ? Views.Child(s_viewObject, j.GetString(), t)
 					: Resources.Load(j.GetString(), t);
 			if (t.IsArray || IsList(t))

@@ -42,7 +42,7 @@ namespace UnityEngine
 		public int childCount => m_children.Count;
 		public Transform GetChild(int index) => m_children[index];
 		public IEnumerator GetEnumerator() => new List<Transform>(m_children).GetEnumerator();
-		internal bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.m_parent) if (t == p) return true; return false; }
+		public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.m_parent) if (t == p) return true; return false; }
 
 		public void SetParent(Transform parent) => SetParent(parent, true);
 		public void SetParent(Transform newParent, bool worldPositionStays)

@@ -68,19 +68,35 @@ namespace UnityEngine
 
 		internal static GameObject Blank(string name) => new GameObject(name, true);
 
+		// The view being built: the children its values name take that view's values too.
+		[ThreadStatic] static string s_key;
+
 		static void Build(GameObject root, string key)
 		{
+			var outerKey = s_key;
+			s_key = key;
+			try { BuildView(root, key); }
+			finally { s_key = outerKey; }
+		}
+
+		static void BuildView(GameObject root, string key)
+		{
+			var children = new List<GameObject>();
 			if (s_views.TryGetValue(key, out var names))
 				foreach (var n in names)
 				{
-					var t = Engine.FindType(n);
+					int slash = n.LastIndexOf('/');	// "path/Type": the component on the child of that path
+					var t = Engine.FindType(n.Substring(slash + 1));
 					if (t == null || !typeof(Component).IsAssignableFrom(t)) { Debug.LogError("views: '" + key + "' names an unknown component type '" + n + "'"); continue; }
-					Values(Engine.AddComponent(root, t, false));
+					var owner = slash < 0 ? root : (GameObject)Child(root, n.Substring(0, slash), typeof(GameObject));
+					if (owner != root && !children.Contains(owner)) children.Add(owner);
+					Values(Engine.AddComponent(owner, t, false), key);
 				}
-			Wire(root, new List<GameObject> { root }, 0);
+			Wire(root, new List<GameObject> { root }, 0, key);
+			foreach (var c in children) Wire(c, new List<GameObject> { c }, 1, key);
 		}
 
-		static void Wire(GameObject go, List<GameObject> made, int depth)
+		static void Wire(GameObject go, List<GameObject> made, int depth, string key = null)
 		{
 			foreach (var c in go.m_components.ToArray())
 			{
@@ -100,8 +116,8 @@ namespace UnityEngine
 							var child = new GameObject(Short(f.Name), go.m_isAsset);
 							child.m_transform.SetParent(go.m_transform, false);
 							made.Add(child);
-							v = Values(Engine.AddComponent(child, ft, false));
-							Wire(child, made, depth + 1);
+							v = Values(Engine.AddComponent(child, ft, false), key);
+							Wire(child, made, depth + 1, key);
 						}
 					}
 					else if (Serialization.IsEngineType(ft) && !typeof(ScriptableObject).IsAssignableFrom(ft) && ft != typeof(Object) && ft != typeof(AssetBundle))
@@ -111,31 +127,48 @@ namespace UnityEngine
 			}
 		}
 
-		static Component Values(Component c)
+		// The values of the class, then those of "Class@viewKey" (one view's own) over them.
+		static Component Values(Component c, string key = null)
 		{
-			if (c == null || !s_values.TryGetValue(c.GetType().Name, out var json)) return c;
+			if (c == null) return c;
+			var name = c.GetType().Name;
+			if (key != null && s_values.ContainsKey(name + "@" + key)) { Values(c); name += "@" + key; }
+			if (!s_values.TryGetValue(name, out var json)) return c;
 			using var doc = System.Text.Json.JsonDocument.Parse(json);
+			var outer = Serialization.s_viewObject;	// values may load a prefab that has values of its own
 			Serialization.s_viewObject = c.gameObject;
 			try { Serialization.FillFromJson(c, doc.RootElement, 0); }
-			finally { Serialization.s_viewObject = null; }
+			finally { Serialization.s_viewObject = outer; }
 			if (c is Behaviour b && doc.RootElement.TryGetProperty("enabled", out var e) && e.ValueKind == System.Text.Json.JsonValueKind.False) b.enabled = false;
+			// "$active": false: its object is saved switched off (shown later by SetActive); true over a class value
+			if (doc.RootElement.TryGetProperty("$active", out var a)) c.gameObject.SetActive(a.ValueKind == System.Text.Json.JsonValueKind.True);
 			return c;
 		}
 
-		// A reference given by name in the values: the child of that name (made if missing), with its component
-		// of type t; "name:Type1,Type2" also adds those components to the child.
+		// A reference given by name in the values: the child of that name or path "a/b" (made if missing), with its
+		// component of type t; "name:Type1,Type2" also adds those components to the child.
 		internal static Object Child(GameObject owner, string spec, Type t)
 		{
 			var parts = spec.Split(':');
-			var tr = owner.m_transform.Find(parts[0]);
-			GameObject go;
-			if (tr != null) go = tr.m_gameObject;
-			else { go = new GameObject(parts[0], owner.m_isAsset); go.m_transform.SetParent(owner.m_transform, false); }
+			GameObject go = owner;
+			foreach (var n in parts[0].Split('/'))	// "a/b": the child b of the child a; "..": the parent
+			{
+				if (n == "..") { go = go.m_transform.m_parent != null ? go.m_transform.m_parent.m_gameObject : go; continue; }
+				var tr = go.m_transform.Find(n);
+				if (tr != null) { go = tr.m_gameObject; continue; }
+				var parent = go;
+				go = new GameObject(n, owner.m_isAsset);
+				go.m_transform.SetParent(parent.m_transform, false);
+			}
+			// A component made here is set up as a view child: its own values, then its null fields wired.
+			bool made = false;
 			if (parts.Length > 1)
 				foreach (var n in parts[1].Split(','))
-					if (Engine.FindType(n) is Type ct && go.GetComponent(ct) == null) Engine.AddComponent(go, ct, false);
-			if (t == typeof(GameObject)) return go;
-			return go.GetComponent(t) ?? Engine.AddComponent(go, t, false);
+					if (Engine.FindType(n) is Type ct && go.GetComponent(ct) == null) { Values(Engine.AddComponent(go, ct, false), s_key); made = true; }
+			Object c = t == typeof(GameObject) ? go : go.GetComponent(t);
+			if (c == null) { c = Values(Engine.AddComponent(go, t, false), s_key); made = true; }
+			if (made) Wire(go, new List<GameObject> { go }, 1, s_key);
+			return c;
 		}
 
 		static GameObject FieldPrefab(Type type, FieldInfo f)

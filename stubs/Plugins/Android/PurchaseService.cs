@@ -2,7 +2,8 @@
 // by PurchaseServiceAndroid). The store answers through UnitySendMessage with the JSON PurchaseResultAndroid reads.
 // Nothing is ever bought: a launched purchase ends {"result":false} (cancelled), as when the user backs out of the
 // store. Only a test may set testAnswerPaid, which makes launchPurchase answer paid and keep the item in the
-// (process-wide) inventory until it is consumed.
+// (process-wide) inventory until it is consumed. The store's catalogue (what the developer console would hold) names
+// the products on sale with their price; it matches the server stand-in's billing.GetPurchases (data/shop.json).
 using System;
 using System.Collections.Generic;
 using com.unity3d.player;
@@ -13,6 +14,12 @@ namespace jp.garvetra.kyoshin.plugin
 	{
 		/// <summary>For tests only: when true, launchPurchase answers paid.</summary>
 		public static bool testAnswerPaid;
+
+		/// <summary>The store's catalogue: product id -> price in yen. Ids the store does not know are left out of the answer.</summary>
+		static readonly Dictionary<string, int> s_catalogue = new Dictionary<string, int>
+		{
+			{ "jp.garvetra.kyoshin.stone_50", 120 }, { "jp.garvetra.kyoshin.stone_300", 600 }, { "jp.garvetra.kyoshin.stone_1000", 1800 },
+		};
 
 		static readonly List<Dictionary<string, object>> s_inventory = new List<Dictionary<string, object>>();
 		static int s_orderNo;
@@ -44,7 +51,9 @@ namespace jp.garvetra.kyoshin.plugin
 			{
 				foreach (var id in (List<object>)ids)
 				{
-					m_products.Add(new Dictionary<string, object> { { "productId", id }, { "title", id }, { "description", string.Empty }, { "priceNumber", 0 }, { "currencyCode", "JPY" } });
+					int price;
+					if (id is string && s_catalogue.TryGetValue((string)id, out price))
+						m_products.Add(new Dictionary<string, object> { { "productId", id }, { "title", id }, { "description", string.Empty }, { "priceNumber", price }, { "currencyCode", "JPY" } });
 				}
 			}
 			Answer(gameObjectName, methodName, new Dictionary<string, object> { { "result", true }, { "products", m_products } });

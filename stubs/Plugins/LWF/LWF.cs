@@ -251,9 +251,10 @@ namespace LWF
 
 		public Movie rootMovie { get { return m_root; } }
 		public Data data { get { return m_data; } }
-		// The stage size comes from the missing data.
-		public float width { get { return 0f; } }
-		public float height { get { return 0f; } }
+		// The stage size comes from the missing data: a unit square, so that rows of a list have an extent
+		// (a list shows the rows whose area meets its view).
+		public float width { get { return 1f; } }
+		public float height { get { return 1f; } }
 		// Interactive when it has buttons.
 		public bool interactive { get { return m_buttonCount > 0; } }
 
@@ -283,7 +284,7 @@ namespace LWF
 		{
 			if (string.IsNullOrEmpty(label)) return null;
 			if (label == "out" || label == "start" || label == "miss" || label == "release_effect" ||
-				label.StartsWith("digit_hit_") || label.StartsWith("bal_") || IsNumbered(label, "out"))
+				label.StartsWith("digit_hit_") || label.StartsWith("bal_") || IsNumbered(label, "out") || IsNumbered(label, "start"))
 				return s_endVanish;
 			if (label == "in" || IsNumbered(label, "in") || label == "play" || label == "back" ||
 				label == "first_face" || label == "exp_up" || label == "master" || label == "lv_up" ||

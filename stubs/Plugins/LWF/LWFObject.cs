@@ -154,14 +154,17 @@ public class LWFObject : MonoBehaviour
 	/// (EngineHost.Press/Release), and makes that object's hit test land on the button until the release
 	/// (or for 10 updates), so its press/release handlers run through Update -> UpdateLWF. A button that
 	/// only raises an event (an event handler of that name) counts too. False when no such button exists.
-	/// Run at least two frames before the next Touch.
+	/// Run at least two frames before the next Touch. within: only the LWFObjects on that object or below it
+	/// (one row of a list whose rows have the same buttons). dragTo: the finger moves there (screen point) on
+	/// the frame after the press and is lifted on the next (a slider's handle dragged).
 	/// </summary>
-	public static bool Touch(string buttonInstanceName)
+	public static bool Touch(string buttonInstanceName, GameObject within = null, Vector2? dragTo = null)
 	{
 		LWFObject best = null;
 		LWF.Button bestButton = null;
 		foreach (LWFObject o in s_loaded.ToArray()) {
 			if (o == null || o.lwf == null || !o.enabled || !o.gameObject.activeInHierarchy) continue;
+			if (within != null && !o.transform.IsChildOf(within.transform)) continue;
 			LWF.Button b = o.lwf.FindButton(buttonInstanceName);
 			if (b == null || !b.hasHandler) b = null;
 			if (b == null && !o.lwf.HasEventHandler(buttonInstanceName)) continue;
@@ -178,8 +181,12 @@ public class LWFObject : MonoBehaviour
 		if (s_touch != null) s_touch.target.EndTouch();
 		s_touch = new TouchState { target = best, button = bestButton };
 		Vector2 pos = Vector2.zero;
-		if (best.factory != null && best.factory.camera != null) pos = best.factory.camera.WorldToScreenPoint(best.transform.position);
+		// the centre of the stage (LWF y points down), where a finger on the button would be
+		LWF.Movie root = best.lwf.rootMovie;
+		Vector3 at = best.transform.TransformPoint(new Vector3(root.x + best.lwf.width * 0.5f, -(root.y + best.lwf.height * 0.5f), 0f));
+		if (best.factory != null && best.factory.camera != null) pos = best.factory.camera.WorldToScreenPoint(at);
 		EngineHost.Press(pos);
+		if (dragTo != null) EngineHost.Press(dragTo.Value);
 		EngineHost.Release();
 		return true;
 	}

@@ -1,11 +1,13 @@
 // Stand-in for the unity-webview plug-in (WebViewObject): a browser with no page. LoadURL keeps the URL and fetches
-// nothing; no load error and no link (callback) ever comes from the page.
+// nothing; no load error ever comes from the page. FollowLink is the user's tap on a link of the page (the host's input):
+// it hands the link to the page's callback (onCallAction of LoadURL, e.g. "scene://Shop").
 using System;
 using UnityEngine;
 
 public class WebViewObject : MonoBehaviour
 {
 	Action<string> m_callback;
+	Action<string> m_onCallAction;
 
 	public string url { get; private set; }
 	public bool visibility { get; private set; }
@@ -15,10 +17,19 @@ public class WebViewObject : MonoBehaviour
 	public void LoadURL(string url, Action<string> onError = null, Action<string> onCallAction = null)
 	{
 		this.url = url;
+		m_onCallAction = onCallAction;
 		Debug.Log("WebViewObject.LoadURL: " + url);
 	}
 
 	public void SetVisibility(bool visibility) { this.visibility = visibility; }
 
 	public void SetMargins(int left, int top, int right, int bottom) { }
+
+	/// <summary>A link of the page tapped: false when the page takes no links.</summary>
+	public bool FollowLink(string link)
+	{
+		if (m_onCallAction == null) return false;
+		m_onCallAction(link);
+		return true;
+	}
 }
