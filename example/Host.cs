@@ -55,8 +55,9 @@ public static class Host
 		s_booted = true;
 		EngineHost.SetViews(views ?? ReadViews());
 		EngineHost.SetViewValues(ReadValues());
-		// A data folder without save data is a player who has played the opening tutorial on this device before;
-		// newPlayer: a brand-new player, whom the game sends into the tutorial (TutorialManager, step 0).
+		// The host's choice for runs and tests that start past the opening tutorial: a data folder without save
+		// data starts with the tutorial step "over"; newPlayer: a brand-new player, whom the game sends into the
+		// tutorial (TutorialManager, step 0).
 		if (!newPlayer && Work.token == "" && Work.tutorial.Step == 0) Work.tutorial.SetStep(CSDEF.TUTORIAL.TUTORIAL_STEP_OVER);
 		s_scene = "";
 		Persistent("Managers");

@@ -11,7 +11,7 @@ static class Program
 	static int Main(string[] args)
 	{
 		if (args.Length < 1) {
-			Console.Error.WriteLine("usage: Example <step file> [data folder]");
+			Console.Error.WriteLine("usage: Example <step file> [data folder] [new]");
 			return 2;
 		}
 		var steps = File.ReadAllLines(args[0]);

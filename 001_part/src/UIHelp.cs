@@ -46,7 +46,7 @@ public class UIHelp : MonoBehaviour {
 	GameObject m_detailPrefab;
 
 	[SerializeField]
-	string helpTop = "top";
+	string helpTop;
 
 	string currentPath;
 

@@ -61,6 +61,16 @@ public class WebSocketManager : MonoBehaviour, IWampListener
 
 
     // Topics
+    private struct Payload
+    {
+        public string topic;
+        public object data;
+        public Payload(string topic, object data)
+        {
+            this.topic = topic;
+            this.data = data;
+        }
+    }
     private Dictionary<string, Action<object>> m_subscribeMap = null;
     private Queue m_payloads = null;
 
