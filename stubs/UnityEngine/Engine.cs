@@ -340,7 +340,7 @@ namespace UnityEngine
 					continue;
 				}
 				object y = top.Current;
-				if (y is IEnumerator nested) { co.m_stack.Push(nested); continue; }
+				// Unity 4 runs no IEnumerator yielded directly (only a Coroutine from StartCoroutine is waited for): it waits a frame, as any other object.
 				if (y is Coroutine c && c.m_done) continue;
 				if (y is WaitForSeconds w) co.m_resumeAt = Time.time + w.m_seconds;
 				co.m_wait = y; co.m_frame = Time.frameCount;

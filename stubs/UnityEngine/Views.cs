@@ -104,7 +104,7 @@ namespace UnityEngine
 				foreach (var f in Serialization.Fields(c.GetType()))
 				{
 					var ft = f.FieldType;
-					if (!typeof(Object).IsAssignableFrom(ft) || Object.Alive(f.GetValue(c) as Object)) continue;
+					if (!typeof(Object).IsAssignableFrom(ft) || Object.Alive(f.GetValue(c) as Object) || LeftEmpty(c, f.Name, key)) continue;
 					Object v = null;
 					if (ft == typeof(GameObject)) v = FieldPrefab(c.GetType(), f) ?? Blank(Short(f.Name));
 					else if (typeof(Component).IsAssignableFrom(ft))
@@ -125,6 +125,18 @@ namespace UnityEngine
 					if (v != null) f.SetValue(c, v);
 				}
 			}
+		}
+
+		// A field that the values set to null stays empty, as a scene leaves a slot it doesn't use.
+		static bool LeftEmpty(Component c, string field, string key)
+		{
+			foreach (var name in new[] { c.GetType().Name, c.GetType().Name + "@" + key })
+			{
+				if (!s_values.TryGetValue(name, out var json)) continue;
+				using var doc = System.Text.Json.JsonDocument.Parse(json);
+				if (doc.RootElement.TryGetProperty(field, out var v) && v.ValueKind == System.Text.Json.JsonValueKind.Null) return true;
+			}
+			return false;
 		}
 
 		// The values of the class, then those of "Class@viewKey" (one view's own) over them.
