@@ -137,6 +137,7 @@ namespace GameServer
 				case "boss_battle.UseNpcCommand": return UseNpc(r, m);
 				case "boss_battle.SetTurnEndStatus":
 					m.TurnEnded = true;
+					if (I(r.Boss?["kind"]) == 2) Offense(r, m.Turn);	// LastBattle sends no ExecOffenseWeapon; GetBossAction's boss and battle show the hit
 					{
 						var reply = new JsonObject { ["turn_end_status"] = new JsonObject { ["buff_damage_hp"] = 0, ["buff_recovery_hp"] = 0 } };
 						if (r.Weapon != null && r.WeaponTurn == m.Turn)
@@ -504,7 +505,7 @@ namespace GameServer
 			return Error(0);
 		}
 
-		/// <summary>ExecOffenseWeapon after the boss's action of a turn: an attack weapon (1-3) used that turn hits the boss once.</summary>
+		/// <summary>ExecOffenseWeapon after the boss's action of a turn (the final battle: its turn's end): an attack weapon (1-3) used that turn hits the boss once.</summary>
 		JsonObject Offense(Room r, int turn)
 		{
 			JsonObject reply;
@@ -737,7 +738,7 @@ namespace GameServer
 				if (won) counts["boss_defeat_count"] = I(counts["boss_defeat_count"]) + 1;
 				counts["rank_" + s_rankName[rank - 1]] = I(counts["rank_" + s_rankName[rank - 1]]) + 1;
 			}
-			var scores = S.Obj("ranking")?["scores"] as JsonObject;
+			var scores = S.Ranking(1)?["scores"] as JsonObject;
 			if (scores != null)
 			{
 				AddScore(scores, "2", v => v + score);
