@@ -67,7 +67,6 @@ namespace GameServer
 			["db.CheckRevisionList"] = new[] { "ms_revision_list" },
 			["db.CheckCsDefineList"] = new[] { "cs_define_list" },
 			["db.GetNgWordList"] = new[] { "ng_word_list" },
-			["info.GetMdsList"] = new[] { "mds_list" },
 			["boss_select.GetBossSelect"] = new[] { "user", "equip_list", "equip_set", "equip_deck", "equip_deck_no", "follow_list", "war_info", "area_list", "boss_list" },
 			["boss_select.GetMatchAlertRoomList"] = new[] { "alert_list" },
 			["equip.GetEquipData"] = new[] { "equip_list", "equip_set", "equip_deck", "equip_deck_no" },
@@ -86,7 +85,6 @@ namespace GameServer
 			["mission.GetMissionList"] = new[] { "mission_list", "daily_mission" },
 			["billing.GetPurchases"] = new[] { "purchases" },
 			["serial.OpenList"] = new[] { "serial_list" },
-			["ranking.GetRankingReward"] = new[] { "ranking_reward_list" },
 			["weapon.GetWeaponList"] = new[] { "weapon_list", "user" },
 			["weapon.GetBuildableWeaponList"] = new[] { "buildable_weapon_list" },
 		};
@@ -171,13 +169,15 @@ namespace GameServer
 				foreach (var b in due) given.Add(Store.I(b["bonus_id"]));
 				if (due.Count > 0) r["follow_incentive"] = Store.A(due.Select(b => (JsonNode)new JsonObject { ["kind"] = Store.I(b["kind"]), ["value"] = Store.I(b["value"]) }));
 				c.S.Data["mypage_due"] = false;
-				foreach (var pair in c.Reply("server_time", "user", "count", "daily_mission", "effect_list", "banner_list", "recommend_user", "war_info", "area_list", "navi")) r[pair.Key] = pair.Value.DeepClone();
+				foreach (var pair in c.Reply("server_time", "user", "count", "friend_list", "daily_mission", "effect_list", "banner_list", "recommend_user", "war_info", "area_list", "navi")) r[pair.Key] = pair.Value.DeepClone();
 				c.S.Data.Remove("navi");	// 新しいステージの案内は一度だけ
 				int step = Store.I(c.S.Obj("tutorial")["step"]);	// チュートリアルのバトル待ち (1100-1103) ならその部屋へ
 				var room = c.Server.Battle.ReturnRoom(c.S.UserID) ?? (step >= 1100 && step <= 1103 ? c.Server.Battle.TutorialRoom(c.S.UserID, 1) : null);
 				if (room != null) r["return_room"] = room;
 				return r;
 			},
+			// お知らせの一覧を見たら未読のお知らせの数は 0 (お知らせのページは Server.Page)
+			["info.GetMdsList"] = c => { c.S.Obj("count")["info"] = 0; return c.Reply("mds_list"); },
 			// 称号の一覧を見たら新しい称号の数は 0
 			["user.GetTitleHistory"] = c => { c.S.Obj("count")["title"] = 0; return c.Reply("title_list"); },
 			// サインインが求めたマイページ (mypage.all) がまだなら数はそちらで届く
@@ -472,7 +472,7 @@ namespace GameServer
 				var ranks = new JsonObject();
 				foreach (var kind in new[] { "2", "3" })
 				{
-					var order = Ranking(c.S, kind).FindIndex(p => p.Key == id);
+					var order = Ranking(c.S.Ranking(1), kind).FindIndex(p => p.Key == id);
 					ranks[kind == "2" ? "point_ranking_rank" : "damage_ranking_rank"] = order < 0 ? 0 : order + 1;
 				}
 				return new JsonObject { ["user"] = user, ["equip"] = equip, ["result"] = profile["result"].DeepClone(), ["war_info"] = ranks };
@@ -502,7 +502,6 @@ namespace GameServer
 			{
 				foreach (var id in c.Ints("target_user_id").Where(id => c.S.OtherUser(id) != null))
 				{
-					if (!c.S.CanYell(id)) return c.Error(1);
 					c.S.Arr("yells").Add(new JsonObject { ["yell_id"] = c.S.NextId(), ["from"] = c.S.UserID, ["to"] = id, ["kind"] = c.Int("kind"), ["message"] = c.Str("message"), ["created"] = Store.Time(c.S.Now) });
 				}
 				return c.Error(0);
@@ -633,8 +632,8 @@ namespace GameServer
 			// ---- ranking ----
 			["ranking.GetRanking"] = c =>
 			{
-				var ranking = c.S.Obj("ranking");
-				var order = Ranking(c.S, c.Int("collect_kind", 2).ToString());
+				var ranking = c.S.Ranking(c.Int("time", 1));
+				var order = Ranking(ranking, c.Int("collect_kind", 2).ToString());
 				int limit = c.Int("limit", 20), start = Math.Max(1, c.Int("rank", 1));
 				if (c.Int("myself") != 0)
 				{
@@ -649,6 +648,7 @@ namespace GameServer
 					["ranking_max"] = order.Count, ["ranking_name"] = ranking["ranking_name"].DeepClone(),
 				};
 			},
+			["ranking.GetRankingReward"] = c => new JsonObject { ["ranking_reward_list"] = c.S.Ranking(c.Int("time", 1))?["rewards"]?[c.Int("collect_kind", 2).ToString()]?.DeepClone() ?? new JsonArray() },
 
 			// ---- weapon laboratory ----
 			["weapon.BuildWeapon"] = c =>
@@ -836,10 +836,10 @@ namespace GameServer
 			log.Add(new JsonObject { ["comment_id"] = s.NextId(), ["pre_comment_id"] = last, ["user_id"] = s.UserID, ["name"] = s.User["name"].DeepClone(), ["system_id"] = systemID, ["stamp_id"] = 0, ["body"] = string.Empty, ["created"] = Store.Time(s.Now) });
 		}
 
-		/// <summary>A ranking (collect_kind "2" point, "3" damage, as UIRanking sends): user id and score, best first.</summary>
-		static List<KeyValuePair<int, int>> Ranking(Store s, string kind)
+		/// <summary>A ranking of a period (collect_kind "2" point, "3" damage, as UIRanking sends): user id and score, best first.</summary>
+		static List<KeyValuePair<int, int>> Ranking(JsonObject period, string kind)
 		{
-			var scores = s.Obj("ranking")["scores"]?[kind] as JsonArray ?? new JsonArray();
+			var scores = period?["scores"]?[kind] as JsonArray ?? new JsonArray();
 			return scores.OfType<JsonArray>().Select(p => new KeyValuePair<int, int>(Store.I(p[0]), Store.I(p[1]))).OrderByDescending(p => p.Value).ToList();
 		}
 	}

@@ -66,6 +66,8 @@ namespace GameServer
 			if (a == null) Data[key] = a = new JsonArray();
 			return a;
 		}
+		/// <summary>A ranking period (data "ranking"): time 1 the current one, 2 the previous one; null if none.</summary>
+		public JsonObject Ranking(int time) { return Objs(Arr("ranking")).ElementAtOrDefault(time - 1); }
 		/// <summary>Server-only numbers (data "settings").</summary>
 		public int Setting(string name, int d = 0) { return I(Obj("settings")?[name], d); }
 		/// <summary>A new id for anything the server creates (equipment serials, presents, requests, rooms...).</summary>
@@ -136,16 +138,10 @@ namespace GameServer
 			foreach (var key in s_private) m.Remove(key);
 			m["friend_status"] = Ids("friends").Contains(id) ? 1 : 0;
 			m["follow_status"] = (Ids("follows").Contains(id) ? 1 : 0) + (Ids("followers").Contains(id) ? 2 : 0);
-			m["can_yell"] = CanYell(id);
+			m["can_yell"] = true;
 			return m;
 		}
 		public JsonArray Members(IEnumerable<int> ids) { return A(ids.Select(Member).Where(m => m != null)); }
-
-		/// <summary>One yell a day to each player.</summary>
-		public bool CanYell(int id)
-		{
-			return !Objs(Arr("yells")).Any(y => I(y["from"]) == UserID && I(y["to"]) == id && Date(y["created"]).Date == Now.Date);
-		}
 
 		/// <summary>Friend requests ({request_id,user_id}) as member entries with their request_id.</summary>
 		public JsonArray Requests(string key)

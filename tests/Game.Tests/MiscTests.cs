@@ -89,7 +89,7 @@ public class MiscTests : IDisposable
 	{
 		Home();
 		Assert.True(Host.Tap("in_hit_btn_point_ranking", 100));
-		Assert.True(Host.RunUntil(() => Shown("txt_war_name=第1回 巨神討伐戦"), 100));
+		Assert.True(Host.RunUntil(() => Shown("txt_war_name=第2回 巨神討伐戦"), 100));
 		var ask = m_server.Requests("ranking.GetRanking").Last()["params"];
 		Assert.Equal(2, (int)ask["collect_kind"]);
 		Assert.Equal(1, (int)ask["time"]);
