@@ -79,7 +79,7 @@ namespace GameServer
 			server.MapWebSocket(app);
 			app.MapPost("/{**path}", server.Api);
 			app.MapGet("/ab/{**path}", (string path) => server.Bundle(path));
-			app.MapGet("/{**path}", (string path) => Results.Content(Page(path), "text/html; charset=utf-8"));
+			app.MapGet("/{**path}", (string path) => Results.Content(server.Page(path), "text/html; charset=utf-8"));
 			app.StartAsync().GetAwaiter().GetResult();
 			server.m_app = app;
 			server.Port = new Uri(app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First()).Port;
@@ -252,12 +252,14 @@ namespace GameServer
 			return rule != null ? Results.StatusCode(404) : Results.Bytes(Encoding.ASCII.GetBytes("UnityFS placeholder"), "application/octet-stream");
 		}
 
-		/// <summary>A help / information page: a title and one link the client's web view handles (scene://).</summary>
-		static string Page(string path)
+		/// <summary>A help / information page: a title and links the client's web view handles (scene://, by the link names
+		/// of LinkManager: UIWebView takes Uri.Host, which is lower case). Reading the information page (info) reads the notices.</summary>
+		string Page(string path)
 		{
+			if (path == "info") lock (Store.Lock) Store.Obj("count")["info"] = 0;
 			var title = WebUtility.HtmlEncode(string.IsNullOrEmpty(path) ? "top" : path);
 			return "<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>" + title + "</title></head><body><h1>" + title +
-				"</h1><p>ゲームサーバーの代役のページです。</p><p><a href=\"scene://Shop\">ショップへ</a></p></body></html>";
+				"</h1><p>ゲームサーバーの代役のページです。</p><p><a href=\"scene://present\">プレゼントへ</a></p><p><a href=\"scene://mission\">ミッションへ</a></p></body></html>";
 		}
 	}
 }
