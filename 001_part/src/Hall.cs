@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -94,6 +95,11 @@ public class Hall : MonoBehaviour, IEPinchListener {
         for (int i = 0; i < m_avatarPointRoot.childCount; ++i) {
             m_avatarPoints[i] = m_avatarPointRoot.GetChild(i);
         }
+    }
+
+    void Start() {
+        // 仲間ルームのメンバーを座らせる（一人ずつ参照を取り、SetMembers と OnDestroy が解放する）
+        SetMembers(Work.friendRoom.Select(UserBank.Get).ToList());
     }
 
     void OnEnable() {

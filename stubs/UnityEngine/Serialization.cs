@@ -193,12 +193,13 @@ namespace UnityEngine
 				if (t == typeof(float) || t == typeof(double)) return Convert.ChangeType(j.GetDouble(), t, CultureInfo.InvariantCulture);
 				return j.TryGetInt64(out var l) ? Convert.ChangeType(l, t, CultureInfo.InvariantCulture) : Convert.ChangeType(Math.Round(j.GetDouble()), t, CultureInfo.InvariantCulture);
 			}
-			// {"$child": name, field: value...}: that child (as its name alone gives it) with values of its own.
+			// {"$child": name, field: value..., "$active": false}: that child (as its name alone gives it) with values of its own.
 			if (typeof(Object).IsAssignableFrom(t) && j.ValueKind == JsonValueKind.Object && s_viewObject != null && j.TryGetProperty("$child", out var cn))
 			{
 				var o = Views.Child(s_viewObject, cn.GetString(), t);
 				var outer = s_viewObject;
 				if (o is Component c) { s_viewObject = c.gameObject; try { FillFromJson(c, j, depth); } finally { s_viewObject = outer; } }
+				if (j.TryGetProperty("$active", out var act)) (o is Component ac ? ac.gameObject : (GameObject)o).SetActive(act.ValueKind == JsonValueKind.True);	// saved switched on or off
 				return o;
 			}
 			if (typeof(Object).IsAssignableFrom(t))

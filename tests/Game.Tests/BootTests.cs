@@ -102,6 +102,21 @@ public class BootTests : IDisposable
 		Assert.NotNull(ResourceManager.Instance.GetBundle("Item"));
 	}
 
+	// Cancelled with the back key (the download paused under its prompt), the title comes back and downloads again: a
+	// coroutine that yields an IEnumerator waits a frame and does not run it (Unity 4), so the scene load does not wait
+	// on the paused batch.
+	[Fact]
+	public void DownloadCancelledReturnsToTheTitleAndDownloadsAgain()
+	{
+		Host.Boot(m_data);
+		Assert.True(Host.RunUntilScene("Download"));
+		Host.Back();
+		Assert.True(Host.Tap("in_hit_btn_yes"));
+		Assert.True(Host.RunUntilScene("MainMenu"), Host.scene);
+		Assert.Equal(new[] { "Download", "StartUp", "Download", "MainMenu" }, m_scenes);
+		Assert.Equal(1, PlayerPrefs.GetInt("data.version"));
+	}
+
 	[Fact]
 	public void StaleMasterTablesOnlyAreFetchedAndAnswerTheScreens()
 	{

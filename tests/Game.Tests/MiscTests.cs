@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 27, 29-35, 37: ranking, options, take-over, push settings, serial codes, skits, the first run (tutorial), the hall,
+// Jobs 27, 29-35, 37: ranking, options, take-over, push settings, serial codes, skits, the first run (tutorial),
 // developer tools; from the start against the server stand-in.
 public class MiscTests : IDisposable
 {
@@ -297,71 +297,6 @@ public class MiscTests : IDisposable
 		Next();
 		Assert.False(SkitPlayer.bActive);
 		Assert.True(Answer(() => !Field<LockObject>(Find<HomePortal>(), "m_lock").isLocked));
-	}
-
-	// The hall: the friends and the player seated, the player's avatar walks to the touched floor, a drag turns the camera
-	// and a pinch zooms it (the scene's feeder of SetMembers is missing: the friends from the server are handed over here).
-	[Fact]
-	public void HallSeatsMembersMovesTheAvatarAndTheCamera()
-	{
-		Home();
-		SceneManager.Load("Hall");
-		Assert.True(Host.RunUntilScene("Hall", 100));
-		var hall = Find<Hall>();
-		ApiCommand.GetFriendList(hall.gameObject, (r, e) => Work.Import(r));
-		Assert.True(Host.RunUntil(() => Work.friends.Any(), 100));
-		hall.SetMembers(Work.friends.Select(UserBank.Get).Concat(new[] { UserBank.Get(Work.userData) }).ToList());
-		Host.RunFrames(10);
-		var avatars = UnityEngine.Object.FindObjectsOfType(typeof(HallAvatar)).Cast<HallAvatar>().ToArray();
-		Assert.Equal(Work.friends.Count() + 1, avatars.Length);
-		Assert.All(avatars, a => Assert.True(a.state.GetName() == "idle" && a.transform.position.y == 0 && a.transform.position.z == 0 && a.transform.position.x <= 0.5f));
-		var me = avatars.Single(a => a.memberData.isMe);
-		Assert.Equal("HallAvatar_ハンター", me.name);
-
-		// a tap on the floor: the avatar runs there (the point seen through the hall's camera, lifted by the hit offset)
-		var cam = Field<Camera>(hall, "m_avatarCam");
-		var at = new Vector2(Screen.width / 2, Screen.height / 4);
-		var ray = cam.ScreenPointToRay(at);
-		var goal = ray.origin + ray.direction * (-ray.origin.y / ray.direction.y) + Vector3.up * 0.1f;
-		EngineHost.Press(at);
-		EngineHost.Release();
-		Assert.True(Host.RunUntil(() => me.state.GetName() == "move", 10));
-		Assert.True(Host.RunUntil(() => me.state.GetName() == "idle", 300));
-		Assert.True(Vector3.Distance(goal, me.transform.position) < 0.01f, me.transform.position + " " + goal);
-
-		// a drag to the right turns the camera left; a pinch to twice the distance halves the field of view
-		for (int x = 0; x <= 100; x += 50) EngineHost.Press(at + new Vector2(x, 0));
-		EngineHost.Release();
-		Host.RunFrames(6);
-		Assert.Equal(160f, cam.transform.rotation.eulerAngles.y, 1);
-		Assert.True(Vector3.Distance(goal, me.transform.position) < 0.01f);
-		EngineHost.Press(at);
-		EngineHost.SecondFinger(at + new Vector2(100, 0));
-		EngineHost.SecondFinger(at + new Vector2(200, 0));
-		EngineHost.Release();
-		EngineHost.SecondFinger(null);
-		Host.RunFrames(8);
-		Assert.Equal(30f, cam.fieldOfView, 1);
-	}
-
-	// Job 37, the room inspector: the rooms open on the server listed over the WebSocket, one chosen shows its members.
-	[Fact]
-	public void RoomStateListsTheActiveRoomsAndTheirMembers()
-	{
-		Home();
-		var room = (int)m_server.Call("tutorial.SetStep", new System.Text.Json.Nodes.JsonObject { ["step"] = 1100 })["return_room"]["room_id"];
-		SceneManager.Load("RoomState");
-		Assert.True(Host.RunUntilScene("RoomState", 100));
-		WebSocketManager.Instance.Connect();	// the tool works on the socket a battle has opened
-		string button = "RoomID:" + room + " 作成者:ハンター";
-		Assert.True(Host.RunUntil(() => EngineHost.gui.Contains(button), 300));
-		Assert.Contains("debug.battle.GetActiveRoom", m_server.Received);
-		EngineHost.ClickGUI(button);
-		Assert.True(Host.RunUntil(() => EngineHost.gui.Contains("ハンター\n"), 100));
-		Assert.Contains("RoomID:" + room, EngineHost.gui);
-		EngineHost.ClickGUI("キャンセル");
-		Host.RunFrames(3);
-		Assert.Equal(new[] { button, "更新" }, EngineHost.gui);
 	}
 
 	// Job 37, the asset-bundle register: each entry of the bundle info file (not those of version 0) is sent with

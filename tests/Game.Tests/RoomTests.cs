@@ -123,7 +123,9 @@ public class RoomTests : IDisposable
 		Assert.True(Tap("in_hit_btn_rescue", All<UIBattleRescueMemberItem>().First(i => i.memberData != null && i.memberData.userID == 1003)));
 		Assert.Equal(1003, Find<UIBattleRescueMemberItem>().memberData.userID);
 		// the second deck (a swipe of the deck list)
-		Find<UIBattleEntryEquip>().GetComponentInChildren<UIScrollList>().ScrollToIndex(1, 0f);
+		for (float x = 500; x >= 100; x -= 40) { EngineHost.Press(new Vector2(x, 568)); Host.Frame(); }
+		EngineHost.Release();
+		Host.RunFrames(60);
 		Start(true);
 		Assert.Equal(2, (int)m_server.Requests("equip.SetStyle").Single()["params"]["deck_no"]);
 		Assert.Equal(2, Work.equip.deckNo);
@@ -138,6 +140,29 @@ public class RoomTests : IDisposable
 		Assert.Equal(BattleData.CommonData.END_WIN, Work.battleData.vd_state);
 		Assert.NotEmpty(Work.myPlayer.arms);				// the deck's cards
 		Assert.NotNull(Find<BattleMain>());
+	}
+
+	// Job 37, the room inspector (a development build's debug object in the waiting room): the rooms open on the server
+	// listed over the room's socket, one chosen shows its members.
+	[Fact]
+	public void RoomStateListsTheActiveRoomsAndTheirMembers()
+	{
+		Rooms(1, 1, 1);
+		Assert.True(Tap("in_hit_btn_create"));
+		Assert.True(Tap("in_hit_btn_anyone"));
+		Assert.True(Tap("in_hit_btn_complet"));
+		Assert.True(Host.RunUntil(() => m_server.Received.Contains("boss_select.CreateUnitRoom") && EngineHost.gui.Contains("更新"), 600));
+		EngineHost.ClickGUI("更新");	// the list was asked for when the socket opened, before the room was made
+		Assert.True(Host.RunUntil(() => EngineHost.gui.Any(t => t.EndsWith(" 作成者:ハンター")), 600));
+		string button = EngineHost.gui.First(t => t.EndsWith(" 作成者:ハンター"));
+		Assert.Equal(2, m_server.Received.Count(c => c == "debug.battle.GetActiveRoom"));
+		EngineHost.ClickGUI(button);
+		Assert.True(Host.RunUntil(() => EngineHost.gui.Any(t => t.StartsWith("ハンター\n")), 600));	// the owner, then the NPCs that fill the room
+		Assert.Contains(button.Substring(0, button.IndexOf(' ')), EngineHost.gui);
+		EngineHost.ClickGUI("キャンセル");
+		Host.RunFrames(3);
+		Assert.Contains(button, EngineHost.gui);
+		Assert.Contains("更新", EngineHost.gui);
 	}
 
 	[Fact]

@@ -266,9 +266,7 @@ public class SocialTests : IDisposable
 	public void FriendChatRoomCreateInviteAndLeave()
 	{
 		Boot();
-		Menu(0);	// the friend list (Work.friends) that the new room takes its members from
-		Back();
-		Menu(5);
+		Menu(5);	// the friends of the home reply (Work.friends)
 		Assert.Equal(new[] { "ケンジ", "タロウ", "ハナコ" }, Names());
 		TapIn(Row("タロウ"), "in_hit_btn_select");
 		TapIn(Row("ハナコ"), "in_hit_btn_select");
@@ -293,6 +291,51 @@ public class SocialTests : IDisposable
 		Assert.Equal((int)room["chat_id"], Param("friend.LeaveChatRoom", "chat_id"));
 		Assert.True(Host.RunUntilScene("MainMenu"));
 		Assert.DoesNotContain(1, State("chat_rooms").AsArray().Last()["members"].AsArray().Select(n => (int)n));
+	}
+
+	// ---- the hall of a friend room: the members seated, the player's avatar walks to the touched floor, a drag turns the
+	// camera and a pinch zooms it ----
+	[Fact]
+	public void FriendRoomHallSeatsMembersMovesTheAvatarAndTheCamera()
+	{
+		Boot();
+		Menu(5);
+		TapIn(Row("タロウ"), "in_hit_btn_select");
+		TapIn(Row("ハナコ"), "in_hit_btn_select");
+		Tap("in_hit_btn_decide");
+		Assert.True(Host.RunUntilScene("Friend"), Host.scene);
+		Host.RunFrames(10);
+		var hall = (Hall)UnityEngine.Object.FindObjectOfType(typeof(Hall));
+		var avatars = UnityEngine.Object.FindObjectsOfType(typeof(HallAvatar)).Cast<HallAvatar>().ToArray();
+		Assert.Equal(new[] { "タロウ", "ハナコ", "ハンター" }, avatars.Select(a => a.memberData.name).OrderBy(n => n));
+		Assert.All(avatars, a => Assert.True(a.state.GetName() == "idle" && a.transform.position.y == 0 && a.transform.position.z == 0 && a.transform.position.x <= 0.5f));
+		var me = avatars.Single(a => a.memberData.isMe);
+		Assert.Equal("HallAvatar_ハンター", me.name);
+
+		// a tap on the floor: the avatar runs there (the point seen through the hall's camera, lifted by the hit offset)
+		var cam = (Camera)typeof(Hall).GetField("m_avatarCam", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(hall);
+		var at = new Vector2(Screen.width / 2, Screen.height / 4);
+		var ray = cam.ScreenPointToRay(at);
+		var goal = ray.origin + ray.direction * (-ray.origin.y / ray.direction.y) + Vector3.up * 0.1f;
+		EngineHost.Press(at);
+		EngineHost.Release();
+		Assert.True(Host.RunUntil(() => me.state.GetName() == "move", 10));
+		Assert.True(Host.RunUntil(() => me.state.GetName() == "idle", 300));
+		Assert.True(Vector3.Distance(goal, me.transform.position) < 0.01f, me.transform.position + " " + goal);
+
+		// a drag to the right turns the camera left; a pinch to twice the distance halves the field of view
+		for (int x = 0; x <= 100; x += 50) EngineHost.Press(at + new Vector2(x, 0));
+		EngineHost.Release();
+		Host.RunFrames(6);
+		Assert.Equal(160f, cam.transform.rotation.eulerAngles.y, 1);
+		Assert.True(Vector3.Distance(goal, me.transform.position) < 0.01f);
+		EngineHost.Press(at);
+		EngineHost.SecondFinger(at + new Vector2(100, 0));
+		EngineHost.SecondFinger(at + new Vector2(200, 0));
+		EngineHost.Release();
+		EngineHost.SecondFinger(null);
+		Host.RunFrames(8);
+		Assert.Equal(30f, cam.fieldOfView, 1);
 	}
 
 	// ---- job 19: yells: the own list, a reply, deleting one's own yell on a friend's list ----
