@@ -6,6 +6,7 @@
 // and then raises the events that label ends with (see EventsOf); the root movie plays from its start
 // after Load/Init and raises "end" and "vanish" unless an animation label is played in the meantime.
 // A button clicked (pressed and released) raises the events named after it and "guid_end".
+// A number movie set (its digits digit_01..NN at labels numD) is told to the host (LWFObject.numberSet).
 using System;
 using System.Collections.Generic;
 
@@ -123,6 +124,8 @@ namespace LWF
 			m_pending = LWF.EventsOf(label);
 			m_playedFrames = 0;
 			if (m_pending != null) m_lwf.CancelRootStart(this);
+			if (parent != null && m_name.StartsWith("digit_") && label.Length == 4 && label.StartsWith("num") && char.IsDigit(label[3]))
+				m_lwf.DigitSet(this);
 			return this;
 		}
 
@@ -351,6 +354,25 @@ namespace LWF
 			m_texts[textName] = text;
 			var o = owner as LWFObject;
 			if (o != null) LWFObject.OnTextSet(o, textName, text);
+		}
+
+		/// <summary>
+		/// A digit of a number movie played (digit_KK at label numD). When it is the highest, the last one set, the
+		/// number movie (at label digit_NN, or named digit_hit_NN as the damage numbers) is told to the host.
+		/// </summary>
+		internal void DigitSet(Movie digit)
+		{
+			Movie movie = digit.parent;
+			string count = movie.m_label != null && movie.m_label.StartsWith("digit_") ? movie.m_label.Substring(6) :
+				movie.m_name.StartsWith("digit_hit_") ? movie.m_name.Substring(10) : null;
+			int digits, number = 0;
+			if (digit.m_name != "digit_" + count || !int.TryParse(count, out digits)) return;
+			for (int i = digits; i >= 1; i--) {
+				Movie d = movie.m_movies.Find(c => c.m_name == "digit_" + i.ToString("00"));
+				number = number * 10 + (d != null && d.m_label != null && d.m_label.Length == 4 ? d.m_label[3] - '0' : 0);
+			}
+			var o = owner as LWFObject;
+			if (o != null) LWFObject.OnNumberSet(o, movie.path, number);
 		}
 
 		internal string GetText(string textName)

@@ -1,8 +1,8 @@
 // Stand-in for LWFObject of the LWF library (the MonoBehaviour that loads one LWF and plays it on its
 // GameObject), in the form of this project's customised copy: virtual Load/Activate/Update/OnDisable,
 // UpdateLWF without arguments, handler-id callbacks on the Add*Handler methods.
-// For the host: Touch(button) clicks an LWF button through the real input path, and textSet reports every
-// text the screens set.
+// For the host: Touch(button) clicks an LWF button through the real input path (Aim only aims the touch), and
+// textSet and numberSet report every text and number movie the screens set.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -18,6 +18,8 @@ public class LWFObject : MonoBehaviour
 
 	/// <summary>Raised on every text set on a loaded LWF: (object, text name, text).</summary>
 	public static event Action<LWFObject, string, string> textSet;
+	/// <summary>Raised on every number movie set on a loaded LWF (digit_NN, its digits numD from the lowest): (object, movie, number).</summary>
+	public static event Action<LWFObject, string, int> numberSet;
 
 	List<Action<LWFObject>> m_loadCallbacks = new List<Action<LWFObject>>();
 	Action<LWFObject> m_destroyCallback;
@@ -31,12 +33,18 @@ public class LWFObject : MonoBehaviour
 		public LWFObject target;
 		public LWF.Button button;
 		public int updates;
+		public bool pressed;
 	}
 	static TouchState s_touch;
 
 	internal static void OnTextSet(LWFObject o, string textName, string text)
 	{
 		if (textSet != null) textSet(o, textName, text);
+	}
+
+	internal static void OnNumberSet(LWFObject o, string movie, int number)
+	{
+		if (numberSet != null) numberSet(o, movie, number);
 	}
 
 	public virtual bool Load(string path, string texturePrefix = "", string fontPrefix = "",
@@ -132,8 +140,9 @@ public class LWFObject : MonoBehaviour
 			moved = moved || press;
 		}
 		lwf.Input(moved, hit, press, release);
-		if (touch != null && s_touch == touch && (release || ++touch.updates > 10)) {
-			// Clicked, or the press never reached the LWF (control locked, out of view...).
+		if (touch != null) touch.pressed |= press;
+		if (touch != null && s_touch == touch && (release || (touch.pressed ? pointX == int.MinValue && !press : ++touch.updates > 10))) {
+			// Clicked, the finger lifted with no release reaching the LWF, or the press never reached it (control locked, out of view...).
 			s_touch = null;
 			lwf.ClearHover();
 		}
@@ -149,34 +158,53 @@ public class LWFObject : MonoBehaviour
 
 	/// <summary>
 	/// Clicks the LWF button buttonInstanceName (its instance name, or a path ending with it) as a user
-	/// would: finds the active, loaded LWFObject that handles such a button (front-most: smallest world z,
-	/// then the newest), presses the pointer on the next frame and releases it on the frame after
-	/// (EngineHost.Press/Release), and makes that object's hit test land on the button until the release
-	/// (or for 10 updates), so its press/release handlers run through Update -> UpdateLWF. A button that
-	/// only raises an event (an event handler of that name) counts too. False when no such button exists.
-	/// Run at least two frames before the next Touch. within: only the LWFObjects on that object or below it
-	/// (one row of a list whose rows have the same buttons). dragTo: the finger moves there (screen point) on
-	/// the frame after the press and is lifted on the next (a slider's handle dragged).
+	/// would: aims at it (Aim), presses the pointer on the next frame and releases it on the frame after
+	/// (EngineHost.Press/Release), so its press/release handlers run through Update -> UpdateLWF. False when
+	/// no such button exists. Run at least two frames before the next Touch. dragTo: the finger moves there
+	/// (screen point) on the frame after the press and is lifted on the next (a slider's handle dragged).
 	/// </summary>
-	public static bool Touch(string buttonInstanceName, GameObject within = null, Vector2? dragTo = null)
+	public static bool Touch(string buttonInstanceName, GameObject within = null, Vector2? dragTo = null, int nth = 0)
+	{
+		Vector2? pos = Aim(buttonInstanceName, within, nth);
+		if (pos == null) return false;
+		EngineHost.Press(pos.Value);
+		if (dragTo != null) EngineHost.Press(dragTo.Value);
+		EngineHost.Release();
+		return true;
+	}
+
+	/// <summary>
+	/// Aims the next touch at the LWF button buttonInstanceName: finds the active, loaded LWFObject that
+	/// handles such a button (front-most: smallest world z, then the newest; nth > 0: the nth of them in the
+	/// order they were made) and makes that object's hit test land on the button until the release (or for
+	/// 10 updates if no press comes). A button that only raises an event (an event handler of that name)
+	/// counts too. within: only the LWFObjects on that object or below it (one row of a list whose rows have
+	/// the same buttons). Returns the screen point where a finger on the button would be (the caller presses
+	/// and releases), or null when no such button exists.
+	/// </summary>
+	public static Vector2? Aim(string buttonInstanceName, GameObject within = null, int nth = 0)
 	{
 		LWFObject best = null;
-		LWF.Button bestButton = null;
+		var found = new List<LWFObject>();
 		foreach (LWFObject o in s_loaded.ToArray()) {
 			if (o == null || o.lwf == null || !o.enabled || !o.gameObject.activeInHierarchy) continue;
 			if (within != null && !o.transform.IsChildOf(within.transform)) continue;
 			LWF.Button b = o.lwf.FindButton(buttonInstanceName);
 			if (b == null || !b.hasHandler) b = null;
 			if (b == null && !o.lwf.HasEventHandler(buttonInstanceName)) continue;
+			found.Add(o);
 			if (best != null) {
 				float z = o.transform.position.z, bz = best.transform.position.z;
 				if (z > bz || (z == bz && o.m_loadOrder < best.m_loadOrder)) continue;
 			}
 			best = o;
-			bestButton = b;
 		}
-		if (best == null) return false;
-		if (bestButton == null) bestButton = best.lwf.SearchButton(buttonInstanceName);
+		if (nth > 0) {
+			found.Sort((a, b) => a.GetInstanceID().CompareTo(b.GetInstanceID()));
+			best = nth <= found.Count ? found[nth - 1] : null;
+		}
+		if (best == null) return null;
+		LWF.Button bestButton = best.lwf.SearchButton(buttonInstanceName);
 
 		if (s_touch != null) s_touch.target.EndTouch();
 		s_touch = new TouchState { target = best, button = bestButton };
@@ -185,10 +213,7 @@ public class LWFObject : MonoBehaviour
 		LWF.Movie root = best.lwf.rootMovie;
 		Vector3 at = best.transform.TransformPoint(new Vector3(root.x + best.lwf.width * 0.5f, -(root.y + best.lwf.height * 0.5f), 0f));
 		if (best.factory != null && best.factory.camera != null) pos = best.factory.camera.WorldToScreenPoint(at);
-		EngineHost.Press(pos);
-		if (dragTo != null) EngineHost.Press(dragTo.Value);
-		EngineHost.Release();
-		return true;
+		return pos;
 	}
 
 	// ---- texts ----
