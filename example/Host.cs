@@ -1,9 +1,11 @@
 // The host's part of the program, which the Unity player and the missing scenes did: starts the engine
 // stand-in, gives it the view table (views*.json), makes the objects that stay for the whole run, loads the
-// first scene (StartUp) and runs frames. Tests drive the game through these same calls.
+// first scene (StartUp), runs frames and gives the user's input (taps, touches, links, GUI clicks) and the
+// editor's or a debug button's messages. Tests drive the game through these same calls.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Text.Json;
@@ -17,6 +19,9 @@ public static class Host
 
 	/// <summary>Raised when a scene has finished loading (its name).</summary>
 	public static event Action<string> sceneLoaded;
+	/// <summary>Raised when the texts of the OnGUI boxes and buttons shown change (the texts now shown).</summary>
+	public static event Action<string[]> guiShown;
+	static string[] s_gui = new string[0];
 
 	/// <summary>The scene shown now, or "" while a scene is loading.</summary>
 	public static string scene { get { return SceneManager.isLoading ? "" : SceneManager.currentSceneName; } }
@@ -60,6 +65,7 @@ public static class Host
 		// tutorial (TutorialManager, step 0).
 		if (!newPlayer && Work.token == "" && Work.tutorial.Step == 0) Work.tutorial.SetStep(CSDEF.TUTORIAL.TUTORIAL_STEP_OVER);
 		s_scene = "";
+		s_gui = new string[0];
 		Persistent("Managers");
 		Persistent("Common");
 		Application.LoadLevel("StartUp");
@@ -96,6 +102,10 @@ public static class Host
 	public static void Frame()
 	{
 		EngineHost.Frame();
+		if (!EngineHost.gui.SequenceEqual(s_gui)) {
+			s_gui = EngineHost.gui.ToArray();
+			if (guiShown != null) guiShown(s_gui);
+		}
 		var now = scene;
 		if (now != s_scene && now != "") {
 			s_scene = now;
@@ -124,10 +134,82 @@ public static class Host
 		return RunUntil(() => scene == name, maxFrames);
 	}
 
-	/// <summary>Runs until an LWF button of that instance name takes touches, then taps it (press, release).</summary>
-	public static bool Tap(string button, int maxFrames = MaxFrames)
+	/// <summary>
+	/// Runs until an LWF button of that instance name takes touches, then taps it (press, release): the
+	/// front-most one, or with n > 0 the n-th of them in the order the screen made them.
+	/// </summary>
+	public static bool Tap(string button, int maxFrames = MaxFrames, int n = 0)
 	{
-		if (!RunUntil(() => LWFObject.Touch(button), maxFrames)) return false;
+		if (!RunUntil(() => LWFObject.Touch(button, null, null, n), maxFrames)) return false;
+		RunFrames(3);
+		return true;
+	}
+
+	/// <summary>
+	/// A finger on a thing, through EngineHost.Press/Release: on the n-th active object (1: the first made) of
+	/// the component class of that name, at its centre as the UI camera sees it; or else on the LWF button of
+	/// that name (n as in Tap). The finger stays down holdFrames, then moves by drag (screen points) in 10
+	/// frames, and is lifted. Runs until the thing is there.
+	/// </summary>
+	public static bool Touch(string target, int n = 0, int holdFrames = 2, Vector2 drag = default(Vector2), int maxFrames = MaxFrames)
+	{
+		var type = ComponentType(target);
+		Vector2? at = null;
+		if (!RunUntil(() => (at = type == null ? LWFObject.Aim(target, null, n) : At(type, Math.Max(n, 1))) != null, maxFrames)) return false;
+		EngineHost.Press(at.Value);
+		RunFrames(holdFrames);
+		for (int i = 1; i <= 10 && drag != Vector2.zero; i++) {
+			EngineHost.Press(at.Value + drag * (i / 10f));
+			Frame();
+		}
+		EngineHost.Release();
+		RunFrames(3);
+		return true;
+	}
+
+	static Vector2? At(Type type, int n)
+	{
+		var all = UnityEngine.Object.FindObjectsOfType(type);
+		if (all.Length < n) return null;
+		return UICamera.instance.WorldToScreenPoint(((Component)all[n - 1]).transform.position);
+	}
+
+	/// <summary>The component class (the game's or the engine's) of that name, or null.</summary>
+	static Type ComponentType(string name)
+	{
+		foreach (var assembly in new[] { typeof(GameManager).Assembly, typeof(Component).Assembly })
+			foreach (var t in assembly.GetTypes())
+				if (t.Name == name && typeof(Component).IsAssignableFrom(t)) return t;
+		return null;
+	}
+
+	/// <summary>Runs until a web view shows a page that takes links, then follows the link (a tap on it in the page).</summary>
+	public static bool FollowLink(string link, int maxFrames = MaxFrames)
+	{
+		if (!RunUntil(() => { var view = (WebViewObject)UnityEngine.Object.FindObjectOfType(typeof(WebViewObject)); return view != null && view.FollowLink(link); }, maxFrames)) return false;
+		RunFrames(3);
+		return true;
+	}
+
+	/// <summary>Runs until an OnGUI button of that text is shown, then clicks it.</summary>
+	public static bool ClickGUI(string text, int maxFrames = MaxFrames)
+	{
+		if (!RunUntil(() => EngineHost.gui.Contains(text), maxFrames)) return false;
+		EngineHost.ClickGUI(text);
+		RunFrames(3);
+		return true;
+	}
+
+	/// <summary>
+	/// Runs until an object holds the component class of that name, then sends it the message (a method name,
+	/// with value as its argument if not null), as the editor's menu or a debug button would.
+	/// </summary>
+	public static bool Send(string className, string method, object value = null, int maxFrames = MaxFrames)
+	{
+		var type = ComponentType(className);
+		Component holder = null;
+		if (type == null || !RunUntil(() => (holder = (Component)UnityEngine.Object.FindObjectOfType(type)) != null, maxFrames)) return false;
+		holder.SendMessage(method, value);
 		RunFrames(3);
 		return true;
 	}

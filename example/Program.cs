@@ -1,8 +1,10 @@
 // The start of the program: boots the game in the engine stand-in (Host) and plays the user's part from a
-// step file, printing the engine log, each text the screens set and each scene load.
+// step file, printing the engine log, each text and number the screens set, the OnGUI texts and each scene load.
 //   dotnet run --project example -- <step file> [data folder] [new]   (new: a new player, who plays the tutorial first)
-// Step lines: wait <frames> | until <scene> [frames] | tap <button> | type <text> | back | load <scene> | # comment
+// Step lines: wait <frames> | until <scene> [frames] | tap <button> [n] | touch <class or button> [n] [hold | <dx> <dy>]
+// | link <link> | click <GUI text> | send <class> <method> [argument] | type <text> | back | load <scene> | # comment
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 
@@ -16,6 +18,13 @@ static class Program
 		}
 		var steps = File.ReadAllLines(args[0]);
 		LWFObject.textSet += (o, name, text) => Console.WriteLine("[text] " + Root(o.transform) + "/" + o.name + " " + name + " = " + text);
+		var numbers = new Dictionary<(LWFObject, string), int>();	// a number is printed when it changes
+		LWFObject.numberSet += (o, movie, n) => {
+			if (numbers.TryGetValue((o, movie), out int old) && old == n) return;
+			numbers[(o, movie)] = n;
+			Console.WriteLine("[number] " + Root(o.transform) + "/" + o.name + " " + movie + " = " + n);
+		};
+		Host.guiShown += texts => { foreach (var t in texts) Console.WriteLine("[gui] " + t.Replace("\n", "\\n")); };
 		Host.sceneLoaded += name => Console.WriteLine("[scene] " + name);
 		Host.Boot(args.Length > 1 ? Path.GetFullPath(args[1]) : null, null, args.Length > 2 && args[2] == "new");
 
@@ -35,7 +44,24 @@ static class Program
 				ok = Host.RunUntilScene(a[0], a.Length > 1 ? int.Parse(a[1]) : Host.MaxFrames);
 				break;
 			case "tap":
-				ok = Host.Tap(arg);
+				a = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+				ok = Host.Tap(a[0], Host.MaxFrames, a.Length > 1 ? int.Parse(a[1]) : 0);
+				break;
+			case "touch":
+				var t = new List<string>(arg.Split(' ', StringSplitOptions.RemoveEmptyEntries));
+				bool hold = t.Remove("hold");
+				var drag = t.Count > 2 ? new Vector2(int.Parse(t[t.Count - 2]), int.Parse(t[t.Count - 1])) : Vector2.zero;
+				ok = Host.Touch(t[0], t.Count == 2 || t.Count == 4 ? int.Parse(t[1]) : 0, hold ? 20 : 2, drag);
+				break;
+			case "link":
+				ok = Host.FollowLink(arg);
+				break;
+			case "click":
+				ok = Host.ClickGUI(arg.Replace("\\n", "\n"));
+				break;
+			case "send":
+				a = arg.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+				ok = Host.Send(a[0], a[1], a.Length < 3 ? null : int.TryParse(a[2], out int i) ? (object)i : a[2]);
 				break;
 			case "type":
 				Host.Type(arg.Replace("\\b", "\b"));
