@@ -136,7 +136,7 @@ public static class Host
 
 	/// <summary>
 	/// Runs until an LWF button of that instance name takes touches, then taps it (press, release): the
-	/// front-most one, or with n > 0 the n-th of them in the order the screen made them.
+	/// front-most one, or with n > 0 the n-th of those on screen in the order the screen made them.
 	/// </summary>
 	public static bool Tap(string button, int maxFrames = MaxFrames, int n = 0)
 	{
