@@ -317,6 +317,7 @@ public class HomeTests : IDisposable
 		Assert.True(Host.RunUntil(() => Texts<UIHelpItem>("txt_help").Length == 3, 100));
 		TapRow<UIHelpItem>("txt_help", "バトルについて", "in_hit_btn_help");
 		Assert.True(Host.RunUntil(() => Find<UIHelpItemDetail>(), 100));
+		Assert.True(Host.RunUntil(() => Find<UIHelpItemDetail>().GetComponentsInChildren<LWFObject>().Any(o => o.GetText("txt_subhead") == "バトルについて"), 30));	// the heading, after the article's rows
 		Assert.StartsWith("巨神", Find<UIHelpItemDetail>().GetComponentsInChildren<LWFObject>().Select(o => o.GetText("txt_announce")).First(t => t != ""));
 		Tap("in_hit_btn_back");
 		TapRow<UIHelpItem>("txt_help", "利用規約", "in_hit_btn_help");

@@ -7,6 +7,7 @@
 // after Load/Init and raises "end" and "vanish" unless an animation label is played in the meantime.
 // A button clicked (pressed and released) raises the events named after it and "guid_end".
 // A number movie set (its digits digit_01..NN at labels numD) is told to the host (LWFObject.numberSet).
+// A text set is drawn by the system-font renderer the game gives (ISystemFontRenderer, one per text name).
 using System;
 using System.Collections.Generic;
 
@@ -242,6 +243,7 @@ namespace LWF
 		Button m_focus;
 		Dictionary<string, HandlerList<Action<Movie, Button>>> m_events = new Dictionary<string, HandlerList<Action<Movie, Button>>>();
 		Dictionary<string, string> m_texts = new Dictionary<string, string>();
+		Dictionary<string, UnityRenderer.ISystemFontRenderer> m_fonts = new Dictionary<string, UnityRenderer.ISystemFontRenderer>();
 		internal object owner;
 
 		internal LWF(object owner, Data data)
@@ -353,7 +355,20 @@ namespace LWF
 		{
 			m_texts[textName] = text;
 			var o = owner as LWFObject;
-			if (o != null) LWFObject.OnTextSet(o, textName, text);
+			if (o == null) return;
+			// A text is drawn by the system-font renderer the game gives (made on its first use; the text box's
+			// size and font come from the missing data: a 24-point line of the UI's width).
+			UnityRenderer.ISystemFontRenderer font;
+			if (!m_fonts.TryGetValue(textName, out font) && (font = UnityRenderer.ISystemFontRenderer.Create(o.gameObject, textName, string.Empty)) != null) {
+				font.Init(1f, 24f, 640f, 0f, UnityRenderer.ISystemFontRenderer.Style.NORMAL, UnityRenderer.ISystemFontRenderer.Align.LEFT,
+					UnityRenderer.ISystemFontRenderer.VerticalAlign.TOP, 0f, 0f, 0f, 0f);
+				m_fonts[textName] = font;
+			}
+			if (font != null) {
+				font.SetRichText(richText);
+				font.SetText(text ?? string.Empty, UnityEngine.Color.white);
+			}
+			LWFObject.OnTextSet(o, textName, text);
 		}
 
 		/// <summary>
@@ -530,6 +545,8 @@ namespace LWF
 				Fire(m.onUnload, m);
 				foreach (Button b in m.m_buttons) Fire(b.onUnload, b);
 			}
+			foreach (var font in m_fonts.Values) font.Destruct();
+			m_fonts.Clear();
 			m_destroyed = true;
 		}
 	}

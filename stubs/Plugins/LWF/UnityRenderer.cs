@@ -29,6 +29,12 @@ namespace LWF.UnityRenderer
 			s_constructor = constructor;
 		}
 
+		/// <summary>The game's renderer for a text of an LWF on that object (null if none was set).</summary>
+		internal static ISystemFontRenderer Create(GameObject go, string textName, string fontName)
+		{
+			return s_constructor != null ? s_constructor(go, textName, fontName) : null;
+		}
+
 		public abstract void Init(float scale, float size, float width, float height, Style style, Align align,
 			VerticalAlign verticalAlign, float lineSpacing, float letterSpacing, float leftMargin, float rightMargin);
 		public abstract void Destruct();
