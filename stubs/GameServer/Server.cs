@@ -29,7 +29,7 @@ namespace GameServer
 		/// <summary>Result codes of the envelope (the client's WTResultCodes).</summary>
 		public const int Success = 200, SessionError = 401, MaintenanceError = 503, Other = 999;
 
-		static readonly JsonSerializerOptions s_json = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+		internal static readonly JsonSerializerOptions s_json = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
 		class Rule { public string command; public bool always; public int? resultCode, systemStatus, dataVersion, error; public string message, url; }
 
@@ -48,6 +48,9 @@ namespace GameServer
 
 		/// <summary>Command names received so far (HTTP and anything passed to Call), oldest first.</summary>
 		public string[] Received { get { lock (m_received) return m_received.ToArray(); } }
+
+		/// <summary>Raised on each HTTP request ({command_name, ssid, params}) as it comes.</summary>
+		public event Action<JsonObject> requested;
 
 		/// <summary>The HTTP requests ({command_name, ssid, params}) of that command received so far, oldest first.</summary>
 		public JsonObject[] Requests(string command) { lock (m_requests) return m_requests.Where(r => (string)r["command_name"] == command).ToArray(); }
@@ -236,6 +239,7 @@ namespace GameServer
 			try { request = JsonNode.Parse(body) as JsonObject; } catch (JsonException) { }
 			request = request ?? new JsonObject();
 			lock (m_requests) m_requests.Add((JsonObject)request.DeepClone());
+			requested?.Invoke(request);
 			var env = Answer((string)request["command_name"] ?? string.Empty, request["ssid"] as JsonValue != null ? (string)request["ssid"] : null, request["params"] as JsonObject);
 			context.Response.ContentType = "application/json";
 			await context.Response.WriteAsync(env.ToJsonString(s_json));
