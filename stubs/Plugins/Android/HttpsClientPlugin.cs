@@ -18,6 +18,9 @@ namespace jp.garvetra.kyoshin.network
 		static readonly HttpClient s_client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
 		static readonly HttpClient s_untrustedClient = new HttpClient(new HttpClientHandler { ServerCertificateCustomValidationCallback = (m, c, ch, e) => true }) { Timeout = Timeout.InfiniteTimeSpan };
 
+		static readonly object s_clientLock = new object();
+		static Task s_last = Task.CompletedTask;
+
 		public int timeoutMS = 10000;
 		public bool allowUntrustedCertificate;
 
@@ -45,8 +48,13 @@ namespace jp.garvetra.kyoshin.network
 				else { req.Headers.TryAddWithoutValidation(h.Key, h.Value); }
 			}
 			int timeout = timeoutMS;
+			// Replies are handed back in the order the requests were sent, so that a run goes the same way each time.
+			Task previous;
+			var done = new TaskCompletionSource();
+			lock (s_clientLock) { previous = s_last; s_last = done.Task; }
 			Task.Run(async () =>
 			{
+				int status;
 				using (var cts = new CancellationTokenSource(timeout > 0 ? timeout : Timeout.Infinite))
 				{
 					try
@@ -56,11 +64,14 @@ namespace jp.garvetra.kyoshin.network
 							m_responseData = await res.Content.ReadAsByteArrayAsync(cts.Token);
 							m_responseCode = (int)res.StatusCode;
 						}
-						m_status = SUCCESS;
+						status = SUCCESS;
 					}
-					catch (OperationCanceledException) when (cts.IsCancellationRequested) { m_errorMessage = "timeout"; m_status = TIMEOUT_ERROR; }
-					catch (Exception e) { m_errorMessage = e.Message; m_status = ERROR; }
+					catch (OperationCanceledException) when (cts.IsCancellationRequested) { m_errorMessage = "timeout"; status = TIMEOUT_ERROR; }
+					catch (Exception e) { m_errorMessage = e.Message; status = ERROR; }
 				}
+				await previous;
+				m_status = status;
+				done.SetResult();
 			});
 		}
 
