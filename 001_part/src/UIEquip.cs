@@ -443,8 +443,9 @@ public class UIEquip : MonoBehaviour
 		{
 		case EquipType.Arms:
 			// Handler is added on every open but only removed after a successful pick. Closing
-			// through Back or a failed check leaves it attached, so a later pick can run it more
-			// than once.
+			// through Back or a failed check leaves it attached, so the other kind's is removed
+			// first; a second copy of this one does nothing once m_selected is cleared.
+			m_equipList.selectedOne -= OnSelectedProtector;
 			m_equipList.selectedOne += OnSelectedArms;
 			m_equipList.Open(EquipListType.SelectArms);
 			// Budget for the slot = cap - deck total + cost of the item being replaced, e.g. cap
@@ -454,6 +455,7 @@ public class UIEquip : MonoBehaviour
 			break;
 
 		case EquipType.Protector:
+			m_equipList.selectedOne -= OnSelectedArms;
 			m_equipList.selectedOne += OnSelectedProtector;
 			m_equipList.Open(EquipListType.SelectProtector);
 			m_equipList.costLimit = Work.userData.costProtector - selectedDeck.costProtector + m_selected.cost;
