@@ -4,6 +4,7 @@
 // a protector card heals its user by its parameter and guards him from the next boss attack; NPC helpers deal their
 // data damage when a client sends UseNpcCommand; the boss acts once per turn (GetBossAction) against every living
 // player and NPC. Boss hp 0 -> battle_status 2 (win); every fighting player at hp 0 -> 3 (loss, until a continue).
+// A tutorial room (match mode 2) has no NPC helpers and the boss hp of battle_rule tutorial_boss_hp.
 // GetResult scores the player, gives the rewards of data battle_drop and the experience to the Store's player.
 // Data: bossbattle.json (battle_rule, battle_boss, battle_npc, battle_drop), the master tables and the player's decks.
 // Everything runs under Store.Lock; broadcasts to the other members are EVENTs of topic room.<room_id>.
@@ -213,6 +214,7 @@ namespace GameServer
 				AddNpc(r, 100 + help % 100, Store.Clone(S.Member(help)), I(helper["offense_para"], Rule("npc_damage", 150) * 2) / 2);
 			}
 			if (r.MatchMode != 2) AddNpcs(r);
+			else r.BossHp = r.BossMaxHp = Rule("tutorial_boss_hp", r.BossMaxHp);
 			return RoomReply(r);
 		}
 

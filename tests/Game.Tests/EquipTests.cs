@@ -36,7 +36,8 @@ public class EquipTests : IDisposable
 
 	// ---- the user's part ----
 
-	/// <summary>Starts the program and waits on the home screen until it is idle, its popups closed with the back key.</summary>
+	/// <summary>Starts the program and waits on the home screen until it is idle, its popups closed with the back key, its skit
+	/// moved on with a touch.</summary>
 	void Home()
 	{
 		Host.Boot(m_data);
@@ -44,6 +45,7 @@ public class EquipTests : IDisposable
 		for (int i = 0; i < 10; i++)
 		{
 			Idle();
+			if (SkitPlayer.bActive) { Assert.True(Skits(() => !SkitPlayer.bActive)); continue; }
 			if (!All<BackEventNotice>().Any(b => !b.IsSceneRoot)) break;
 			Host.Back();
 		}
@@ -55,7 +57,7 @@ public class EquipTests : IDisposable
 		Home();
 		Tap("in_hit_btn_arms");
 		Assert.True(Host.RunUntilScene("Equip"));
-		Assert.True(Host.RunUntil(() => Work.equipDecks != null && Work.tutorial.CheckEndFlag(1), 600));
+		Assert.True(Skits(() => Work.equipDecks != null && Work.tutorial.CheckEndFlag(1)));
 		Idle();
 	}
 
@@ -69,6 +71,8 @@ public class EquipTests : IDisposable
 		Idle();
 	}
 
+	/// <summary>Runs until done() holds, a touch moving each skit's message on.</summary>
+	static bool Skits(Func<bool> done) { return Host.RunUntil(() => { if (SkitPlayer.bActive) { EngineHost.Press(new Vector2(5, 5)); EngineHost.Release(); } return done(); }, 600); }
 	static void Idle() { Host.RunFrames(5); Assert.True(Host.RunUntil(() => !LoadingIcon.isLoading, 600)); Host.RunFrames(15); }
 	static void Tap(string button) { Assert.True(Host.Tap(button, 300), button + " not found"); Host.RunFrames(12); }
 	static void TapIn(Component within, string button) { Assert.True(Host.RunUntil(() => LWFObject.Touch(button, within.gameObject), 300), button + " not in " + within.name); Host.RunFrames(12); }
@@ -251,7 +255,7 @@ public class EquipTests : IDisposable
 		Equip();
 		// the equipment menu's evolution: its first visit plays the evolution tutorial
 		Menu("evolution");
-		Assert.True(Host.RunUntil(() => Work.tutorial.CheckEndFlag(4), 600));
+		Assert.True(Skits(() => Work.tutorial.CheckEndFlag(4)));
 		Idle();
 		// serial 3 (雷の槍 SR, level 50 of 50) with 2 雷 Lv1 stones and 1 突 Lv1 stone
 		Pick(3);
@@ -454,7 +458,7 @@ public class EquipTests : IDisposable
 	{
 		Equip();
 		Menu("evolution");
-		Assert.True(Host.RunUntil(() => Work.tutorial.CheckEndFlag(4), 600));
+		Assert.True(Skits(() => Work.tutorial.CheckEndFlag(4)));
 		Idle();
 		// 鉄の剣 at its cap (30) lacks a 炎 stone (1 of 2) and the 斬 stone
 		Pick(5);

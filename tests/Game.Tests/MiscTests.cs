@@ -152,8 +152,9 @@ public class MiscTests : IDisposable
 		Assert.Equal(DRAW_LEVEL.GetDrawLevelParam(DrawLevel.LOW), Work.option.graphicLevel);
 	}
 
-	// Job 34 (issue 9): a new player is sent to the tutorial: the opening skit, the name entry (tutorial.CreateUser), the tutorial
-	// battle, and at its end the home screen; each step is sent to the server and saved.
+	// Job 34 (issues 9, 24): a new player is sent to the tutorial: the opening skit, the name entry (tutorial.CreateUser), the tutorial
+	// battle played as the player plays it, whose skits move the steps on at each turn (1101, 1102), at the reward (1103) and to its
+	// end (1104, the home screen; the result then closed by the scene change sends 1302); each step is sent to the server and saved.
 	[Fact]
 	public void NewPlayerGoesThroughTheTutorialToTheHomeScreen()
 	{
@@ -168,18 +169,37 @@ public class MiscTests : IDisposable
 		Assert.Equal("アキラ", (string)m_server.Requests("tutorial.CreateUser").Single()["params"]["name"]);
 		Assert.True(Answer(() => Host.scene == "TutorialBattle"), Host.scene);
 		Assert.True(Work.battleData.battleTutorialFlag);
-		Assert.True(Host.RunUntil(() => Says("巨神が現れました！カードで攻撃しましょう。"), 600));
-		m_server.Battle.Finish(GameServer.Battle.Win);
-		Assert.True(Host.RunUntil(() => { if (SkitPlayer.bActive) Next(); return GameObject.Find("ResultScore") != null; }, 1500), "no result");
-		for (int i = 0; i < 20 && Host.scene != "MainMenu"; i++) { if (SkitPlayer.bActive) Next(); else if (!Host.Tap("in_hit_btn_ok", 1)) Host.Tap("in_hit_btn_next", 60); Host.RunFrames(20); }
+		// a touch moves a skit's message on, a hand card is dragged up whenever the deck takes it, the result screens are tapped on
+		for (int i = 0; i < 600 && Host.scene == "TutorialBattle"; i++)
+		{
+			Host.RunFrames(10);
+			var deck = Find<UIDeck>();
+			var card = UnityEngine.Object.FindObjectsOfType(typeof(UICommandAttack)).Cast<UICommandAttack>().FirstOrDefault(c => !c.IsEmpty());
+			if (SkitPlayer.bActive && SkitPlayer.current.control.enabled) Next();
+			else if (Find<BattleResult>() != null) { if (!Host.Tap("in_hit_btn_ok", 1)) Host.Tap("in_hit_btn_next", 1); }
+			else if (deck != null && !deck.isLocked && card != null) Drag(card.transform.position);
+		}
 		Assert.True(Host.RunUntilScene("MainMenu", 600), Host.scene);
+		Assert.True(new[] { "巨神が現れました！カードを上になぞって攻撃しましょう。", "防具のカードで身を守ることもできます。", "このまま巨神を倒しましょう！", "巨神を倒しました！報酬を受け取りましょう。" }.All(Says));
+		Assert.Contains("boss_battle.UseArmsCommand", m_server.Received);	// the boss beaten by the player's cards
+		Assert.Contains("boss_battle.GetResult", m_server.Received);
 		Assert.Equal(new[] { "StartUp", "Download", "Tutorial", "TutorialMainMenu", "TutorialBattle", "MainMenu" }, m_scenes);
-		Assert.Equal(new[] { 1000, 1001, 1100, 1302 }, m_server.Requests("tutorial.SetStep").Select(r => (int)r["params"]["step"]));
-		Assert.Equal(1302, Work.tutorial.Step);
+		Assert.Equal(new[] { 1000, 1001, 1100, 1101, 1102, 1103, 1104, 1302 }, m_server.Requests("tutorial.SetStep").Select(r => (int)r["params"]["step"]));
 		lock (m_server.Store.Lock) Assert.Equal(1302, (int)m_server.Store.Obj("tutorial")["step"]);
 		m_scenes.Clear();
 		Home();
 		Assert.Equal(new[] { "StartUp", "MainMenu" }, m_scenes);
+	}
+
+	/// <summary>A finger on the card at that UI position, moved up 300 and lifted.</summary>
+	static void Drag(Vector3 position)
+	{
+		var screen = UICamera.instance.WorldToScreenPoint(position);
+		EngineHost.Press(screen);
+		Host.RunFrames(3);
+		for (int i = 1; i <= 6; i++) { EngineHost.Press(screen + new Vector3(0, 50 * i, 0)); Host.Frame(); }
+		EngineHost.Release();
+		Host.RunFrames(3);
 	}
 
 	static string Label(Component o, string movie) { return Field<string>(Field<LWFObjectEx>(o, "m_layout").lwf[movie], "m_label"); }
