@@ -170,6 +170,7 @@ public class Sprite : MonoBehaviour
 	{
 		SingletonMonoBehaviour<ResourceManager>.Instance.Load(name, delegate(UnityEngine.Object anime) {
 			m_animeNames[bank] = name;
+			Spr.SetAnimation(anime as SsAnimation, bank);
 			callback();
 		}, null, m_cached);
 	}

@@ -112,6 +112,7 @@ public class BattleTests : IDisposable
 		Assert.True(Host.RunUntil(() => I(Server.Snapshot()["boss_hp"]) < hp && Work.GetBossData(0).hp == I(Server.Snapshot()["boss_hp"]), 300));
 		Assert.True(BattleState.Instance.battleStatePlayer.enabled);
 
+		Assert.True(Host.RunUntil(() => !Deck.isLocked, 600));	// the first attack played out
 		Server.SetBossHp(1);
 		Attack();
 		Assert.True(Host.RunUntil(() => Count("boss_battle.GetResult") == 1, 600));

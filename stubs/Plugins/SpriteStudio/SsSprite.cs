@@ -3,7 +3,9 @@
 // The enums and interfaces of the library are declared by the project (ObjectEnum.cs) and used from there.
 // The animation data is missing art: a sprite plays AnimationFrames frames per round (at FrameRate frames
 // a second, or one frame an update with FixTimeFlag), PlayCount rounds (0: for ever), then stops and calls
-// AnimationFinished once; parts are made on demand by name and raise no user-data keys.
+// AnimationFinished once; parts are made on demand by name. An animation put on a bank (SsAnimation: what
+// the art has of it here, the user-data keys of its parts) makes its parts, which raise its keys as their
+// frames are played.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -32,6 +34,7 @@ public class SsSprite : MonoBehaviour
 	int m_rounds;
 	bool m_playing = true;
 	Dictionary<int, List<SsPart>> m_parts = new Dictionary<int, List<SsPart>>();
+	SsAnimation[] m_animations = new SsAnimation[4];
 
 	public float AnimFrame
 	{
@@ -80,6 +83,14 @@ public class SsSprite : MonoBehaviour
 		return list;
 	}
 
+	/// <summary>Puts the animation on a bank and makes its parts; the bank's parts lose their key handlers, as new parts would.</summary>
+	public void SetAnimation(SsAnimation animation, int bank)
+	{
+		m_animations[bank] = animation;
+		foreach (SsPart part in Parts(bank)) part.ClearKeyHandlers();
+		if (animation != null) foreach (SsPartRes res in animation.PartList) GetPart(res.Name, bank);
+	}
+
 	public SsPart GetPart(string name, int bank)
 	{
 		List<SsPart> list = Parts(bank);
@@ -96,7 +107,9 @@ public class SsSprite : MonoBehaviour
 	void Update()
 	{
 		if (!m_playing) return;
+		float from = m_frame;
 		m_frame += FixTimeFlag ? 1f : Time.deltaTime * FrameRate;
+		RaiseUserKeys(from, Mathf.Min(m_frame, AnimationFrames));
 		if (m_frame < AnimationFrames) return;
 		m_rounds++;
 		if (PlayCount <= 0 || m_rounds < PlayCount) {
@@ -109,13 +122,23 @@ public class SsSprite : MonoBehaviour
 		AnimationFinished = null;
 		if (finished != null) finished(this);
 	}
+
+	// The user-data keys of the banks' animations at the frames from 'from' up to 'to'.
+	void RaiseUserKeys(float from, float to)
+	{
+		for (int bank = 0; bank < m_animations.Length; bank++)
+			if (m_animations[bank] != null)
+				foreach (SsPartRes res in m_animations[bank].PartList)
+					foreach (SsUserDataKeyFrame key in res.UserKeys)
+						if (key.Time >= from && key.Time < to) GetPart(res.Name, bank).RaiseUserDataKey(key.Value);
+	}
 }
 
 public class SsPart
 {
 	public delegate void KeyframeCallback(SsPart part, SsAttrValueInterface value);
 
-	/// <summary>User-data keys of the animation (none: the data is missing).</summary>
+	/// <summary>User-data keys of the animation, as its frames are played.</summary>
 	public event KeyframeCallback OnUserDataKey;
 
 	SsSprite m_sprite;
@@ -126,6 +149,16 @@ public class SsPart
 	{
 		m_sprite = sprite;
 		this.name = name;
+	}
+
+	internal void RaiseUserDataKey(SsAttrValueInterface value)
+	{
+		if (OnUserDataKey != null) OnUserDataKey(this, value);
+	}
+
+	internal void ClearKeyHandlers()
+	{
+		OnUserDataKey = null;
 	}
 
 	/// <summary>A transform that follows the part: a child of the sprite named after it.</summary>
@@ -140,6 +173,27 @@ public class SsPart
 	}
 }
 
+/// <summary>An animation asset: of its art only the user-data keys of its parts are here.</summary>
+public class SsAnimation : ScriptableObject
+{
+	public SsPartRes[] PartList = new SsPartRes[0];
+}
+
+[Serializable]
+public class SsPartRes
+{
+	public string Name;
+	public SsUserDataKeyFrame[] UserKeys = new SsUserDataKeyFrame[0];
+}
+
+[Serializable]
+public class SsUserDataKeyFrame
+{
+	public int Time;
+	public SsUserDataKeyValue Value;
+}
+
+[Serializable]
 public class SsUserDataKeyValue : SsAttrValueInterface
 {
 	public string String;
