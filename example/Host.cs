@@ -22,6 +22,9 @@ public static class Host
 	/// <summary>Raised when the texts of the OnGUI boxes and buttons shown change (the texts now shown).</summary>
 	public static event Action<string[]> guiShown;
 	static string[] s_gui = new string[0];
+	/// <summary>Raised when a gauge (UIGuage) shows a new ratio and holds it a frame (the gauge, the ratio).</summary>
+	public static event Action<UIGuage, float> gaugeShown;
+	static readonly Dictionary<UIGuage, float[]> s_gauges = new Dictionary<UIGuage, float[]>();	// the ratio of the last frame, the last told
 
 	/// <summary>The scene shown now, or "" while a scene is loading.</summary>
 	public static string scene { get { return SceneManager.isLoading ? "" : SceneManager.currentSceneName; } }
@@ -106,6 +109,12 @@ public static class Host
 			s_gui = EngineHost.gui.ToArray();
 			if (guiShown != null) guiShown(s_gui);
 		}
+		if (gaugeShown != null)
+			foreach (UIGuage g in UnityEngine.Object.FindObjectsOfType(typeof(UIGuage))) {
+				if (!s_gauges.TryGetValue(g, out var r)) s_gauges[g] = r = new[] { float.NaN, float.NaN };
+				if (g.currentRatio == r[0] && r[0] != r[1]) gaugeShown(g, r[1] = r[0]);
+				r[0] = g.currentRatio;
+			}
 		var now = scene;
 		if (now != s_scene && now != "") {
 			s_scene = now;
