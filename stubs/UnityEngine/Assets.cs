@@ -196,6 +196,7 @@ namespace UnityEngine
 		AssetBundle m_bundle;
 		string m_cacheFile;
 		CancellationTokenSource m_cancel = new CancellationTokenSource();
+		Thread m_thread;
 
 		public WWW(string url) : this(url, null, null) { }
 		public WWW(string url, byte[] postData) : this(url, postData, null) { }
@@ -222,7 +223,7 @@ namespace UnityEngine
 					if (!req.Headers.TryAddWithoutValidation(h.Key, h.Value) && req.Content != null)
 					{ req.Content.Headers.Remove(h.Key); req.Content.Headers.TryAddWithoutValidation(h.Key, h.Value); }
 			var token = m_cancel.Token;
-			new Thread(() =>
+			m_thread = new Thread(() =>
 			{
 				try
 				{
@@ -239,11 +240,13 @@ namespace UnityEngine
 				}
 				catch (Exception ex) { m_error = ex is OperationCanceledException ? "aborted" : (ex.InnerException ?? ex).Message; m_bytes = m_bytes ?? new byte[0]; }
 				m_progress = 1f; m_done = true;
-			}) { IsBackground = true, Name = "WWW" }.Start();
+			}) { IsBackground = true, Name = "WWW" };
+			m_thread.Start();
 		}
 
 		public string url => m_url;
-		public bool isDone => m_done;
+		// The first look waits for the reply (no network delay in frames), so that a run goes the same way each time.
+		public bool isDone { get { if (!m_done) m_thread?.Join(); return m_done; } }
 		public float progress => m_progress;
 		public string error => m_done ? m_error : null;
 		public byte[] bytes => m_done ? m_bytes ?? new byte[0] : new byte[0];

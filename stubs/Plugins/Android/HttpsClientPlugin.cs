@@ -1,7 +1,7 @@
 // Stand-in for the Java plug-in jp.garvetra.kyoshin.network.HttpsClientPlugin (reached through AndroidJavaObject by
 // WTClient.RequestAsyncJava): one HTTP POST to the URL given at creation, done with HttpClient on a worker thread.
 // The caller polls getStatus() each frame: 0 running, 1 a reply arrived (any HTTP status, see getResponseCode),
-// -1 error (no reply), -2 timeout.
+// -1 error (no reply), -2 timeout; the first poll waits for the reply.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -18,9 +18,6 @@ namespace jp.garvetra.kyoshin.network
 		static readonly HttpClient s_client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
 		static readonly HttpClient s_untrustedClient = new HttpClient(new HttpClientHandler { ServerCertificateCustomValidationCallback = (m, c, ch, e) => true }) { Timeout = Timeout.InfiniteTimeSpan };
 
-		static readonly object s_clientLock = new object();
-		static Task s_last = Task.CompletedTask;
-
 		public int timeoutMS = 10000;
 		public bool allowUntrustedCertificate;
 
@@ -28,6 +25,7 @@ namespace jp.garvetra.kyoshin.network
 		readonly List<KeyValuePair<string, string>> m_headers = new List<KeyValuePair<string, string>>();
 		byte[] m_postData = new byte[0];
 		volatile int m_status = NONE;
+		Task m_task;
 		int m_responseCode;
 		byte[] m_responseData;
 		string m_errorMessage = string.Empty;
@@ -48,13 +46,8 @@ namespace jp.garvetra.kyoshin.network
 				else { req.Headers.TryAddWithoutValidation(h.Key, h.Value); }
 			}
 			int timeout = timeoutMS;
-			// Replies are handed back in the order the requests were sent, so that a run goes the same way each time.
-			Task previous;
-			var done = new TaskCompletionSource();
-			lock (s_clientLock) { previous = s_last; s_last = done.Task; }
-			Task.Run(async () =>
+			m_task = Task.Run(async () =>
 			{
-				int status;
 				using (var cts = new CancellationTokenSource(timeout > 0 ? timeout : Timeout.Infinite))
 				{
 					try
@@ -64,18 +57,16 @@ namespace jp.garvetra.kyoshin.network
 							m_responseData = await res.Content.ReadAsByteArrayAsync(cts.Token);
 							m_responseCode = (int)res.StatusCode;
 						}
-						status = SUCCESS;
+						m_status = SUCCESS;
 					}
-					catch (OperationCanceledException) when (cts.IsCancellationRequested) { m_errorMessage = "timeout"; status = TIMEOUT_ERROR; }
-					catch (Exception e) { m_errorMessage = e.Message; status = ERROR; }
+					catch (OperationCanceledException) when (cts.IsCancellationRequested) { m_errorMessage = "timeout"; m_status = TIMEOUT_ERROR; }
+					catch (Exception e) { m_errorMessage = e.Message; m_status = ERROR; }
 				}
-				await previous;
-				m_status = status;
-				done.SetResult();
 			});
 		}
 
-		public int getStatus() { return m_status; }
+		// The reply is waited for at the first poll (no network delay in frames), so that a run goes the same way each time.
+		public int getStatus() { if (m_status == NONE && m_task != null) m_task.Wait(); return m_status; }
 		public int getResponseCode() { return m_responseCode; }
 		public byte[] getResponseData() { return m_responseData; }
 		public string getErrorMessage() { return m_errorMessage; }
