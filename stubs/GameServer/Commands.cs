@@ -68,7 +68,7 @@ namespace GameServer
 			["db.CheckCsDefineList"] = new[] { "cs_define_list" },
 			["db.GetNgWordList"] = new[] { "ng_word_list" },
 			["boss_select.GetBossSelect"] = new[] { "user", "equip_list", "equip_set", "equip_deck", "equip_deck_no", "follow_list", "war_info", "area_list", "boss_list" },
-			["boss_select.GetMatchAlertRoomList"] = new[] { "alert_list" },
+			["boss_select.GetMatchAlertRoomList"] = new[] { "equip_list", "equip_set", "equip_deck", "equip_deck_no", "alert_list" },
 			["equip.GetEquipData"] = new[] { "equip_list", "equip_set", "equip_deck", "equip_deck_no" },
 			["equip.GetEquipExpList"] = new[] { "rarity" },
 			["equip.GetAvatarList"] = new[] { "avatar_list" },

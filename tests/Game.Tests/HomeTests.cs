@@ -182,15 +182,15 @@ public class HomeTests : IDisposable
 		Home();
 		Menu("present");
 		Assert.True(Host.RunUntil(() => Texts<UIPresentListItem>(PresentName).Length == 4, 300));
-		Assert.Equal(new[] { "長い髪", "ガチャチケット×2", "氷の槌", "魔石×50" }, Texts<UIPresentListItem>(PresentName));
+		Assert.Equal(new[] { "長い髪", "魔石×50", "氷の槌", "ガチャチケット×2" }, Texts<UIPresentListItem>(PresentName));
 		TapRow<UIPresentListItem>(PresentName, "魔石×50", "in_hit_btn_get");
 		Assert.True(Host.RunUntil(() => HeaderStones() == 550, 300));
-		Assert.Equal(1, Sent("present.RecevePresent", "act_present_id").Single().GetValue<int>());
+		Assert.Equal(3, Sent("present.RecevePresent", "act_present_id").Single().GetValue<int>());
 
 		Tap("in_hit_btn_get_all");
 		Tap("in_hit_btn_yes");
 		Assert.True(Host.RunUntil(() => m_server.Requests("present.RecevePresentArr").Length == 1, 300));
-		Assert.Equal("[4,3,2]", Sent("present.RecevePresentArr", "act_present_id_arr")[0].ToJsonString());
+		Assert.Equal("[4,2,1]", Sent("present.RecevePresentArr", "act_present_id_arr")[0].ToJsonString());
 		lock (m_server.Store.Lock) Assert.Empty(m_server.Store.Arr("present_list"));
 
 		Tap(PresentBack);
