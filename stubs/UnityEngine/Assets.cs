@@ -197,6 +197,7 @@ namespace UnityEngine
 		string m_cacheFile;
 		CancellationTokenSource m_cancel = new CancellationTokenSource();
 		Thread m_thread;
+		int m_startFrame;
 
 		public WWW(string url) : this(url, null, null) { }
 		public WWW(string url, byte[] postData) : this(url, postData, null) { }
@@ -223,6 +224,7 @@ namespace UnityEngine
 					if (!req.Headers.TryAddWithoutValidation(h.Key, h.Value) && req.Content != null)
 					{ req.Content.Headers.Remove(h.Key); req.Content.Headers.TryAddWithoutValidation(h.Key, h.Value); }
 			var token = m_cancel.Token;
+			m_startFrame = Time.frameCount;
 			m_thread = new Thread(() =>
 			{
 				try
@@ -245,8 +247,17 @@ namespace UnityEngine
 		}
 
 		public string url => m_url;
-		// The first look waits for the reply (no network delay in frames), so that a run goes the same way each time.
-		public bool isDone { get { if (!m_done) m_thread?.Join(); return m_done; } }
+		// A reply is there three frames (0.1 s) after the request (waited for then), so that a run goes the same way each time.
+		public bool isDone
+		{
+			get
+			{
+				if (m_thread == null) return m_done;
+				if (Time.frameCount - m_startFrame < 3) return false;
+				m_thread.Join();
+				return true;
+			}
+		}
 		public float progress => m_progress;
 		public string error => m_done ? m_error : null;
 		public byte[] bytes => m_done ? m_bytes ?? new byte[0] : new byte[0];

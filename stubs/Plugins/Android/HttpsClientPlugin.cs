@@ -1,7 +1,7 @@
 // Stand-in for the Java plug-in jp.garvetra.kyoshin.network.HttpsClientPlugin (reached through AndroidJavaObject by
 // WTClient.RequestAsyncJava): one HTTP POST to the URL given at creation, done with HttpClient on a worker thread.
 // The caller polls getStatus() each frame: 0 running, 1 a reply arrived (any HTTP status, see getResponseCode),
-// -1 error (no reply), -2 timeout; the first poll waits for the reply.
+// -1 error (no reply), -2 timeout; a reply is there three frames after the request.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -25,7 +25,9 @@ namespace jp.garvetra.kyoshin.network
 		readonly List<KeyValuePair<string, string>> m_headers = new List<KeyValuePair<string, string>>();
 		byte[] m_postData = new byte[0];
 		volatile int m_status = NONE;
+		const int ReplyFrames = 3;	// 0.1 s at 30 frames a second
 		Task m_task;
+		int m_sentFrame;
 		int m_responseCode;
 		byte[] m_responseData;
 		string m_errorMessage = string.Empty;
@@ -46,6 +48,7 @@ namespace jp.garvetra.kyoshin.network
 				else { req.Headers.TryAddWithoutValidation(h.Key, h.Value); }
 			}
 			int timeout = timeoutMS;
+			m_sentFrame = UnityEngine.Time.frameCount;
 			m_task = Task.Run(async () =>
 			{
 				using (var cts = new CancellationTokenSource(timeout > 0 ? timeout : Timeout.Infinite))
@@ -65,8 +68,13 @@ namespace jp.garvetra.kyoshin.network
 			});
 		}
 
-		// The reply is waited for at the first poll (no network delay in frames), so that a run goes the same way each time.
-		public int getStatus() { if (m_status == NONE && m_task != null) m_task.Wait(); return m_status; }
+		// A reply is there ReplyFrames frames after its request (waited for then), so that a run goes the same way each time.
+		public int getStatus()
+		{
+			if (m_task == null || UnityEngine.Time.frameCount - m_sentFrame < ReplyFrames) return NONE;
+			m_task.Wait();
+			return m_status;
+		}
 		public int getResponseCode() { return m_responseCode; }
 		public byte[] getResponseData() { return m_responseData; }
 		public string getErrorMessage() { return m_errorMessage; }
