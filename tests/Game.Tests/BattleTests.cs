@@ -53,7 +53,7 @@ public class BattleTests : IDisposable
 	}
 
 	/// <summary>A finger on the card at that UI position, moved up 300 and lifted.</summary>
-	static void Drag(Vector3 position)
+	internal static void Drag(Vector3 position)
 	{
 		var screen = UICamera.instance.WorldToScreenPoint(position);
 		EngineHost.Press(screen);

@@ -177,7 +177,7 @@ public class MiscTests : IDisposable
 			var card = UnityEngine.Object.FindObjectsOfType(typeof(UICommandAttack)).Cast<UICommandAttack>().FirstOrDefault(c => !c.IsEmpty());
 			if (SkitPlayer.bActive && SkitPlayer.current.control.enabled) Next();
 			else if (Find<BattleResult>() != null) { if (!Host.Tap("in_hit_btn_ok", 1)) Host.Tap("in_hit_btn_next", 1); }
-			else if (deck != null && !deck.isLocked && card != null) Drag(card.transform.position);
+			else if (deck != null && !deck.isLocked && card != null) BattleTests.Drag(card.transform.position);
 		}
 		Assert.True(Host.RunUntilScene("MainMenu", 600), Host.scene);
 		Assert.True(new[] { "巨神が現れました！カードを上になぞって攻撃しましょう。", "防具のカードで身を守ることもできます。", "このまま巨神を倒しましょう！", "巨神を倒しました！報酬を受け取りましょう。" }.All(Says));
@@ -189,17 +189,6 @@ public class MiscTests : IDisposable
 		m_scenes.Clear();
 		Home();
 		Assert.Equal(new[] { "StartUp", "MainMenu" }, m_scenes);
-	}
-
-	/// <summary>A finger on the card at that UI position, moved up 300 and lifted.</summary>
-	static void Drag(Vector3 position)
-	{
-		var screen = UICamera.instance.WorldToScreenPoint(position);
-		EngineHost.Press(screen);
-		Host.RunFrames(3);
-		for (int i = 1; i <= 6; i++) { EngineHost.Press(screen + new Vector3(0, 50 * i, 0)); Host.Frame(); }
-		EngineHost.Release();
-		Host.RunFrames(3);
 	}
 
 	static string Label(Component o, string movie) { return Field<string>(Field<LWFObjectEx>(o, "m_layout").lwf[movie], "m_label"); }
