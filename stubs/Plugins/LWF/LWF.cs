@@ -1,7 +1,8 @@
 // Stand-in for the LWF library (gree LWF, Flash-animation player), namespace LWF: the core types the game
 // uses (LWF, Movie, Button, Object, Point, ColorTransform, Data). The .lwf files are missing art, so a
 // loaded LWF has an empty movie tree that grows by the instance names the code asks for and keeps what is
-// set on it (labels played, texts, position, scale, alpha, colour).
+// set on it (labels played, texts, position, scale, alpha, colour); of the art only the places of named
+// movies that Resources/<path>.json gives (LWFObject.Load).
 // Label timing: a movie told to play an animation label finishes it after PlayFrames advancing updates
 // and then raises the events that label ends with (see EventsOf); the root movie plays from its start
 // after Load/Init and raises "end" and "vanish" unless an animation label is played in the meantime.
@@ -41,6 +42,8 @@ namespace LWF
 	{
 		// Every string of the data (labels, event names...); the art is missing, so there are none.
 		public string[] strings = new string[0];
+		// Where the art places named movies (instance path from _root -> x, y): only those the resources give.
+		internal Dictionary<string, float[]> places = new Dictionary<string, float[]>();
 	}
 
 	/// <summary>Base of Movie and Button: a placed instance with its parent movie.</summary>
@@ -271,6 +274,7 @@ namespace LWF
 		public void Init()
 		{
 			foreach (Movie m in AllMovies()) m.Reset();
+			foreach (var p in m_data.places) { Movie m = SearchMovie(p.Key); m.x = p.Value[0]; m.y = p.Value[1]; }
 			m_root.m_playing = true;
 			m_root.m_pending = s_endVanish;
 			m_root.m_playedFrames = 0;

@@ -59,8 +59,11 @@ public class LWFObject : MonoBehaviour
 		Action<Texture2D> textureUnloader = null)
 	{
 		DestroyLWF();
-		// The data of path is missing art: an empty movie for any path.
+		// The data of path is missing art: an empty movie for any path, with the places of named movies that
+		// Resources/<path>.json gives, if any (instance path from _root -> [x, y]).
 		var data = new Data();
+		var places = Resources.Load(path, typeof(TextAsset)) as TextAsset;
+		if (places != null) data.places = System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, float[]>>(places.text);
 		if (lwfDataCallback != null && !lwfDataCallback(data)) return false;
 
 		lwf = new LWF.LWF(this, data);
