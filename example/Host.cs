@@ -25,6 +25,9 @@ public static class Host
 	/// <summary>Raised when a gauge (UIGuage) shows a new ratio and holds it a frame (the gauge, the ratio).</summary>
 	public static event Action<UIGuage, float> gaugeShown;
 	static readonly Dictionary<UIGuage, float[]> s_gauges = new Dictionary<UIGuage, float[]>();	// the ratio of the last frame, the last told
+	/// <summary>Raised when an avatar of a friend room's hall takes a new state (the avatar, the state: idle, move).</summary>
+	public static event Action<HallAvatar, string> hallAvatarState;
+	static readonly Dictionary<HallAvatar, string> s_hallStates = new Dictionary<HallAvatar, string>();	// the state last told
 
 	/// <summary>The scene shown now, or "" while a scene is loading.</summary>
 	public static string scene { get { return SceneManager.isLoading ? "" : SceneManager.currentSceneName; } }
@@ -114,6 +117,11 @@ public static class Host
 				if (!s_gauges.TryGetValue(g, out var r)) s_gauges[g] = r = new[] { float.NaN, float.NaN };
 				if (g.currentRatio == r[0] && r[0] != r[1]) gaugeShown(g, r[1] = r[0]);
 				r[0] = g.currentRatio;
+			}
+		if (hallAvatarState != null)
+			foreach (HallAvatar a in UnityEngine.Object.FindObjectsOfType(typeof(HallAvatar))) {
+				string state = a.state == null ? null : a.state.GetName();
+				if (state != null && (!s_hallStates.TryGetValue(a, out var told) || told != state)) hallAvatarState(a, s_hallStates[a] = state);
 			}
 		var now = scene;
 		if (now != s_scene && now != "") {

@@ -1,5 +1,6 @@
 // The start of the program: boots the game in the engine stand-in (Host) and plays the user's part from a
-// step file, printing the engine log, each text, number and gauge the screens show, the OnGUI texts and each scene load.
+// step file, printing the engine log, each text, number and gauge the screens show, the OnGUI texts, each scene load
+// and the state of each avatar of a friend room's hall (where it stands, whether its name plate shows).
 //   dotnet run --project example -- <step file> [data folder] [new]   (new: a new player, who plays the tutorial first)
 // Step lines: wait <frames> | until <scene> [frames] | tap <button> [n] | touch <class or button> [n] [hold | <dx> <dy>]
 // | link <link> | click <GUI text> | send <class> <method> [argument] | type <text> | back | load <scene> | # comment
@@ -25,6 +26,10 @@ static class Program
 			Console.WriteLine("[number] " + Root(o.transform) + "/" + o.name + " " + movie + " = " + n);
 		};
 		Host.gaugeShown += (g, ratio) => Console.WriteLine("[gauge] " + Root(g.transform) + "/" + g.name + " = " + ratio);
+		Host.hallAvatarState += (a, state) => {
+			HUD plate = HUDManager.GetHUD(a.memberData.userID);
+			Console.WriteLine("[avatar] " + a.name + " " + state + " " + a.transform.position + (plate != null && plate.gameObject.activeInHierarchy ? ", name plate shown" : ", name plate hidden"));
+		};
 		Host.guiShown += texts => { foreach (var t in texts) Console.WriteLine("[gui] " + t.Replace("\n", "\\n")); };
 		Host.sceneLoaded += name => Console.WriteLine("[scene] " + name);
 		Host.Boot(args.Length > 1 ? Path.GetFullPath(args[1]) : null, null, args.Length > 2 && args[2] == "new");
