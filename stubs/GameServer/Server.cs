@@ -2,7 +2,8 @@
 // envelope the client reads ({"resultCode","result","gameState"}) from the in-memory state (Store). GET /ab/... gives a
 // placeholder asset bundle, any other GET a tiny web page. Listens on 127.0.0.1 only. Tests start it in-process
 // (Server.Start), may force the answer of a command (result code, system status, game error, data version) or fail a bundle, and
-// reset the state. Every success carries gameState.data_version, the state's "data_version".
+// reset the state. The state's maintenance window ("maintenance_info") and forced update ("system") answer every command
+// as a real server's would. Every success carries gameState.data_version, the state's "data_version".
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -176,6 +177,8 @@ namespace GameServer
 				rules = m_rules.Where(r => r.command == null || r.command == "*" || r.command == command).ToList();
 				m_rules.RemoveAll(r => !r.always && rules.Contains(r));
 			}
+			var state = StateRule();
+			if (state != null) rules.Add(state);	// after the forced answers
 			var env = new JsonObject { ["resultCode"] = Success, ["result"] = new JsonObject(), ["gameState"] = new JsonObject() };
 			var code = rules.Where(r => r.resultCode != null).Select(r => r.resultCode).FirstOrDefault();
 			var system = rules.FirstOrDefault(r => r.systemStatus != null);
@@ -229,6 +232,20 @@ namespace GameServer
 			else lock (Store.Lock) if (Store.Data["data_version"] != null) env["gameState"]["data_version"] = Store.I(Store.Data["data_version"]);
 			if (command == "account.SignIn") env["gameState"]["refresh_name"] = "mypage.all";	// the first home after a sign-in reads the whole my page
 			return env;
+		}
+
+		/// <summary>The data's service state as a rule: maintenance while its window is open (maintenance_info start_time to
+		/// end_time), else a forced update while its system.status is not 0 (with its message and url); null if neither.</summary>
+		Rule StateRule()
+		{
+			lock (Store.Lock)
+			{
+				var info = Store.Obj("maintenance_info");
+				if (info != null && Store.Date(info["start_time"]) <= Store.Now && Store.Now < Store.Date(info["end_time"])) return new Rule { resultCode = MaintenanceError };
+				var system = Store.Obj("system");
+				if (Store.I(system?["status"]) != 0) return new Rule { systemStatus = Store.I(system["status"]), message = Store.S(system["message"]), url = Store.S(system["url"]) };
+			}
+			return null;
 		}
 
 		async Task Api(HttpContext context)
