@@ -888,10 +888,7 @@ namespace GameServer
 				var master = pieces[i] == null ? null : S.EquipMaster(I(pieces[i]["equip_id"]));
 				if (master == null) continue;
 				var c = Store.Clone(master);
-				foreach (var pair in S.EquipOut(pieces[i])) c[pair.Key] = pair.Value?.DeepClone();
-				int start = I(master["para_start"]), max = I(master["para_level_max"], start), levelMax = S.LevelMax(I(master["rarity"], 1));
-				int level = Math.Max(1, Math.Min(I(c["equip_level"], 1), levelMax));
-				c[kind == 1 ? "offense_para" : "defense_para"] = start + (max - start) * (level - 1) / Math.Max(1, levelMax - 1);
+				foreach (var pair in S.EquipOut(pieces[i])) c[pair.Key] = pair.Value?.DeepClone();	// with the level's offense_para / defense_para
 				c["pos"] = i + 1;
 				c["deck_kind"] = kind;
 				cards.Add(c);

@@ -172,12 +172,16 @@ namespace GameServer
 			return new[] { "para_evo1_max", "para_evo2_max", "para_evo3_max" }.Count(k => I(m?[k]) != 0);
 		}
 
-		/// <summary>A piece as replies show it: with equip_kind, max_level and max_exp.</summary>
+		/// <summary>A piece as replies show it: with equip_kind, its level's offense_para (arms) or defense_para (protectors)
+		/// from para_start to para_level_max at the rarity's cap, max_level and max_exp.</summary>
 		public JsonObject EquipOut(JsonObject equip)
 		{
 			var o = Clone(equip);
 			int level = I(equip["equip_level"], 1), max = MaxLevel(equip);
-			o["equip_kind"] = I(EquipMaster(I(equip["equip_id"]))?["equip_kind"]);
+			var master = EquipMaster(I(equip["equip_id"]));
+			o["equip_kind"] = I(master?["equip_kind"]);
+			int start = I(master?["para_start"]), top = I(master?["para_level_max"], start), levelMax = LevelMax(I(master?["rarity"], 1));
+			o[I(o["equip_kind"]) == 1 ? "offense_para" : "defense_para"] = start + (top - start) * (Math.Max(1, Math.Min(level, levelMax)) - 1) / Math.Max(1, levelMax - 1);
 			o["max_level"] = max;
 			o["max_exp"] = level >= max ? 0 : Exp(Rarity(equip), level + 1);
 			return o;
