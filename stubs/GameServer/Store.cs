@@ -281,13 +281,14 @@ namespace GameServer
 			}
 		}
 
-		/// <summary>"count": the home counters; present, mission and request are counted from the state.</summary>
+		/// <summary>"count": the home counters; present, mission, request and alert (the alert list's rooms) are counted from the state.</summary>
 		public JsonObject Count()
 		{
 			var c = Clone(Obj("count")) ?? new JsonObject();
 			c["present"] = Arr("present_list").Count;
 			c["mission"] = Objs(Arr("mission_list")).SelectMany(m => Objs(m["mission_select_list"])).Count(m => I(m["status"]) == 1);
 			c["request"] = Arr("requests_received").Count;
+			c["alert"] = ((JsonArray)Get("alert_list")["battle_list"]).Count;
 			return c;
 		}
 
