@@ -347,6 +347,9 @@ namespace GameServer
 			{
 				var owner = Profile(r.Owner);
 				owner["status"] = InRoom;
+				int hp = I(owner["max_hp"], Rule("default_hp", 1000));	// full, as he enters
+				owner["hp"] = hp;
+				owner["max_hp"] = hp;
 				users.Add(owner);
 			}
 			return new JsonObject { ["error"] = 0, ["battle_room"] = room, ["room_user_list"] = users, ["chat_id"] = r.ChatId };
