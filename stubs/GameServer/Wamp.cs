@@ -47,6 +47,9 @@ namespace GameServer
 			app.Lifetime.ApplicationStopping.Register(() => { lock (m_peers) foreach (var p in m_peers) p.Socket.Abort(); });
 		}
 
+		/// <summary>Raised on each WAMP call (its procedure and argument) and publish ("publish " + topic, and its event) as it comes.</summary>
+		public event Action<string, JsonNode> wampReceived;
+
 		/// <summary>Test hook: a session that signs in on the WebSocket as another player of data "users" (a second client).</summary>
 		public string NewSessionAs(int userId)
 		{
@@ -132,6 +135,7 @@ namespace GameServer
 				{
 					var callId = Store.S(m[1]);
 					var proc = m.Count > 2 ? Store.S(m[2]) : string.Empty;
+					wampReceived?.Invoke(proc, m.Count > 3 ? m[3] : null);
 					var env = WampCall(peer, proc, m.Count > 3 ? m[3] as JsonObject : null);
 					lock (m_dropped) if (m_dropped.Remove(proc)) break;	// run, but its answer lost
 					peer.Send(new JsonArray(3, callId, new JsonArray(env.ToJsonString(s_json))).ToJsonString(s_json));
@@ -142,6 +146,7 @@ namespace GameServer
 			case 7:	// PUBLISH
 				{
 					var payload = m.Count > 2 ? m[2] : null;
+					wampReceived?.Invoke("publish " + Store.S(m[1]), payload);
 					if (payload != null) Relay(peer, Store.S(m[1]), payload);
 				}
 				break;
