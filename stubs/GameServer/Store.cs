@@ -222,7 +222,7 @@ namespace GameServer
 			case 5:
 				if (Find(Arr("avatar_list"), "avatar_id", id) == null)
 				{
-					Arr("avatar_list").Add(new JsonObject { ["avatar_id"] = id, ["kind"] = I(Master("avatar", "avatar_id", id)?["kind"]), ["equip_kind"] = 2, ["set_flag"] = 0, ["user_id"] = UserID, ["ab_name"] = "avatar" });
+					Arr("avatar_list").Add(new JsonObject { ["avatar_id"] = id, ["kind"] = I(Master("avatar", "avatar_id", id)?["kind"]), ["equip_kind"] = 3, ["set_flag"] = 0, ["user_id"] = UserID, ["ab_name"] = "avatar" });
 				}
 				break;
 			}
