@@ -102,6 +102,11 @@ public class UIGacha : MonoBehaviour
 			NotEnough();
 			return;
 		}
+		// A ticket draw is not sent without its tickets (the game's texts tell a stone shortage only).
+		if (gacha.kind == CSDEF.GACHA.GACHA_KIND_TICKET && Work.userData.GetItemNum(CSDEF.ITEM.KIND_GACHATICKET) < gacha.price)
+		{
+			return;
+		}
 
 		m_lock = MessagePopup.YesNo(Lang.Get(Lang.Gacha.Confirm), () =>
 		{
