@@ -172,12 +172,16 @@ namespace GameServer
 			return new[] { "para_evo1_max", "para_evo2_max", "para_evo3_max" }.Count(k => I(m?[k]) != 0);
 		}
 
-		/// <summary>A piece as replies show it: with equip_kind, max_level and max_exp.</summary>
+		/// <summary>A piece as replies show it: with equip_kind, its level's offense_para (arms) or defense_para (protectors)
+		/// from para_start to para_level_max at the rarity's cap, max_level and max_exp.</summary>
 		public JsonObject EquipOut(JsonObject equip)
 		{
 			var o = Clone(equip);
 			int level = I(equip["equip_level"], 1), max = MaxLevel(equip);
-			o["equip_kind"] = I(EquipMaster(I(equip["equip_id"]))?["equip_kind"]);
+			var master = EquipMaster(I(equip["equip_id"]));
+			o["equip_kind"] = I(master?["equip_kind"]);
+			int start = I(master?["para_start"]), top = I(master?["para_level_max"], start), levelMax = LevelMax(I(master?["rarity"], 1));
+			o[I(o["equip_kind"]) == 1 ? "offense_para" : "defense_para"] = start + (top - start) * (Math.Max(1, Math.Min(level, levelMax)) - 1) / Math.Max(1, levelMax - 1);
 			o["max_level"] = max;
 			o["max_exp"] = level >= max ? 0 : Exp(Rarity(equip), level + 1);
 			return o;
@@ -218,7 +222,7 @@ namespace GameServer
 			case 5:
 				if (Find(Arr("avatar_list"), "avatar_id", id) == null)
 				{
-					Arr("avatar_list").Add(new JsonObject { ["avatar_id"] = id, ["kind"] = I(Master("avatar", "avatar_id", id)?["kind"]), ["equip_kind"] = 2, ["set_flag"] = 0, ["user_id"] = UserID, ["ab_name"] = "avatar" });
+					Arr("avatar_list").Add(new JsonObject { ["avatar_id"] = id, ["kind"] = I(Master("avatar", "avatar_id", id)?["kind"]), ["equip_kind"] = 3, ["set_flag"] = 0, ["user_id"] = UserID, ["ab_name"] = "avatar" });
 				}
 				break;
 			}
@@ -277,13 +281,14 @@ namespace GameServer
 			}
 		}
 
-		/// <summary>"count": the home counters; present, mission and request are counted from the state.</summary>
+		/// <summary>"count": the home counters; present, mission, request and alert (the alert list's rooms) are counted from the state.</summary>
 		public JsonObject Count()
 		{
 			var c = Clone(Obj("count")) ?? new JsonObject();
 			c["present"] = Arr("present_list").Count;
 			c["mission"] = Objs(Arr("mission_list")).SelectMany(m => Objs(m["mission_select_list"])).Count(m => I(m["status"]) == 1);
 			c["request"] = Arr("requests_received").Count;
+			c["alert"] = ((JsonArray)Get("alert_list")["battle_list"]).Count;
 			return c;
 		}
 
