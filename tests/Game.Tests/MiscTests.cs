@@ -154,7 +154,7 @@ public class MiscTests : IDisposable
 
 	// Job 34 (issues 9, 24): a new player is sent to the tutorial: the opening skit, the name entry (tutorial.CreateUser), the tutorial
 	// battle played as the player plays it, whose skits move the steps on at each turn (1101, 1102), at the reward (1103) and to its
-	// end (1104, the home screen; the result then closed by the scene change sends 1302); each step is sent to the server and saved.
+	// end (1104, the tutorial home screen; the result then closed by the scene change sends 1302); each step is sent to the server and saved.
 	[Fact]
 	public void NewPlayerGoesThroughTheTutorialToTheHomeScreen()
 	{
@@ -179,11 +179,11 @@ public class MiscTests : IDisposable
 			else if (Find<BattleResult>() != null) { if (!Host.Tap("in_hit_btn_ok", 1)) Host.Tap("in_hit_btn_next", 1); }
 			else if (deck != null && !deck.isLocked && card != null) BattleTests.Drag(card.transform.position);
 		}
-		Assert.True(Host.RunUntilScene("MainMenu", 600), Host.scene);
+		Assert.True(Host.RunUntilScene("TutorialMainMenu", 600), Host.scene);
 		Assert.True(new[] { "巨神が現れました！カードを上になぞって攻撃しましょう。", "防具のカードで身を守ることもできます。", "このまま巨神を倒しましょう！", "巨神を倒しました！報酬を受け取りましょう。" }.All(Says));
 		Assert.Contains("boss_battle.UseArmsCommand", m_server.Received);	// the boss beaten by the player's cards
 		Assert.Contains("boss_battle.GetResult", m_server.Received);
-		Assert.Equal(new[] { "StartUp", "Download", "Tutorial", "TutorialMainMenu", "TutorialBattle", "MainMenu" }, m_scenes);
+		Assert.Equal(new[] { "StartUp", "Download", "Tutorial", "TutorialMainMenu", "TutorialBattle", "TutorialMainMenu" }, m_scenes);
 		Assert.Equal(new[] { 1000, 1001, 1100, 1101, 1102, 1103, 1104, 1302 }, m_server.Requests("tutorial.SetStep").Select(r => (int)r["params"]["step"]));
 		lock (m_server.Store.Lock) Assert.Equal(1302, (int)m_server.Store.Obj("tutorial")["step"]);
 		m_scenes.Clear();
