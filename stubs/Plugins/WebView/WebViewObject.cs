@@ -1,11 +1,14 @@
-// Stand-in for the unity-webview plug-in (WebViewObject): a browser with no page. LoadURL keeps the URL and fetches
-// nothing; no load error ever comes from the page. FollowLink is the user's tap on a link of the page (the host's input):
-// it hands the link to the page's callback (onCallAction of LoadURL, e.g. "scene://Shop").
+// Stand-in for the unity-webview plug-in (WebViewObject): a browser that shows nothing. LoadURL keeps the URL and
+// fetches the page before it returns (the server sees the page read); no load error ever comes from the page.
+// FollowLink is the user's tap on a link of the page (the host's input): it hands the link to the page's callback
+// (onCallAction of LoadURL, e.g. "scene://Shop").
 using System;
+using System.Net.Http;
 using UnityEngine;
 
 public class WebViewObject : MonoBehaviour
 {
+	static readonly HttpClient s_http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 	Action<string> m_callback;
 	Action<string> m_onCallAction;
 
@@ -19,6 +22,7 @@ public class WebViewObject : MonoBehaviour
 		this.url = url;
 		m_onCallAction = onCallAction;
 		Debug.Log("WebViewObject.LoadURL: " + url);
+		try { s_http.GetByteArrayAsync(url).GetAwaiter().GetResult(); } catch (Exception) { }
 	}
 
 	public void SetVisibility(bool visibility) { this.visibility = visibility; }
