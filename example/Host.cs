@@ -28,6 +28,10 @@ public static class Host
 	/// <summary>Raised when an avatar of a friend room's hall takes a new state (the avatar, the state: idle, move).</summary>
 	public static event Action<HallAvatar, string> hallAvatarState;
 	static readonly Dictionary<HallAvatar, string> s_hallStates = new Dictionary<HallAvatar, string>();	// the state last told
+	/// <summary>Raised when a chat balloon over a HUD shows a new line (the balloon, the user name, the text or "stamp &lt;id&gt;").</summary>
+	public static event Action<ChatBalloon, string, string> balloonShown;
+	static readonly Dictionary<ChatBalloon, string> s_balloons = new Dictionary<ChatBalloon, string>();	// what each shown balloon showed last
+	static readonly FieldInfo[] s_balloonFields = new[] { "m_userName", "m_text", "m_stamp" }.Select(n => typeof(ChatBalloon).GetField(n, BindingFlags.NonPublic | BindingFlags.Instance)).ToArray();
 
 	/// <summary>The scene shown now, or "" while a scene is loading.</summary>
 	public static string scene { get { return SceneManager.isLoading ? "" : SceneManager.currentSceneName; } }
@@ -123,6 +127,15 @@ public static class Host
 				string state = a.state == null ? null : a.state.GetName();
 				if (state != null && (!s_hallStates.TryGetValue(a, out var told) || told != state)) hallAvatarState(a, s_hallStates[a] = state);
 			}
+		if (balloonShown != null) {
+			var shown = UnityEngine.Object.FindObjectsOfType(typeof(ChatBalloon)).Cast<ChatBalloon>().ToList();
+			foreach (var b in s_balloons.Keys.Where(b => !shown.Contains(b)).ToList()) s_balloons.Remove(b);	// hidden: told again when shown again
+			foreach (var b in shown) {
+				var f = s_balloonFields.Select(i => i.GetValue(b)).ToArray();
+				var text = ((TextMesh)f[1]).gameObject.activeSelf ? ((TextMesh)f[1]).text : "stamp " + ((StampObject)f[2]).stampID;
+				if (!s_balloons.TryGetValue(b, out var told) || told != text) balloonShown(b, ((TextMesh)f[0]).text, s_balloons[b] = text);
+			}
+		}
 		var now = scene;
 		if (now != s_scene && now != "") {
 			s_scene = now;

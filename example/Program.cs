@@ -1,6 +1,7 @@
 // The start of the program: boots the game in the engine stand-in (Host) and plays the user's part from a
-// step file, printing the engine log, each text, number and gauge the screens show, the OnGUI texts, each scene load
-// and the state of each avatar of a friend room's hall (where it stands, whether its name plate shows).
+// step file, printing the engine log, each text, number and gauge the screens show, the OnGUI texts, each scene load,
+// the state of each avatar of a friend room's hall (where it stands, whether its name plate shows) and each chat line a
+// HUD's balloon shows.
 //   dotnet run --project example -- <step file> [data folder] [new]   (new: a new player, who plays the tutorial first)
 // Step lines: wait <frames> | until <scene> [frames] | tap <button> [n] | touch <class or button> [n] [hold | <dx> <dy>]
 // | link <link> | click <GUI text> | send <class> <method> [argument] | type <text> | back | load <scene> | # comment
@@ -30,6 +31,7 @@ static class Program
 			HUD plate = HUDManager.GetHUD(a.memberData.userID);
 			Console.WriteLine("[avatar] " + a.name + " " + state + " " + a.transform.position + (plate != null && plate.gameObject.activeInHierarchy ? ", name plate shown" : ", name plate hidden"));
 		};
+		Host.balloonShown += (b, user, text) => Console.WriteLine("[balloon] " + Root(b.transform) + "/" + b.transform.parent.name + " " + user + " = " + text.Replace("\n", "\\n"));
 		Host.guiShown += texts => { foreach (var t in texts) Console.WriteLine("[gui] " + t.Replace("\n", "\\n")); };
 		Host.sceneLoaded += name => Console.WriteLine("[scene] " + name);
 		Host.Boot(args.Length > 1 ? Path.GetFullPath(args[1]) : null, null, args.Length > 2 && args[2] == "new");

@@ -198,6 +198,7 @@ public class BattlePlayerBase : MonoBehaviour
         }
         m_data.instance = m_transform;
         m_data.state = BATTLE_PLAYER_STATE.START;
+        m_playerHUD = HUDManager.CreateHUD (_HUDPoint, m_data);
 
         if (!SingletonMonoBehaviour<AvatarManager>.Exists ()) {
             yield return null;

@@ -360,8 +360,8 @@ public class BattleTests : IDisposable
 		Assert.True(Host.RunUntil(() => Work.GetBossData(0).hp == I(Server.Snapshot()["boss_hp"]), 600));
 	}
 
-	// Chat in battle: the menu's chat button opens the battle chat; a free word typed is published on the room's
-	// chat topic (UIChatSync) and kept in the room's chat log.
+	// Chat in battle: the menu's chat button opens the battle chat; a free word typed shows in the balloon over the
+	// player's HUD, is published on the room's chat topic (UIChatSync) and kept in the room's chat log.
 	[Fact]
 	public void ChatInBattle()
 	{
@@ -369,6 +369,7 @@ public class BattleTests : IDisposable
 		Assert.True(Host.Tap("in_hit_btn_chat"));
 		Assert.True(Host.Tap("in_hit_speech"));
 		Host.Type("よろしく");
+		Assert.Contains(HUDManager.GetHUD(Work.userData.userID).GetComponentsInChildren<TextMesh>(), t => t.text == "よろしく");
 		int chatId = I(Server.Snapshot()["chat_id"]);
 		Assert.True(Host.RunUntil(() => { lock (m_server.Store.Lock) return m_server.Store.Data["comments"]?[chatId.ToString()] is JsonArray a && a.Count == 1; }, 300));
 		lock (m_server.Store.Lock) Assert.Equal("よろしく", (string)m_server.Store.Data["comments"][chatId.ToString()][0]["body"]);
