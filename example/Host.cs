@@ -31,6 +31,7 @@ public static class Host
 	/// <summary>Raised when a chat balloon over a HUD shows a new line (the balloon, the user name, the text or "stamp &lt;id&gt;").</summary>
 	public static event Action<ChatBalloon, string, string> balloonShown;
 	static readonly Dictionary<ChatBalloon, string> s_balloons = new Dictionary<ChatBalloon, string>();	// what each shown balloon showed last
+	static ChatLog s_lastLog;	// the newest chat line last seen: a new one is told again even where its balloon shows the same text
 	static readonly FieldInfo[] s_balloonFields = new[] { "m_userName", "m_text", "m_stamp" }.Select(n => typeof(ChatBalloon).GetField(n, BindingFlags.NonPublic | BindingFlags.Instance)).ToArray();
 
 	/// <summary>The scene shown now, or "" while a scene is loading.</summary>
@@ -128,6 +129,8 @@ public static class Host
 				if (state != null && (!s_hallStates.TryGetValue(a, out var told) || told != state)) hallAvatarState(a, s_hallStates[a] = state);
 			}
 		if (balloonShown != null) {
+			if (Work.chat[0] != s_lastLog && (s_lastLog = Work.chat[0]) != null && HUDManager.GetHUD(s_lastLog.userID) is HUD hud)
+				foreach (var b in hud.GetComponentsInChildren<ChatBalloon>()) s_balloons.Remove(b);
 			var shown = UnityEngine.Object.FindObjectsOfType(typeof(ChatBalloon)).Cast<ChatBalloon>().ToList();
 			foreach (var b in s_balloons.Keys.Where(b => !shown.Contains(b)).ToList()) s_balloons.Remove(b);	// hidden: told again when shown again
 			foreach (var b in shown) {
