@@ -203,6 +203,10 @@ public class AssetBundleLoader : MonoBehaviour
 					{
 						m_bundleCache = m_www.assetBundle;
 					}
+					else
+					{
+						m_www.assetBundle.Unload(false);
+					}
 				}
 
 				Debug.Log( "" + m_www.url + " = " + m_result.ToString() );
