@@ -386,7 +386,7 @@ public class AvatarBase : Sprite
 					int load_count2 = load_count;
 					load_count = load_count2 - 1;
 				};
-				base.StartCoroutine(this.CoChangeMot(context.MotionId, null, null, endPlay));
+				base.StartCoroutine(this.CoChangeMot(context.MotionId, this, endPlay, null));
 			}
 			while (load_count != 0)
 			{
