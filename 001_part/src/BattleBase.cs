@@ -1351,7 +1351,7 @@ public class BattleBase : MonoBehaviour, IBattleManager
 	protected void BossCallAction (string ActionMessage, BattleBoss boss_data, BtBossData bt_boss) {
 		
 		// An attack type outside the action table, or with no action, falls back to idle.
-		if (bt_boss.BossAttackType > boss_data.actionDatas.Length) {
+		if (bt_boss.BossAttackType >= boss_data.actionDatas.Length) {
 			BossIdle (boss_data);
 		}
 		else if(boss_data.actionDatas[bt_boss.BossAttackType] != null) {
