@@ -216,9 +216,11 @@ public class BattleBoss : MonoBehaviour, IBoss
 			this._actionDatas[ActionType].cameraDemoData.Play(battleEffectPlayer);
 		}
 		// The callback fires after the length of the action's boss clip, independent of whether
-		// the clip is interrupted.
+		// the clip is interrupted, or at once for an NPC action, which has no boss clip.
 		BattleGeneralWait.Create(
-			 base.animation[this.bossAnimations[(int)_actionDatas[ActionType].action._animationName].animationName].length
+			 (_actionDatas[ActionType].action._animationName != AnimationList.NPC
+				? base.animation[this.bossAnimations[(int)_actionDatas[ActionType].action._animationName].animationName].length
+				: 0.0f)
 			, () =>
 		{
 			if (callback != null)
@@ -338,6 +340,7 @@ public class BattleBoss : MonoBehaviour, IBoss
 		_moveStartPosition = new Vector3(this._Transform.position.x, this._Transform.position.y + 100.0f, this._Transform.position.z);
 		_moveEndPosition = this._Transform.position;
 		_moveTime = 2.0f;
+		_moveFrameCount = 0.0f;
 		this.m_actionCallback = callback;
 	}
 	public void FragmentAttack(Vector3 aimSpot, System.Action<BattleBoss> callback = null)
