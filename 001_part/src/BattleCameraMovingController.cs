@@ -79,11 +79,11 @@ public class BattleCameraMovingController : BattleCameraController
         else
         {
             _camTrans.position = StartPosition + (EndPosition - StartPosition) *fMovePercent;
-            // Euler angles are eased one component at a time. A start of 350 and an end of 10
-            // turns 340 degrees the long way round.
-            _camTrans.localRotation = Quaternion.Euler(StartRotation.x + (EndRotation.x - StartRotation.x)*fMovePercent,
-                                                       StartRotation.y + (EndRotation.y - StartRotation.y)*fMovePercent,
-                                                       StartRotation.z + (EndRotation.z - StartRotation.z)*fMovePercent);
+            // The rotation is eased along the shortest arc between start and end. A start of 350
+            // and an end of 10 turns 20 degrees.
+            _camTrans.localRotation = Quaternion.Slerp(Quaternion.Euler(StartRotation),
+                                                       Quaternion.Euler(EndRotation),
+                                                       fMovePercent);
         }
 
         _camera.nearClipPlane = _param.NearClip;
