@@ -86,6 +86,7 @@ public class BattleCameraUseSkillController : BattleCameraController
                     {
                         callPutEndAction.Invoke();
                     }
+                    MoveTime = backMoveSec;
                     m_commandCameraState = State.PutOut;
                 }
                 break;
@@ -129,9 +130,9 @@ public class BattleCameraUseSkillController : BattleCameraController
                 break;
         }
 
-        // MoveTime is clamped to [0, MoveSec] even on the way back. If backMoveSec is different,
-        // MoveValue does not start at 1 when the pull back begins.
-        MoveTime = System.Math.Min(MoveSec, System.Math.Max(0, MoveTime));
+        // MoveTime is clamped to [0, backMoveSec] on the way back and to [0, MoveSec] otherwise,
+        // so MoveValue starts at 1 when the pull back begins.
+        MoveTime = System.Math.Min(m_commandCameraState == State.PutOut ? backMoveSec : MoveSec, System.Math.Max(0, MoveTime));
 
         float MoveValue = 0;
 
