@@ -180,6 +180,7 @@ public class BattleEffect : MonoBehaviour
 					{
 						// Destroying this component triggers OnDestroy, which destroys
 						// m_effectObject.
+						Destroy(obj);
 						Destroy(this);
 					}
 				};
