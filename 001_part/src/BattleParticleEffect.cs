@@ -123,12 +123,12 @@ public class BattleParticleEffect : MonoBehaviour {
 				if(m_particleSystem.IsAlive(true) == false)
 				{
 					is_playing = false ;
-					if(playCount == 0)
+					if(playCount == 0 || ++m_playCounter < playCount)
 					{
 						m_particleSystem.time = 0 ;
 						m_particleSystem.Play(true);
 					}
-					else if(++m_playCounter >= playCount)
+					else
 					{
 						if(m_callback != null )
 						{
