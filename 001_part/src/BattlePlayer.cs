@@ -167,6 +167,7 @@ public class BattlePlayer : BattlePlayerBase
 	{
 		// ひとまず結果はボスに来たとしても自分が受けたダメージに加算する。flag参照で。
 		int int_buff = 0;
+		bool end_deferred = false;
 		// Damage from the boss action is kept in m_recv_damage even if another field later reports
 		// it; buff_id is added as an enchant status.
 		if (param.TryGetInt("damage", out int_buff)) m_recv_damage = int_buff;
@@ -182,6 +183,7 @@ public class BattlePlayer : BattlePlayerBase
 				case 29:	// 武器破壊
 					if( ub.TryGetInt("equip_arms_serial_no", out int_buff ) ) {
 						arms_data = Work.myPlayer.GetArms(int_buff);
+						end_deferred = true;
 						_arms_type = arms_data.armsType;
 						_attribute = arms_data.attribute;
 						m_damage_list.Clear();
@@ -189,8 +191,8 @@ public class BattlePlayer : BattlePlayerBase
 						m_avatar.ChangeArms(arms_data.equipID, _arms_type, !IsPlayerStick() && !IsPlayerChanceTime(), delegate() {
 							CallDamageEffect(delegate() {
 								CheckStateMotion();	// モーション開始
-								// In this branch endFunc can be reached twice: once from the
-								// damage-effect callback and once after the loop.
+								// In this branch endFunc is reached from the
+								// damage-effect callback instead of after the loop.
 								if (endFunc != null) endFunc();
 							});
 						});
@@ -199,7 +201,7 @@ public class BattlePlayer : BattlePlayerBase
 			}
 		}
 
-		if (endFunc != null)
+		if (endFunc != null && !end_deferred)
 			endFunc();
 	}
 
