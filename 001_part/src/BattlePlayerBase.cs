@@ -529,7 +529,7 @@ public class BattlePlayerBase : MonoBehaviour
     public void CatapultDemo (){
         // On missing weapon data or an out-of-range viewIndex, the player goes back to its stand
         // point and idles instead of indexing AvatarPoint.
-        if (m_data.life < 0 || _Weapon == null || _Weapon.AvatarPoint == null || m_data.viewIndex < 0 || _Weapon.AvatarPoint.Length <= m_data.viewIndex) {
+        if (m_data.life <= 0 || _Weapon == null || _Weapon.AvatarPoint == null || m_data.viewIndex < 0 || _Weapon.AvatarPoint.Length <= m_data.viewIndex) {
             pos = BasePoint;
             _updateFunc = _Idle;
             return;
@@ -864,9 +864,10 @@ public class BattlePlayerBase : MonoBehaviour
         ArmsTypeData armsTypeData = Work.db.GetArmsType (_arms_type);
         int play_effect_count = total_hit_count;
         int play_damage_count = 0;
-        // The effect variant offset starts at 0. It is only incremented later when isMe is true.
+        // The effect variant offset starts at 0, or for the local player at the hit count wrapped
+        // to the four variants.
         if (m_data.isMe) {
-            play_damage_count = m_damage_list.Count;
+            play_damage_count = m_damage_list.Count % 4;
         }
         bool tmp_randomFlag = false;
 
