@@ -23,9 +23,9 @@ public class BattleStateBossWait : BattleStateMachine {
 				Debug.Log (info.mCommandName);
 				if (info.mCommandResultData == null) {
 					Debug.LogWarning ("CommandResultNoData");	
-					// Returns without removing the entry, so it stays at the tail and blocks the
-					// whole queue on every frame until something else removes it.
-					return;
+					// Drops the entry and moves on to the next one.
+					Work.commandStackList.Remove(info);
+					continue;
 				}
 
 				switch (info.mCommandName) {
@@ -43,8 +43,9 @@ public class BattleStateBossWait : BattleStateMachine {
 				case "boss_battle.GetBossAction":
 					Work.battleData.ImportStatus (info.mCommandResultData.GetChild ("battle"));
 					// A state of 2 goes straight to Win. The boss action callback is then skipped
-					// and this entry stays queued, since the return bypasses the Remove below.
+					// and this entry is removed before returning.
 					if (Work.battleData.vd_state == 2) {
+						Work.commandStackList.Remove(info);
 						enabled = false;
 						BattleState.Instance.battleStateWin.enabled = true;
 						return;
