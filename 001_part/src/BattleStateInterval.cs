@@ -18,9 +18,9 @@ public class BattleStateInterval : BattleStateMachine {
                 Debug.Log (info.mCommandName);
                 if (info.mCommandResultData == null) {
                     Debug.LogWarning ("CommandResultNoData");
-                    // A reply without data is left queued and halts processing for this frame, so
-                    // it is seen again next frame.
-                    return;
+                    // A reply without data is dropped and processing moves on to the next entry.
+                    Work.commandStackList.Remove (info);
+                    continue;
                 }
 
                 switch (info.mCommandName) {
