@@ -17,7 +17,8 @@ public class BattleStateLose : BattleStateMachine
 				Debug.Log (info.mCommandName);
 				if (info.mCommandResultData == null) {
 					Debug.LogWarning ("CommandResultNoData");
-					return;
+					Work.commandStackList.RemoveAt (i);
+					continue;
 				}
 
 				switch (info.mCommandName) {
