@@ -57,6 +57,7 @@ public class DemoData : MonoBehaviour
         }
 
         m_camTrans = null;
+        m_objectTrans.Clear();
         // The one-off subscriber is cleared at the end of each playback. eventCallback is kept
         // until the object is destroyed.
         tmpEventCallback = null;
@@ -96,8 +97,17 @@ public class DemoData : MonoBehaviour
         {
             DemoEventHandler handler = m_instance.AddComponent<DemoEventHandler>();
             handler.SetCallback(OnEvent);
-            // Adds events to the shared clip each time. Playing the same clip again adds them
-            // again, so events can fire more than once.
+            // Adds events to the shared clip each time. Events added by an earlier playback are
+            // removed first, so each event fires once.
+            List<AnimationEvent> keptEvents = new List<AnimationEvent>();
+            foreach (AnimationEvent clipEvent in m_animation.clip.events)
+            {
+                if (clipEvent.functionName != "EvFunc")
+                {
+                    keptEvents.Add(clipEvent);
+                }
+            }
+            m_animation.clip.events = keptEvents.ToArray();
             m_event.ExportTo(m_animation.clip, "EvFunc");
         }
 
@@ -159,8 +169,8 @@ public class DemoData : MonoBehaviour
     public Transform GetCamera(string objectName)
     {
         Transform trans;
-        // Results are cached by name, including misses (null), and the cache is not cleared when
-        // the instance changes.
+        // Results are cached by name, including misses (null), and the cache is cleared when
+        // playback ends.
         if (!m_objectTrans.TryGetValue(objectName, out trans))
         {
             trans = m_camTrans.Find(objectName);

@@ -303,6 +303,7 @@ namespace UnityEngine
 		public float length { get => Math.Max(m_length, m_events.Count == 0 ? 0f : m_events.Max(e => e.time)); set => m_length = value; }
 		public WrapMode wrapMode { get; set; }
 		public void AddEvent(AnimationEvent evt) { if (evt != null) m_events.Add(evt); }
+		public AnimationEvent[] events { get => m_events.ToArray(); set { m_events.Clear(); m_events.AddRange(value); } }
 	}
 	public sealed class AnimationState
 	{
