@@ -210,6 +210,7 @@ public class EquipData : EquipMaster
             lvMax = levelMax - lvMin;
             lvRate = afterLevel - lvMin;
         }
+        if (lvMax == 0) return minParam;
         return minParam + (int)((float)(maxParam - minParam) / lvMax * lvRate);
     }
 
