@@ -228,10 +228,10 @@ public class EquipThumb : SimplePlane
             }
         }
 
-        // Avatars hide the frame; it is not shown again when a later equip is set.
-        if(equip.isAvatar && m_frame != null)
+        // Avatars hide the frame; any other equip shows it again.
+        if(m_frame != null)
         {
-            m_frame.gameObject.SetActive(false);
+            m_frame.gameObject.SetActive(equip.isAvatar == false);
         }
 
         // OnBecameVisible does not fire for an already visible renderer, so loading is started
