@@ -89,7 +89,10 @@ public class HallAvatar : MonoBehaviour {
 	}
 	
 	public void MoveTo( Vector3 point ) {
-		// Needs InitState to have run; the stack must exist and hold the idle state.
+		// Ignored until InitState has built the state stack with the idle state.
+		if (m_stateStack == null) {
+			return;
+		}
 		HallAvatarState state = m_stateStack.Peek() as HallAvatarState;
 		state.OnExit(m_transform, m_avatar);
 		
