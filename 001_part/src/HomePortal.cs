@@ -543,6 +543,10 @@ public class HomePortal : MonoBehaviour
 	/// </summary>
 	protected virtual void TransitionWarInfo()
 	{
+		if (m_lock.isLocked)
+		{
+			return;
+		}
 		m_isbattleSelect = true;
 		m_scrollList.gameObject.SetActive(value: false);
 		m_layoutButton.gameObject.SetActive(value: false);

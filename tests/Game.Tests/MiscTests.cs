@@ -95,6 +95,9 @@ public class MiscTests : IDisposable
 		Assert.Equal(1, (int)ask["time"]);
 		Assert.True((bool)ask["myself"]);
 		Assert.True(Shown("txt_pc_name=ハンター") && Shown("txt_pc_name=ユキ"));
+		// the open ranking holds the home's lock: the battlefield button under it does not leave home
+		Assert.True(Host.Tap("in_hit_btn_battlefield", 1));
+		Assert.False(Host.RunUntilScene("BattleSelect", 60));
 		m_texts.Clear();
 		Assert.True(Host.Tap("in_hit_btn_final_btl"));
 		Assert.True(Host.RunUntil(() => Shown("txt_pc_name=ケンジ"), 100));
