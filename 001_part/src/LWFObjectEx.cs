@@ -144,10 +144,10 @@ public class LWFObjectEx : LWFObject {
 		// The zRate argument is ignored; ZRate is always passed, and a null camera falls back to
 		// GetCamera().
 		bool result = base.Load( path, texturePrefix, fontPrefix, zOffset, ZRate, renderQueueOffset, camera ?? GetCamera(), autoUpdate, useAdditionalColor, lwfDataCallback, lwfLoadCallback, lwfDestroyCallback, lwfDataLoader, textureLoader, textureUnloader );
-		// This runs even when loading failed; the frame rate is always set to 30.
-		lwf.SetPreferredFrameRate( 30 );
 
 		if ( result == true ) {
+			// The frame rate is always set to 30.
+			lwf.SetPreferredFrameRate( 30 );
 			m_enableSound = true;
 
 			// SEのイベントハンドラを追加
