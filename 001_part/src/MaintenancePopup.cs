@@ -47,6 +47,8 @@ public class MaintenancePopup : MonoBehaviour
         work.name = obj.name;
         MaintenancePopup popup = work.GetComponent<MaintenancePopup> ();
         popup.m_message = message;
+        popup.m_startTime = Work.currentTime;
+        popup.m_endTime = Work.currentTime;
         popup.m_checkCallback = checkCallback;
         return popup;
     }
