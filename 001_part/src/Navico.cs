@@ -94,9 +94,10 @@ public class Navico : MonoBehaviour {
 
 		if (m_endCallback != null)
 		{
-			m_endCallback();
-			// Cleared after the call, so each callback runs at most once.
+			Action callback = m_endCallback;
+			// Cleared before the call, so each callback runs at most once.
 			m_endCallback = null;
+			callback();
 		}
 	}
 
