@@ -268,20 +268,24 @@ static class SaveLoadManager
 			file_path = get_file_path();
 		}
 		if (File.Exists (file_path)) {
-			byte[] encData = File.ReadAllBytes (file_path);
-			byte[] data = decrypt( encData );
-		
-			System.IO.Stream stream = new MemoryStream(data);
-				
-			BinaryFormatter sf = new BinaryFormatter();
-			// The binder restricts deserialization to SaveData; any other type in the stream
-			// throws SerializationException rather than being instantiated.
-			sf.Binder = new SaveDataBinder();
-			SaveData save = sf.Deserialize(stream) as SaveData;
-						
-			m_save_data = save;
-			m_save_data.isDirty = false;
-			m_save_data_copy = m_save_data.Copy();
+			try {
+				byte[] encData = File.ReadAllBytes (file_path);
+				byte[] data = decrypt( encData );
+			
+				System.IO.Stream stream = new MemoryStream(data);
+					
+				BinaryFormatter sf = new BinaryFormatter();
+				// The binder restricts deserialization to SaveData; any other type in the stream
+				// throws SerializationException rather than being instantiated.
+				sf.Binder = new SaveDataBinder();
+				SaveData save = sf.Deserialize(stream) as SaveData;
+							
+				m_save_data = save;
+				m_save_data.isDirty = false;
+				m_save_data_copy = m_save_data.Copy();
+			} catch (Exception e) {
+				Debug.LogWarning("Failed to load save data. " + e.Message);
+			}
 		}
 
 		// This also covers a stream whose root object is not a SaveData, since "as" yields null.

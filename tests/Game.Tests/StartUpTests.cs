@@ -101,5 +101,9 @@ public class StartUpTests : IDisposable
 		Assert.Contains("account.Regist", Boot());
 		Assert.NotEqual(token, Work.token);
 		Assert.Equal(64, Work.token.Length);
+
+		// a save file cut short (the program stopped while writing it) is dropped: the next start registers anew
+		File.WriteAllBytes(file, File.ReadAllBytes(file).Take(16).ToArray());
+		Assert.Contains("account.Regist", Boot());
 	}
 }
