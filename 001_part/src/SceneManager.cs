@@ -21,6 +21,7 @@ public class SceneManager : MonoBehaviour
     public List<string> stackedScenes;
     
     Stack<string> m_stack = new Stack<string>();
+    bool m_isBackLoad;
 
     const string kDownloadScene = "Download";
     static string m_tmpNextSceneName;           //  次のnextSceneNameが確定するまでのtmp.
@@ -95,6 +96,7 @@ public class SceneManager : MonoBehaviour
 
         // Computed before the old scene is destroyed further down.
         var isSame = m_sceneObj && m_sceneObj.name == nextSceneName;
+        var isBack = m_isBackLoad;
 
         if( m_nextSceneName == nextSceneName ) {
             m_nextSceneName = string.Empty;
@@ -138,7 +140,7 @@ public class SceneManager : MonoBehaviour
         //  挿入済みシーンの場合
         if( stackedScenes.Contains(nextSceneName) && m_sceneObj ) {
             //  シーンスタックを積む
-            if( currentSceneName != kDownloadScene ) {
+            if( currentSceneName != kDownloadScene && !isBack ) {
                 m_stack.Push(m_sceneObj.name);
             }
         } else {
@@ -207,9 +209,11 @@ public class SceneManager : MonoBehaviour
             return;
         }
 
-        // Load pushes again when the target is a stacked scene.
+        // A load started from here does not push the scene being left.
         if(m_instance.m_stack.Count>0) {
+            m_instance.m_isBackLoad = true;
             Load(m_instance.m_stack.Pop());
+            m_instance.m_isBackLoad = false;
         }
     }
     
