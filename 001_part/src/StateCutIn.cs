@@ -89,6 +89,11 @@ public class StateCutIn : MonoBehaviour
             m_endCB = null;
         }
         m_type = cutinType;
+        CancelInvoke("Deactivate");
+        if (gameObject.activeSelf)
+        {
+            gameObject.SetActive(false);
+        }
         m_endCB = cb;
         gameObject.SetActive(true);
         
