@@ -3,8 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
-/// Base for the chat tabs. It is not marked Serializable itself; the derived tabs are.
+/// Base for the chat tabs. It is marked Serializable, as are the derived tabs.
 /// </summary>
+[System.Serializable]
 public class IChatTab
 {
     [SerializeField]
@@ -474,8 +475,8 @@ public class UIBattleChat : MonoBehaviour
 
     public void OpenFreeWord()
     {
-        SetTabFreeWord();
         gameObject.SetActive(true);
+        SetTabFreeWord();
     }
 
     public void OpenSentence()
