@@ -306,6 +306,7 @@ public class UIBattleEntryEquip : MonoBehaviour, IBattleBossList
                     // Uses the set picked when the button was pressed, captured in iSet, not
                     // whatever is current when the reply arrives.
                     Work.SetEquipDeck(Work.equipDecks[iSet].deckNo);
+                    m_iSet = iSet;
 
                     OnStandby();
                 }
