@@ -207,10 +207,10 @@ public class UIBattleEntryStanby : MonoBehaviour, IBattleBossList
 
     public virtual void Back()
     {
-        // Back is ignored until matching settles, so the first press while connected sends
+        // Back is ignored until matching settles or fails, so the first press while connected sends
         // LeaveUnitRoom and OnLeaveUnitRoom closes the screen. A second press, or a press while
         // disconnected, closes at once.
-        if (m_step == Step.MatchStandby || m_step == Step.Done)
+        if (m_step == Step.MatchStandby || m_step == Step.Done || m_step == Step.Failed)
         {
 			if (WebSocketManager.Instance.connected == true && m_leaveRoom == false)
 			{
