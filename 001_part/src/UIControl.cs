@@ -393,6 +393,9 @@ public class UIControl : MonoBehaviour
 		{
 			m_sealer				= other;
 			
+			if (other.m_hideList == null)
+				other.m_hideList	= new List<UIControl>();
+			
 			// Disabled directly, not through SetActive, so OnDisable runs its full bookkeeping.
 			gameObject.SetActive(false);
 			
