@@ -783,14 +783,14 @@ public class UIDeck : MonoBehaviour
 
     public UIGuide makeAttackUIGuide(string label, int point)
     {
-        UIGuide guide = UIGuide.Create("label", m_control, null);
+        UIGuide guide = UIGuide.Create(label, m_control, null);
         guide.transform.position = m_attackCard[point].transform.position;
         return guide;
     }
 
     public UIGuide makeEnchantUIGuide(string label, int point)
     {
-        UIGuide guide = UIGuide.Create("label", m_control, null);
+        UIGuide guide = UIGuide.Create(label, m_control, null);
         guide.transform.position = m_enchantCard[point].transform.position;
         return guide;
     }
