@@ -499,6 +499,9 @@ public class UIEquipEvolution : MonoBehaviour
 
 				delay += m_effectDelaySpan;
 			}
+			if( m_effectCount == 0 ) {
+				SetStep( Step.Flash );
+			}
 			break;
 		case Step.Flash:	//!<飛び切った直後			// 進化素材飛行終了
 			foreach( EvolutionItem item in m_itemThumbs ) {
