@@ -697,9 +697,9 @@ public class UIEquipReinforce : MonoBehaviour
 
                 data.btnCnt++;
                 data.afterCnt = data.beforeCnt - data.btnCnt * data.useRate;
-                // This uses > where UpdateLayoutAfterCount uses >=. The redraw after the loop sets
+                // This uses >= as UpdateLayoutAfterCount does. The redraw after the loop sets
                 // addable again.
-                data.addable = (data.afterCnt > data.useRate) && (!IsMaxOfAfterLv() || (IsMaxOfAfterLv() && m_typeDataList[Type.Pt].btnCnt != 0));
+                data.addable = (data.afterCnt >= data.useRate) && (!IsMaxOfAfterLv() || (IsMaxOfAfterLv() && m_typeDataList[Type.Pt].btnCnt != 0));
 
                 m_afterLv = m_equipBase.level;
                 foreach (Type t in m_typeDataList.Keys)
