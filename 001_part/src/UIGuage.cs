@@ -255,7 +255,7 @@ public class UIGuage : MonoBehaviour {
 		// The quad is centred on the origin; ratioLeft moves the left edge, e.g. width 100 with
 		// ratioLeft 0.25 gives left -25.
 		float left = map.width * -0.5f + map.width * ratioLeft + info.offsetX;
-		float right = left + map.width * ratio + info.offsetX;
+		float right = left + map.width * ratio;
 		float top = map.height * 0.5f;
 		m_vertices[index++] = new Vector3(left, top + info.offsetY, depth);
 		m_vertices[index++] = new Vector3(right, top + info.offsetY, depth);
