@@ -715,8 +715,8 @@ public class UIMenu : MonoBehaviour
                 m_chat.Open(null);
             }
         });
-        // This reads WebSocketManager.Instance without a null check, unlike Start and OnDestroy.
-        m_chatLayout.GotoAndPlayMovie("btn_chat", WebSocketManager.Instance.connected ? "on" : "off");
+        // This checks WebSocketManager.Instance for null, like Start and OnDestroy.
+        m_chatLayout.GotoAndPlayMovie("btn_chat", (WebSocketManager.Instance != null && WebSocketManager.Instance.connected) ? "on" : "off");
     }
 
     void OnSocketConnected()
