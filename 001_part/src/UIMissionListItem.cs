@@ -72,6 +72,8 @@ public class UIMissionListItem : UIListItem {
 			m_layoutCounter.gameObject.SetActive(false);
 		}
 		
+		m_itemThumb.gameObject.SetActive(false);
+		m_equipThumb.gameObject.SetActive(false);
 		if(m_mission.item1Type == 1)
 		{
 			if(m_mission.item1ID != 0)
