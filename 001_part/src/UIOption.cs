@@ -142,8 +142,7 @@ public class UIOption : MonoBehaviour
         m_layout.AddButtonReleaseHandler("in_hit_btn_drawing_level03", () => { SetDrawLevel(DRAW_LEVEL.GetDrawLevelParam(DrawLevel.HIGH)); });
         m_layout.AddButtonReleaseHandler("in_hit_btn_drawing_level04", () => { SetDrawLevel(DRAW_LEVEL.GetDrawLevelParam(DrawLevel.MAX)); });
 
-        // The sound manager may be absent; Update checks for null, but OnDisable uses it without a
-        // check.
+        // The sound manager may be absent; Update and OnDisable check for null.
         m_soundMgr = SingletonMonoBehaviour<SoundManager>.Exists() ? SingletonMonoBehaviour<SoundManager>.Instance : null;
 
         // This must come last: SetMode runs the exit step of the current mode, and on the first
@@ -169,8 +168,10 @@ public class UIOption : MonoBehaviour
     {
         // Restores the saved volumes so a preview from dragging a slider does not outlive the
         // screen unless Save stored it first.
-        m_soundMgr.Bgm.Volume = Work.option.bgmVolume;
-        m_soundMgr.Se.Volume = Work.option.seVolume;
+        if (m_soundMgr != null) {
+            m_soundMgr.Bgm.Volume = Work.option.bgmVolume;
+            m_soundMgr.Se.Volume = Work.option.seVolume;
+        }
         m_bgm.MovePercentRatio(Work.option.bgmVolume);
         m_se.MovePercentRatio(Work.option.seVolume);
     }
