@@ -261,6 +261,7 @@ public partial class UIPresent : MonoBehaviour
 	{
 		if(result == null || error != null)
 		{
+			m_selected.Clear();
 			return;
 		}
 		Work.Import(result);
