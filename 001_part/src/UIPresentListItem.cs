@@ -75,6 +75,10 @@ public class UIPresentListItem : UIListItem
 		{
 			m_layout.GotoAndPlayMovie("_root.present_item.btn_get_base", "off", false);
 		}
+		else
+		{
+			m_layout.GotoAndPlayMovie("_root.present_item.btn_get_base", "on", false);
+		}
 
 		// Equipment comes before items; with neither set, both thumbnails keep their earlier
 		// state.
