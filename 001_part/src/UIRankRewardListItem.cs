@@ -112,6 +112,7 @@ public class UIRankRewardListItem : UIListItem
         }
 
         // アイテム個数
+        m_counterArr[i].gameObject.SetActive(true);
         m_counterArr[i].SetNumberMovie("_root.material_have_counter", data.num > 0 ? data.num : 1);
       }
       else
@@ -122,8 +123,7 @@ public class UIRankRewardListItem : UIListItem
         m_equipThumbArr[i].gameObject.SetActive(false);
         m_itemThumbArr[i].gameObject.SetActive(false);
 
-        // Counters are hidden for empty slots but never reactivated for filled ones, so a reused
-        // row can keep a counter hidden.
+        // Counters are hidden for empty slots and reactivated for filled ones.
         m_counterArr[i].gameObject.SetActive(false);
       }
     }
