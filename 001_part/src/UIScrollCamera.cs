@@ -76,6 +76,7 @@ public class UIScrollCamera : MonoBehaviour {
 				Destroy( m_renderTex );
 			}
 			m_renderTex = null;
+			m_snatched = false;
 		}
 	}
 
