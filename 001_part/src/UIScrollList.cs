@@ -1418,6 +1418,10 @@ public class UIScrollList : MonoBehaviour, IEnumerable, IEnumerable<UIListItem>
 			{
 				if(item)
 				{
+					foreach (UIScrollList scroll in item.GetComponentsInChildren<UIScrollList>())
+					{
+						m_childScroll.Remove(scroll);
+					}
 					UnityEngine.Object.Destroy(item.gameObject);
 				}
 			}
@@ -1527,7 +1531,7 @@ public class UIScrollList : MonoBehaviour, IEnumerable, IEnumerable<UIListItem>
 					break;
 				case Orientation.InvHorizontal:
 					// Calculate item position
-					x = m_contentExtents + m_viewableArea.x * 0.5f + item.width;
+					x = m_viewableArea.x * 0.5f - m_contentExtents - item.width;
 
 					// Calculate item vertical position
 					switch (m_alignment)
