@@ -52,7 +52,7 @@ public class UITips : MonoBehaviour
         // bClear forces closing and resets the count regardless of outstanding opens.
         if (s_refCounter <= 0 || bClear)
         {
-            if (bClear)
+            if (bClear || s_refCounter < 0)
             {
                 s_refCounter = 0;
             }
