@@ -35,17 +35,19 @@ public static class UserBank
 	/// </summary>
 	public static MemberData Get(int userID)
 	{
-		Cache cache;
-		if (!m_cache.TryGetValue(userID, out cache)) {
-			// The bank never holds a second object for the signed-in user: if "me" is set and
-			// matches, that instance is stored and returned.
-			MemberData memberData = (me != null && me.userID == userID) ? me : (new MemberData(userID));
-			cache = new Cache(userID, memberData);
-			m_cache[userID] = cache;
+		lock (m_cache) {
+			Cache cache;
+			if (!m_cache.TryGetValue(userID, out cache)) {
+				// The bank never holds a second object for the signed-in user: if "me" is set and
+				// matches, that instance is stored and returned.
+				MemberData memberData = (me != null && me.userID == userID) ? me : (new MemberData(userID));
+				cache = new Cache(userID, memberData);
+				m_cache[userID] = cache;
+			}
+			
+			cache.Ref();
+			return cache.data;
 		}
-		
-		cache.Ref();
-		return cache.data;
 	}
 	
 	/// <summary>
@@ -55,16 +57,18 @@ public static class UserBank
 	public static MemberData Get(CommandResult param)
 	{
 		int userID = param.GetInt("user_id", 0);
-		Cache cache;
-		if (!m_cache.TryGetValue(userID, out cache)) {
-			MemberData memberData = (me != null && me.userID == userID) ? me : (new MemberData(userID));
-			cache = new Cache(userID, memberData);
-			m_cache[userID] = cache;
-		}
+		lock (m_cache) {
+			Cache cache;
+			if (!m_cache.TryGetValue(userID, out cache)) {
+				MemberData memberData = (me != null && me.userID == userID) ? me : (new MemberData(userID));
+				cache = new Cache(userID, memberData);
+				m_cache[userID] = cache;
+			}
 
-		cache.data.Import(param);
-		cache.Ref();
-		return cache.data;
+			cache.data.Import(param);
+			cache.Ref();
+			return cache.data;
+		}
 	}
 	
 	/// <summary>
@@ -73,16 +77,18 @@ public static class UserBank
 	/// </summary>
 	public static MemberData Get(MemberData data)
 	{
-		Cache cache;
-		if (!m_cache.TryGetValue(data.userID, out cache)) {
-			cache = new Cache(data.userID, data);
-			m_cache[data.userID] = cache;
-		} else if (cache.data != data) {
-			Debug.LogWarning("UserBank: other data register");
+		lock (m_cache) {
+			Cache cache;
+			if (!m_cache.TryGetValue(data.userID, out cache)) {
+				cache = new Cache(data.userID, data);
+				m_cache[data.userID] = cache;
+			} else if (cache.data != data) {
+				Debug.LogWarning("UserBank: other data register");
+			}
+			
+			cache.Ref();
+			return cache.data;
 		}
-		
-		cache.Ref();
-		return cache.data;
 	}
 	
 	/// <summary>
@@ -91,11 +97,13 @@ public static class UserBank
 	/// </summary>
 	public static void Release(MemberData memberData)
 	{
-		Cache cache = null;
-		if (m_cache.TryGetValue(memberData.userID, out cache)) {
-			cache.Unref();
-			if (cache.RefCount() <= 0) {
-				m_cache.Remove(memberData.userID);
+		lock (m_cache) {
+			Cache cache = null;
+			if (m_cache.TryGetValue(memberData.userID, out cache)) {
+				cache.Unref();
+				if (cache.RefCount() <= 0) {
+					m_cache.Remove(memberData.userID);
+				}
 			}
 		}
 	}
@@ -111,15 +119,17 @@ public static class UserBank
 		}
 	}
 
-	public static int Count { get { return m_cache.Count; } }
+	public static int Count { get { lock (m_cache) { return m_cache.Count; } } }
 
 	/// <summary>
 	/// Hands each cached profile to func together with its current reference count.
 	/// </summary>
 	public static void Inspect(Action<MemberData, int> func)
 	{
-		foreach (var i in m_cache.Values) {
-			func(i.data, i.RefCount());
+		lock (m_cache) {
+			foreach (var i in m_cache.Values) {
+				func(i.data, i.RefCount());
+			}
 		}
 	}
 }
@@ -245,8 +255,8 @@ public class FriendList : IEnumerable<MemberData>
 	}
 
 	/// <summary>
-	/// The finalizer releases bank references, so it runs on the GC finalizer thread while UserBank
-	/// is an unsynchronised Dictionary.
+	/// The finalizer releases bank references, so it runs on the GC finalizer thread; UserBank
+	/// locks its Dictionary for every access.
 	/// </summary>
 	~FriendList()
 	{
