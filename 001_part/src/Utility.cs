@@ -699,11 +699,16 @@ public static class Utility
 			CryptoStream csDecrypt = new CryptoStream(msDecrypt, ictD, CryptoStreamMode.Read);
 			UTF8Encoding encoding = new UTF8Encoding();
 			// The buffer is as long as the ciphertext, so after PKCS7 padding is removed the rest
-			// stays zero bytes. Those bytes decode to trailing NUL characters in the returned
+			// stays zero bytes. Only the bytes actually read are decoded into the returned
 			// string.
 			byte[] xs = new byte[dataBytes.Length - IV.Length];
-			csDecrypt.Read(xs, 0, xs.Length);
-			return encoding.GetString(xs);
+			int readLength = 0;
+			int readCount;
+			while ((readCount = csDecrypt.Read(xs, readLength, xs.Length - readLength)) > 0)
+			{
+				readLength += readCount;
+			}
+			return encoding.GetString(xs, 0, readLength);
 		}
 		catch {
 			return string.Empty;
