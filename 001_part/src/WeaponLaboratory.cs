@@ -124,10 +124,9 @@ public class WeaponLaboratory : MonoBehaviour
         m_camHeight = diff.y;
         diff.y = 0f;
         m_camRange = diff.magnitude;
-        // Vector3.Angle is unsigned (0 to 180), so cameras to the left and right of the look-at
-        // point give the same base angle; 180 is added so GetPoint's -cos term returns to the
-        // original side.
-        m_camAngle = Vector3.Angle(Vector3.forward, diff) + 180;
+        // The signed base angle keeps cameras to the left and right of the look-at point apart,
+        // and matches GetPoint's sin and -cos terms so the orbit starts at the original position.
+        m_camAngle = Mathf.Atan2(diff.x, -diff.z) * Mathf.Rad2Deg;
 
         // カメラの初期位置
         m_cameraTime = m_camDuration * 0.5f;
