@@ -39,7 +39,7 @@ public class WebSocketClient : MonoBehaviour
         // OnEnable instead.
         if (m_state == State.Default)
         {
-            StartCoroutine(Connect());
+            StartConnect();
         }
     }
 
@@ -50,7 +50,7 @@ public class WebSocketClient : MonoBehaviour
         // here.
         if (m_state == State.Setup)
         {
-            StartCoroutine(Connect());
+            StartConnect();
         }
     }
 
@@ -62,6 +62,12 @@ public class WebSocketClient : MonoBehaviour
             WebSocketManager.Instance.RemoveSubscribeCallback(m_topic, OnReceive);
         }
         m_callback = null;
+    }
+
+    private void StartConnect()
+    {
+        StopCoroutine("Connect");
+        StartCoroutine("Connect");
     }
 
     private IEnumerator Connect()
@@ -103,7 +109,7 @@ public class WebSocketClient : MonoBehaviour
             // StartCoroutine fails on an inactive object; OnEnable picks up the Setup state later.
             if (gameObject.activeInHierarchy && this.enabled)
             {
-                StartCoroutine(Connect());
+                StartConnect();
             }
         }
     }
