@@ -106,7 +106,7 @@ public class WebSocketManager : MonoBehaviour, IWampListener
         {
             // Callback is skipped once the owner Unity object is destroyed, and fires at most once
             // because it is cleared after.
-            if (m_isDone && m_owner != null && m_callback != null)
+            if (m_isDone && (ReferenceEquals(m_owner, null) || m_owner != null) && m_callback != null)
             {
                 m_callback(m_result, m_error);
                 m_callback = null;
@@ -385,9 +385,12 @@ public class WebSocketManager : MonoBehaviour, IWampListener
     // WAMP event method
     public void OnCallError(string callID, string errorID, string errorDesc, string errorDetails)
     {
-        // Any call error, not only sign-in, moves the manager to Error, after which Update does
+        // Only a sign-in call error moves the manager to Error, after which Update does
         // nothing more for connecting.
-        SetState(State.Error);
+        if (m_state == State.WaitSignIn && callID == m_signInCallID)
+        {
+            SetState(State.Error);
+        }
         Debug.LogWarning(string.Format("CallID:{0} ErrorID:{1} ErrorDesc:{2} ErrorDetails:{3}", callID, errorID, errorDesc, errorDetails));
     }
 
@@ -437,6 +440,10 @@ public class WebSocketManager : MonoBehaviour, IWampListener
     // Disconnect WebSocket
     public void Disconnect()
     {
+        if (!connected && m_state != State.WaitDisconnect)
+        {
+            m_rpcList.ForEach((RPCObject rpc) => rpc.Cancel());
+        }
         SetState(State.WaitDisconnect);
     }
 
@@ -590,7 +597,7 @@ public class WebSocketManager : MonoBehaviour, IWampListener
         // Runs at once if connected, else waits for the next successful sign-in.
         AddConnectedCallback(() =>
         {
-            if (m_wampRPC == null)
+            if (m_wampRPC == null || rpc.isDone)
             {
                 rpc.Cancel();
                 return;
