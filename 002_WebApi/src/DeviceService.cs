@@ -40,6 +40,7 @@ public class DeviceService : MonoBehaviour
 	{
 		if (m_plugin != null) {
 			m_plugin.Dispose();
+			m_plugin = null;
 		}
 	}
 
