@@ -20,8 +20,11 @@ public class FoxAnalyticsSession: MonoBehaviour
 	void OnApplicationPause(bool pause)
 	{
 		// Only on resume, since Awake already sends the session start at launch.
-		if (!pause) {
+		if (!pause && wasPaused) {
 			FoxPlugin.sendStartSession ();
 		}
+		wasPaused = pause;
 	}
+
+	private bool wasPaused;
 }
