@@ -410,6 +410,14 @@ namespace Garvetra.WT.WebApi
                 {
                     state.CallBack(hrsp.StatusCode, null, state.Tag, e);
                 }
+                else if (e.Status == WebExceptionStatus.RequestCanceled)
+                {
+                    // The timeout coroutine reports the aborted request.
+                }
+                else if (state != null && state.CallBack != null)
+                {
+                    state.CallBack(default(HttpStatusCode?), null, state.Tag, e);
+                }
                 else
                 {
                     throw new WTException(WTResultCodes.REQUEST_ERROR, "リクエスト処理中に例外が発生しました。(CODE:114)", e);
@@ -489,6 +497,14 @@ namespace Garvetra.WT.WebApi
                     if (hrsp != null && state != null)
                     {
                         state.CallBack(hrsp.StatusCode, null, state.Tag, e);
+                    }
+                    else if (e.Status == WebExceptionStatus.RequestCanceled)
+                    {
+                        // The timeout coroutine reports the aborted request.
+                    }
+                    else if (state != null && state.CallBack != null)
+                    {
+                        state.CallBack(default(HttpStatusCode?), null, state.Tag, e);
                     }
                     else
                     {
