@@ -25,6 +25,7 @@ namespace Garvetra.WT.WebApi
 		private HttpWebRequest m_webRequest;
 		private WWW m_wwwRequest;
 		private WTAbortCallback m_abortCallback;
+		private bool m_isRunning;
 		#endregion
 
 		#region Properties
@@ -123,11 +124,12 @@ namespace Garvetra.WT.WebApi
 		{
 			// One command object runs one async request at a time; a second call is logged and
 			// dropped.
-			if (m_webRequest != null || m_wwwRequest != null)
+			if (m_isRunning || m_webRequest != null || m_wwwRequest != null)
 			{
 				Debug.LogError("WTCommand already running.");
 				return;
 			}
+			m_isRunning = true;
 
 			// Cleared so Abort cannot reach the callback of an earlier request before the new one
 			// registers its own.
@@ -157,6 +159,7 @@ namespace Garvetra.WT.WebApi
 			// Cleared first so the command can be run again, even if the code below throws.
 			m_webRequest = null;
 			m_wwwRequest = null;
+			m_isRunning = false;
 
 
 			WTExecuteState state = tag as WTExecuteState;
