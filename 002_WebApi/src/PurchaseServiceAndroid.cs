@@ -60,9 +60,10 @@ public class PurchaseServiceAndroid : MonoBehaviour, IPurchaseServiceNative
         
         if( m_callback != null )
         {
-            // Cleared after the call so one plugin reply fires the callback only once.
-            m_callback( res );
+            // Cleared before the call so one plugin reply fires the callback only once.
+            var callback = m_callback;
             m_callback = null;
+            callback( res );
         }
     }
 
