@@ -353,12 +353,12 @@ public class BattleStatePlayerChanceWait : BattleStateMachine
 
                 Debug.Log(stack.mCommandName);
 
-                // Returns without removing the entry, so it stays at the same place in the queue
-                // and is met again on the next frame.
+                // A reply without data is dropped and processing moves on to the next entry.
                 if (stack.mCommandResultData == null)
                 {
                     Debug.LogWarning("CommandResultNoData");
-                    return;
+                    Work.commandStackList.Remove(stack);
+                    continue;
                 }
 
                 switch (stack.mCommandName)
@@ -573,11 +573,12 @@ public class BattleStatePlayerWait : BattleStateMachine
 
                 Debug.Log(stack.mCommandName);
 
-                // Returns and leaves the entry queued, so it is looked at again on the next frame.
+                // A reply without data is dropped and processing moves on to the next entry.
                 if (stack.mCommandResultData == null)
                 {
                     Debug.LogWarning("CommandResultNoData");
-                    return;
+                    Work.commandStackList.Remove(stack);
+                    continue;
                 }
 
                 switch (stack.mCommandName)
@@ -711,7 +712,8 @@ public class BattleStateReConnect : BattleStateMachine
                 if (stack.mCommandResultData == null)
                 {
                     Debug.LogWarning("CommandResultNoData");
-                    return;
+                    Work.commandStackList.Remove(stack);
+                    continue;
                 }
 
                 switch (stack.mCommandName)
@@ -1048,11 +1050,12 @@ public class BattleStateStart : BattleStateMachine
 
                 Debug.Log(stack.mCommandName);
 
-                // Returns and leaves the entry queued, so it is looked at again on the next frame.
+                // A reply without data is dropped and processing moves on to the next entry.
                 if (stack.mCommandResultData == null)
                 {
                     Debug.LogWarning("CommandResultNoData");
-                    return;
+                    Work.commandStackList.Remove(stack);
+                    continue;
                 }
 
                 switch (stack.mCommandName)
@@ -1128,11 +1131,12 @@ public class BattleStateSyncTurn : BattleStateMachine
 
                 Debug.Log(stack.mCommandName);
 
-                // Returns and leaves the entry queued, so it is looked at again on the next frame.
+                // A reply without data is dropped and processing moves on to the next entry.
                 if (stack.mCommandResultData == null)
                 {
                     Debug.LogWarning("CommandResultNoData");
-                    return;
+                    Work.commandStackList.Remove(stack);
+                    continue;
                 }
 
                 switch (stack.mCommandName)
@@ -1208,11 +1212,12 @@ public class BattleStateWin : BattleStateMachine
 
                 Debug.Log(stack.mCommandName);
 
-                // Returns and leaves the entry queued, so it is looked at again on the next frame.
+                // A reply without data is dropped and processing moves on to the next entry.
                 if (stack.mCommandResultData == null)
                 {
                     Debug.LogWarning("CommandResultNoData");
-                    return;
+                    Work.commandStackList.Remove(stack);
+                    continue;
                 }
 
                 switch (stack.mCommandName)

@@ -29,8 +29,7 @@ public class BattleStatePlayer : BattleStateMachine
             for (int i = Work.commandStackList.Count - 1; i >= 0; i--) {
                 var info = Work.commandStackList [i];
                 Debug.Log (info.mCommandName);
-                // Unlike the other phases, a reply without data is dropped here and processing
-                // continues.
+                // As in the other phases, a reply without data is dropped and processing continues.
                 if (info.mCommandResultData == null) {
                     Debug.LogWarning ("CommandResultNoData");
                     Work.commandStackList.Remove (info);

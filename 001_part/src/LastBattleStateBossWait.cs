@@ -20,7 +20,8 @@ public class LastBattleStateBossWait : BattleStateMachine
 				Debug.Log (info.mCommandName);
 				if (info.mCommandResultData == null) {
 					Debug.LogWarning ("CommandResultNoData");
-					return;
+					Work.commandStackList.Remove (info);
+					continue;
 				}
 
 				switch (info.mCommandName) {
@@ -35,6 +36,7 @@ public class LastBattleStateBossWait : BattleStateMachine
 				case "boss_battle.GetBossAction":
 					Work.battleData.ImportStatus (info.mCommandResultData.GetChild ("battle"));
 					if (Work.battleData.vd_state == 2) {
+						Work.commandStackList.Remove (info);
 						enabled = false;
 						BattleState.Instance.lastBattleStateWin.enabled = true;
 						return;

@@ -17,7 +17,8 @@ public class LastBattleStatePlayerWait : BattleStateMachine
 				Debug.Log (info.mCommandName);
 				if (info.mCommandResultData == null) {
 					Debug.LogWarning ("CommandResultNoData");
-					return;
+					Work.commandStackList.Remove (info);
+					continue;
 				}
 
 				switch (info.mCommandName) {

@@ -20,7 +20,8 @@ public class LastBattleStateSyncTurn : BattleStateMachine
 				Debug.Log (info.mCommandName);
 				if (info.mCommandResultData == null) {
 					Debug.LogWarning ("CommandResultNoData");
-					return;
+					Work.commandStackList.Remove (info);
+					continue;
 				}
 
 				// The turn-sync flag comes as the reply or as another player's broadcast.
