@@ -129,6 +129,7 @@ public class BattleCameraCommandController : BattleCameraController
 				{
 					callPutEndAction();
 				}
+				MoveTime = backMoveSec;
 				m_commandCameraState = State.PutOut;
 			}
 			break;
