@@ -116,6 +116,7 @@ public class PushNotification : MonoBehaviour
         if (m_plugin != null)
         {
             m_plugin.Dispose();
+            m_plugin = null;
         }
     }
 
