@@ -39,6 +39,9 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
     /// </summary>
     private bool m_bCloseTips = false;
 
+    // Set while the application is paused, so that only a resume starts a new session.
+    private bool m_paused = false;
+
     // 初回のアプリケーション起動から設定された状態かどうか。
     public bool isBoot { get; protected set; }
     // アプリケーション起動直後に必要な処理が終わったかどうか
@@ -235,17 +238,18 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
         Work.OnApplicationPause(pause);
 
         // On resume only, both SDKs are told a new session has started.
-        if (!pause)
+        if (!pause && m_paused)
         {
             UnityApplilink.Resume();
         }
 
-        if (!pause)
+        if (!pause && m_paused)
         {
             // Fox起動通知を出す
             FoxPlugin.sendStartSession();
           
         }
+        m_paused = pause;
     }
 
     private void Update()
