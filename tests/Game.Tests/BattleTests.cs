@@ -12,7 +12,7 @@ using UnityEngine;
 using Xunit;
 using Xunit.Abstractions;
 
-// Jobs 9-11: the battle, the final battle and the results, entered through the room screen's own calls.
+// The battle, the final battle and the results, entered through the room screen's own calls.
 public class BattleTests : IDisposable
 {
 	readonly GameServer.Server m_server = GameServer.Server.Start();
@@ -96,7 +96,7 @@ public class BattleTests : IDisposable
 		Assert.True(Host.RunUntilScene("MainMenu", 600));
 	}
 
-	// Issue 19 and job 9: the room made and started through UIBattleEntryStanby's calls; a command of
+	// The room made and started through UIBattleEntryStanby's calls; a command of
 	// BattleComController answered into the state machine; the battle won, its results shown, home refreshed.
 	[Fact]
 	public void BattleFromTheRoomToAWinTheResultsAndHome()
@@ -123,7 +123,7 @@ public class BattleTests : IDisposable
 		lock (m_server.Store.Lock) Assert.Equal(I(m_server.Store.User["exp"]), Work.userData.exp);
 	}
 
-	// Job 10: the final battle (boss kind LAST, scene LastBattle) with its own states, won to the results and home.
+	// The final battle (boss kind LAST, scene LastBattle) with its own states, won to the results and home.
 	[Fact]
 	public void FinalBattleWonToTheResults()
 	{
@@ -136,7 +136,7 @@ public class BattleTests : IDisposable
 		ResultsToHome();
 	}
 
-	// Job 11: the results of a win the server ranked SS (result_rank 8): the score, the experience with its level-up
+	// The results of a win the server ranked SS (result_rank 8): the score, the experience with its level-up
 	// and stamina popups, the rank's rewards, the ranking; what they gave shows at home.
 	[Fact]
 	public void ResultsShowTheRankRewardsAndTheLevelUp()
@@ -154,7 +154,7 @@ public class BattleTests : IDisposable
 		Assert.Equal(stones + 10, Work.userData.ruby);
 	}
 
-	// Job 9, a loss: the boss's attack takes the only player down (battle_status 3). No client state shows a
+	// A loss: the boss's attack takes the only player down (battle_status 3). No client state shows a
 	// loss: at his next turn the dead player is offered a revive; declined and confirmed, he retires home.
 	[Fact]
 	public void BattleLostToTheBossEndsInRetireHome()

@@ -6,7 +6,7 @@ using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
-// Jobs 2-4 from the start (StartUp): data download, master data and defines, maintenance and error replies; and the
+// From the start (StartUp): data download, master data and defines, maintenance and error replies; and the
 // rules of the machinery under every job (command error branches, lock, back key, input, importers).
 public class BootTests : IDisposable
 {

@@ -7,9 +7,8 @@ using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
-// Jobs 12-16 and 28 (decks, detail and favourite, reinforce, evolution, avatar setting, weapon laboratory) and the
-// test of issue 7 (the avatar a deck's style describes is what AvatarBase builds), from the home screen against the
-// server stand-in; then the rules they rest on.
+// Decks, detail and favourite, reinforce, evolution, avatar setting, weapon laboratory, and the avatar a deck's style
+// describes being what AvatarBase builds, from the home screen against the server stand-in; then the rules they rest on.
 public class EquipTests : IDisposable
 {
 	readonly GameServer.Server m_server = GameServer.Server.Start();
@@ -130,7 +129,7 @@ public class EquipTests : IDisposable
 		Idle();
 	}
 
-	// ---- job 12: equipment and decks ----
+	// ---- equipment and decks ----
 
 	[Fact]
 	public void DeckTakesAPieceIsRenamedAndChosen()
@@ -177,7 +176,7 @@ public class EquipTests : IDisposable
 		Assert.Equal(5, Number(One<UIItemDetail>().GetComponentInChildren<LWFObjectEx>(), "_root.item_have_counter"));
 	}
 
-	// ---- job 13: detail and favourite ----
+	// ---- detail and favourite ----
 
 	[Fact]
 	public void DetailShowsThePieceAndKeepsTheFavourite()
@@ -199,7 +198,7 @@ public class EquipTests : IDisposable
 		Assert.Empty(All<UIEquipDetail>());
 	}
 
-	// ---- job 14: reinforce ----
+	// ---- reinforce ----
 
 	[Fact]
 	public void ReinforceRaisesTheLevelWithPointsAndStones()
@@ -247,7 +246,7 @@ public class EquipTests : IDisposable
 		Assert.Equal(points - 260, Work.userData.reainforcePt);
 	}
 
-	// ---- job 15: evolution ----
+	// ---- evolution ----
 
 	[Fact]
 	public void EvolutionAwakesAPieceAtItsLevelCap()
@@ -272,7 +271,7 @@ public class EquipTests : IDisposable
 		Assert.Equal(60, Work.GetEquip(3).levelMax);
 	}
 
-	// ---- job 16 and issue 7: avatar setting, the home avatar follows ----
+	// ---- avatar setting, the home avatar follows ----
 
 	[Fact]
 	public void AvatarSettingDressesTheDeckAndTheHomeAvatarFollows()
@@ -308,7 +307,7 @@ public class EquipTests : IDisposable
 		Assert.DoesNotContain(m_log, l => l.Contains("motion not found"));
 	}
 
-	// ---- job 28: weapon laboratory ----
+	// ---- weapon laboratory ----
 
 	static LWFObjectEx Row(string weaponName) { return All<UIListItem>().Select(i => i.GetComponent<LWFObjectEx>()).First(l => l != null && l.GetText("txt_weapon_name") == weaponName); }
 

@@ -5,7 +5,7 @@ using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
-// Jobs 5, 6, 24, 25, 26, 33: the home screen, the login and follower bonus, presents, missions, titles, information, web
+// The home screen, the login and follower bonus, presents, missions, titles, information, web
 // pages, help and tips; from the start against the server stand-in.
 public class HomeTests : IDisposable
 {
@@ -66,7 +66,7 @@ public class HomeTests : IDisposable
 	/// <summary>Taps the button of that object (a list row, where every row has the same buttons).</summary>
 	static void Tap(Component within, string button) { Settle(); Assert.True(LWFObject.Touch(button, within.gameObject), button); Host.RunFrames(3); }
 
-	// Job 5: the home screen shows the my page the sign-in asked for (daily mission, counters, banners), the header and,
+	// The home screen shows the my page the sign-in asked for (daily mission, counters, banners), the header and,
 	// from the header's alert button, the rooms of friends; a banner opens its link; after a battle ("mypage.all") the
 	// my page is read again.
 	[Fact]
@@ -98,7 +98,7 @@ public class HomeTests : IDisposable
 		Assert.True(Host.RunUntil(() => m_server.Received.Count(c => c == "mypage.GetMyPage") == 2, 300));
 	}
 
-	// Job 5, the unfinished battle: the program ended during a battle; at the next start the home asks whether to go
+	// The unfinished battle: the program ended during a battle; at the next start the home asks whether to go
 	// back: yes reads the battle over HTTP (boss_battle.GetStartStatus) from the room the server kept and goes into it
 	// (with the tips of the skill cards); no gives it up (boss_battle.Retire) and the next start asks no more.
 	[Fact]
@@ -136,7 +136,7 @@ public class HomeTests : IDisposable
 		Assert.False(asked());
 	}
 
-	// Job 6: after the sign-in the home reads the whole my page; its bonuses open one after another in the order of
+	// After the sign-in the home reads the whole my page; its bonuses open one after another in the order of
 	// CheckOpenBonus: the login bonus (a page a bonus), the follower bonus, the navi skit of the new stage, then the
 	// information page. The rewards are the player's at once (header stones, the new piece).
 	[Fact]
@@ -174,7 +174,7 @@ public class HomeTests : IDisposable
 		return ((LWFNumber)ruby.GetValue(Find<HomeHeader>())).num;
 	}
 
-	// Job 24: the present box from the home's menu lists the stand-in's presents; one received is the player's at once
+	// The present box from the home's menu lists the stand-in's presents; one received is the player's at once
 	// (stones in the header), receive-all takes the rest; the next list and the home's counter show what is left.
 	[Fact]
 	public void PresentsAreReceivedOneAndAll()
@@ -245,7 +245,7 @@ public class HomeTests : IDisposable
 		Assert.True(Host.RunUntil(() => m_server.Requests("present.RecevePresent").Length == 2, 300));
 	}
 
-	// Job 25: the missions from the home's mission button: the cleared missions and the next one to do; a cleared one's
+	// The missions from the home's mission button: the cleared missions and the next one to do; a cleared one's
 	// reward is received (a message names it, the row moves to the received list, the reward waits in the present box),
 	// one not cleared sends nothing; the home's counter follows.
 	[Fact]
@@ -275,7 +275,7 @@ public class HomeTests : IDisposable
 		Assert.True(Host.RunUntil(() => Texts<UIMissionListItem>("txt_content").SequenceEqual(new[] { "初めての討伐", "装備を集めよう", "はじめの一歩" }), 100));
 	}
 
-	// Job 26: the titles from the home's menu: a row a kind of title with the count of each; seeing them clears the
+	// The titles from the home's menu: a row a kind of title with the count of each; seeing them clears the
 	// new-title badge of the menu.
 	[Fact]
 	public void TitlesAreListedByKind()
@@ -291,7 +291,7 @@ public class HomeTests : IDisposable
 		Assert.Equal(0, Work.homeInfo.recordCounter.menu);
 	}
 
-	// Job 33: the information list from the home's menu (info.GetMdsList) with a notice's message in a popup; the help
+	// The information list from the home's menu (info.GetMdsList) with a notice's message in a popup; the help
 	// index of Resources/Help (a head opens its sub-list, a body its article, a web page opens with the session); the
 	// home's web page follows a scene:// link to that screen (LinkManager: a prefab, else a scene).
 	[Fact]

@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 27, 29-35, 37: ranking, options, take-over, push settings, serial codes, skits, the first run (tutorial),
+// Ranking, options, take-over, push settings, serial codes, skits, the first run (tutorial),
 // developer tools; from the start against the server stand-in.
 public class MiscTests : IDisposable
 {
@@ -83,7 +83,7 @@ public class MiscTests : IDisposable
 		Host.RunFrames(15);
 	}
 
-	// Job 27: the point ranking from the home screen centred on the player, the damage ranking, the top of the ranking, its rewards.
+	// The point ranking from the home screen centred on the player, the damage ranking, the top of the ranking, its rewards.
 	[Fact]
 	public void RankingShowsPointAndDamageRankingsAndRewards()
 	{
@@ -123,7 +123,7 @@ public class MiscTests : IDisposable
 		Assert.True(Host.RunUntil(() => Find<UIRanking>() == null, 60));
 	}
 
-	// Job 29: sound volumes and draw level saved and applied on the next start; a password for the account set (its error shown).
+	// Sound volumes and draw level saved and applied on the next start; a password for the account set (its error shown).
 	[Fact]
 	public void OptionSavesSoundAndDrawLevelAndSetsThePassword()
 	{
@@ -155,7 +155,7 @@ public class MiscTests : IDisposable
 		Assert.Equal(DRAW_LEVEL.GetDrawLevelParam(DrawLevel.LOW), Work.option.graphicLevel);
 	}
 
-	// Job 34 (issues 9, 24): a new player is sent to the tutorial: the opening skit, the name entry (tutorial.CreateUser), the tutorial
+	// A new player is sent to the tutorial: the opening skit, the name entry (tutorial.CreateUser), the tutorial
 	// battle played as the player plays it, whose skits move the steps on at each turn (1101, 1102), at the reward (1103) and to its
 	// end (1104, the tutorial home screen; the result then closed by the scene change sends 1302); each step is sent to the server and saved.
 	[Fact]
@@ -196,7 +196,7 @@ public class MiscTests : IDisposable
 
 	static string Label(Component o, string movie) { return Field<string>(Field<LWFObjectEx>(o, "m_layout").lwf[movie], "m_label"); }
 
-	// Job 31: the push settings show the server's flags; two switched and decided are sent and shown the next time.
+	// The push settings show the server's flags; two switched and decided are sent and shown the next time.
 	[Fact]
 	public void PushSettingSendsTheSwitchedFlags()
 	{
@@ -215,7 +215,7 @@ public class MiscTests : IDisposable
 		Assert.Single(m_server.Requests("user.SetPushStatus"));
 	}
 
-	// Job 32: the open campaigns listed; a code entered is sent and its reward goes to the presents; a wrong code shows the tries left.
+	// The open campaigns listed; a code entered is sent and its reward goes to the presents; a wrong code shows the tries left.
 	[Fact]
 	public void SerialCodeIsSentAndAWrongCodeShowsTheTriesLeft()
 	{
@@ -250,7 +250,7 @@ public class MiscTests : IDisposable
 		Host.Type(new string('\b', 12) + text);
 	}
 
-	// Job 30: a password set for the account, then the take-over with the player id and a wrong password (its error shown)
+	// A password set for the account, then the take-over with the player id and a wrong password (its error shown)
 	// and the right one: the account's new token signs in from the title.
 	[Fact]
 	public void TakeOverSignsInWithTheTransferredAccount()
@@ -289,7 +289,7 @@ public class MiscTests : IDisposable
 		Assert.Equal(Work.token, (string)m_server.Requests("account.SignIn").Last()["params"]["token"]);
 	}
 
-	// Job 35: the home's skit for a new stage (label open_stage<id> from the server) played to its end: a character shown,
+	// The home's skit for a new stage (label open_stage<id> from the server) played to its end: a character shown,
 	// music, text typed (a coloured part whole), a sound, a wait, a jump to another skit.
 	[Fact]
 	public void SkitPlaysItsCommandsToTheEnd()
@@ -311,7 +311,7 @@ public class MiscTests : IDisposable
 		Assert.True(Answer(() => !Field<LockObject>(Find<HomePortal>(), "m_lock").isLocked));
 	}
 
-	// Job 37, the asset-bundle register: each entry of the bundle info file (not those of version 0) is sent with
+	// The asset-bundle register: each entry of the bundle info file (not those of version 0) is sent with
 	// develop.account.AddData, an entry without a key keeping the previous entry's value; the server lists the bundles.
 	[Fact]
 	public void AssetBundleManageRegistersEachEntryOfTheInfoFile()

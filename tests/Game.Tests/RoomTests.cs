@@ -9,7 +9,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// Jobs 7-8: the war map (areas, ranks, bosses) and the rooms (create, join, pass code, helper, waiting room) up to
+// The war map (areas, ranks, bosses) and the rooms (create, join, pass code, helper, waiting room) up to
 // the loaded Battle / LastBattle scene, from the start against the server stand-in.
 public class RoomTests : IDisposable
 {
@@ -142,7 +142,7 @@ public class RoomTests : IDisposable
 		Assert.NotNull(Find<BattleMain>());
 	}
 
-	// Job 37, the room inspector (a development build's debug object in the waiting room): the rooms open on the server
+	// The room inspector (a development build's debug object in the waiting room): the rooms open on the server
 	// listed over the room's socket, one chosen shows its members.
 	[Fact]
 	public void RoomStateListsTheActiveRoomsAndTheirMembers()

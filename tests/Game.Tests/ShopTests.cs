@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 using Store = jp.garvetra.kyoshin.plugin.PurchaseService;
 
-// Jobs 21-23: the stone shop (billing, age check, payment limit, restore of an unfinished purchase), gacha and the medal
+// The stone shop (billing, age check, payment limit, restore of an unfinished purchase), gacha and the medal
 // shop, from the start against the server stand-in. The store stand-in answers unpaid; only these tests' own
 // Store.testAnswerPaid makes it answer paid.
 public class ShopTests : IDisposable
@@ -68,7 +68,7 @@ public class ShopTests : IDisposable
 		Host.RunFrames(30);
 	}
 
-	// Job 21: the shop shows the server's products that the store sells at the same price; the age check asks once
+	// The shop shows the server's products that the store sells at the same price; the age check asks once
 	// (the back key cancels it); a purchase registers its nonce and the store answers unpaid: nothing is completed.
 	[Fact]
 	public void ShopListsTheProductsAndTheStoreAnswersUnpaid()
@@ -163,7 +163,7 @@ public class ShopTests : IDisposable
 		Assert.Equal(1, Sent("billing.Complete"));
 	}
 
-	// Job 22: the dock's gacha button opens the list; the 11-draw takes 300 stones, its staging drops the pieces one
+	// The dock's gacha button opens the list; the 11-draw takes 300 stones, its staging drops the pieces one
 	// by one and the result list shows all of them.
 	[Fact]
 	public void GachaDrawShowsTheStagingAndTheResults()
@@ -223,7 +223,7 @@ public class ShopTests : IDisposable
 		Host.RunFrames(3);
 	}
 
-	// Job 23: the medal shop lists the server's lineup; an exchange asks with the medals before and after, then the
+	// The medal shop lists the server's lineup; an exchange asks with the medals before and after, then the
 	// medals and the piece are the player's, and an item that could be exchanged once is closed.
 	[Fact]
 	public void MedalExchangeTradesMedalsForTheItem()

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using Xunit.Abstractions;
 
-// Jobs 17-20: friends, follow, search, profile, friend chat rooms, yells, invites, chat; from the home screen's
+// Friends, follow, search, profile, friend chat rooms, yells, invites, chat; from the home screen's
 // community menu (MenuDock friend button -> UIMypageSubMenu entries) against the server stand-in.
 public class SocialTests : IDisposable
 {
@@ -98,7 +98,7 @@ public class SocialTests : IDisposable
 	int Param(string command, string key) { return GameServer.Store.I(m_server.Requests(command).Last()["params"][key]); }
 	System.Text.Json.Nodes.JsonNode State(string key) { lock (m_server.Store.Lock) return m_server.Store.Data[key].DeepClone(); }
 
-	// ---- job 18: friends and requests ----
+	// ---- friends and requests ----
 	[Fact]
 	public void FriendListAndRequestsApproveAndCancel()
 	{
@@ -126,7 +126,7 @@ public class SocialTests : IDisposable
 		Assert.Empty(State("requests_sent").AsArray());
 	}
 
-	// ---- job 18: follow and followers ----
+	// ---- follow and followers ----
 	[Fact]
 	public void FollowListAndFollowersRemoveAndBonus()
 	{
@@ -158,7 +158,7 @@ public class SocialTests : IDisposable
 		Assert.Equal(Work.followerBonusList.First().effectName, m_texts["txt_bonus01"]);
 	}
 
-	// ---- job 18: the recommended player (war map), search (recommended, by name, by player id) and a friend request ----
+	// ---- the recommended player (war map), search (recommended, by name, by player id) and a friend request ----
 	[Fact]
 	public void SearchRecommendedByNameAndPlayerIdThenRequest()
 	{
@@ -198,7 +198,7 @@ public class SocialTests : IDisposable
 		Host.RunFrames(5);
 	}
 
-	// ---- job 18: own profile, rename (NG words refused) and comment ----
+	// ---- own profile, rename (NG words refused) and comment ----
 	[Fact]
 	public void OwnProfileRenameAndComment()
 	{
@@ -230,7 +230,7 @@ public class SocialTests : IDisposable
 		Assert.Equal("いっしょに がんばろう", m_texts["txt_comment"]);
 	}
 
-	// ---- job 18: another player's profile: follow, end the friendship, ask again and take it back ----
+	// ---- another player's profile: follow, end the friendship, ask again and take it back ----
 	[Fact]
 	public void FriendsProfileFollowRevokeRequestAndCancel()
 	{
@@ -261,7 +261,7 @@ public class SocialTests : IDisposable
 		Assert.DoesNotContain(State("requests_sent").AsArray(), r => (int)r["user_id"] == 1002);
 	}
 
-	// ---- job 18: a friend chat room: made with two friends, a third invited, then left ----
+	// ---- a friend chat room: made with two friends, a third invited, then left ----
 	[Fact]
 	public void FriendChatRoomCreateInviteAndLeave()
 	{
@@ -338,7 +338,7 @@ public class SocialTests : IDisposable
 		Assert.Equal(30f, cam.fieldOfView, 1);
 	}
 
-	// ---- job 19: yells: the own list, a reply, deleting one's own yell on a friend's list ----
+	// ---- yells: the own list, a reply, deleting one's own yell on a friend's list ----
 	static Component[] Yells() { return UnityEngine.Object.FindObjectsOfType(typeof(UIYellListItem)).Cast<Component>().ToArray(); }
 	static string YellText(Component row, string text) { return ((LWFObject)row.GetComponentInChildren(typeof(LWFObject))).GetText(text); }
 	static Component Yell(string name) { return Yells().Single(r => YellText(r, "txt_name") == name); }
@@ -376,7 +376,7 @@ public class SocialTests : IDisposable
 		Assert.DoesNotContain(State("yells").AsArray(), y => (int)y["yell_id"] == 3);
 	}
 
-	// ---- job 20: invites: the own code, copy, each share logged, a friend's code registered, the invited list ----
+	// ---- invites: the own code, copy, each share logged, a friend's code registered, the invited list ----
 	static string Clipboard()
 	{
 		using (var player = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
@@ -444,7 +444,7 @@ public class SocialTests : IDisposable
 		Assert.DoesNotContain("invite.AddInviteLog", Sent());
 	}
 
-	// ---- job 17: chat in a battle: the room's log fetched, a phrase and a stamp sent, others' lines, a gap ----
+	// ---- chat in a battle: the room's log fetched, a phrase and a stamp sent, others' lines, a gap ----
 	/// <summary>Home, then a room of boss select 1 made and started as UIBattleEntryEquip does, to the battle.</summary>
 	void EnterBattle()
 	{
@@ -505,7 +505,7 @@ public class SocialTests : IDisposable
 		Assert.Equal(top + 30, Param("chat.GetComments", "check_comment_id"));
 	}
 
-	// ---- job 17: the chat phrases edited, kept over a restart, and set back ----
+	// ---- the chat phrases edited, kept over a restart, and set back ----
 	static UIChatPhrase Phrase(int id) { return UnityEngine.Object.FindObjectsOfType(typeof(UIChatPhrase)).Cast<UIChatPhrase>().Single(p => p.phraseID == id); }
 
 	[Fact]

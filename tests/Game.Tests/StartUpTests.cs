@@ -8,7 +8,7 @@ using Xunit;
 // The engine stand-in is static: tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Jobs 1-3 and 36: from the title (StartUp) to the home screen (MainMenu) against the server stand-in; the second run
+// From the title (StartUp) to the home screen (MainMenu) against the server stand-in; the second run
 // with the save data of the first.
 public class StartUpTests : IDisposable
 {
