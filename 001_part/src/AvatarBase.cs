@@ -121,22 +121,22 @@ public class AvatarBase : Sprite
 			// Keys that parse as numbers are frame thresholds; every such callback whose frame has
 			// been reached fires once and is removed.
 			float f = Spr.GetAnimFrame(0);
-			List<int> list = new List<int>();
-			int num = 0;
+			List<int> fired = new List<int>();
+			int callbackIndex = 0;
 			foreach (KeyValuePair<string, Action> item in this.m_updateCallbacks)
 			{
-				float num2;
-				if (float.TryParse(item.Key, out num2) && f >= num2)
+				float frame;
+				if (float.TryParse(item.Key, out frame) && f >= frame)
 				{
 					item.Value();
-					list.Add(num);
+					fired.Add(callbackIndex);
 				}
-				num++;
+				callbackIndex++;
 			}
 			// Indices are removed from highest to lowest so earlier removals do not shift the ones
 			// still pending.
-			list.Reverse();
-			using (List<int>.Enumerator enumerator2 = list.GetEnumerator())
+			fired.Reverse();
+			using (List<int>.Enumerator enumerator2 = fired.GetEnumerator())
 			{
 				while (enumerator2.MoveNext())
 				{
@@ -309,8 +309,7 @@ public class AvatarBase : Sprite
 				this.m_context.Arms = context.Arms;
 				this.LoadTexture(context, AvatarContext.TextureType.Arms, delegate()
 				{
-					int load_count2 = load_count;
-					load_count = load_count2 - 1;
+					load_count--;
 				});
 			}
 			if (this.m_context.Body != context.Body)
@@ -319,8 +318,7 @@ public class AvatarBase : Sprite
 				load_count++;
 				this.LoadTexture(context, AvatarContext.TextureType.Body, delegate()
 				{
-					int load_count2 = load_count;
-					load_count = load_count2 - 1;
+					load_count--;
 				});
 				// Back textures are reloaded only together with their front part, and only when
 				// the context has a back side.
@@ -329,8 +327,7 @@ public class AvatarBase : Sprite
 					load_count++;
 					this.LoadTexture(context, AvatarContext.TextureType.BackBody, delegate()
 					{
-						int load_count2 = load_count;
-						load_count = load_count2 - 1;
+						load_count--;
 					});
 				}
 			}
@@ -340,16 +337,14 @@ public class AvatarBase : Sprite
 				load_count++;
 				this.LoadTexture(context, AvatarContext.TextureType.Head, delegate()
 				{
-					int load_count2 = load_count;
-					load_count = load_count2 - 1;
+					load_count--;
 				});
 				if (this.m_context.BackSide)
 				{
 					load_count++;
 					this.LoadTexture(context, AvatarContext.TextureType.BackHead, delegate()
 					{
-						int load_count2 = load_count;
-						load_count = load_count2 - 1;
+						load_count--;
 					});
 				}
 			}
@@ -359,16 +354,14 @@ public class AvatarBase : Sprite
 				load_count++;
 				this.LoadTexture(context, AvatarContext.TextureType.Face, delegate()
 				{
-					int load_count2 = load_count;
-					load_count = load_count2 - 1;
+					load_count--;
 				});
 				if (this.m_context.BackSide)
 				{
 					load_count++;
 					this.LoadTexture(context, AvatarContext.TextureType.BackFace, delegate()
 					{
-						int load_count2 = load_count;
-						load_count = load_count2 - 1;
+						load_count--;
 					});
 				}
 			}
@@ -383,8 +376,7 @@ public class AvatarBase : Sprite
 				load_count++;
 				Action endPlay = delegate()
 				{
-					int load_count2 = load_count;
-					load_count = load_count2 - 1;
+					load_count--;
 				};
 				base.StartCoroutine(this.CoChangeMot(context.MotionId, this, endPlay, null));
 			}
@@ -609,32 +601,27 @@ public class AvatarBase : Sprite
 		// same four banks.
 		this.ChangeAnime(this.m_context.GetAnimationName(AvatarContext.Category.Arms, arms_mot), 3, delegate()
 		{
-			int load_count2 = load_count;
-			load_count = load_count2 - 1;
+			load_count--;
 		});
 		load_count++;
 		this.ChangeAnime(this.m_context.GetAnimationName(AvatarContext.Category.Head, head_mot), 2, delegate()
 		{
-			int load_count2 = load_count;
-			load_count = load_count2 - 1;
+			load_count--;
 		});
 		load_count++;
 		this.ChangeAnime(this.m_context.GetAnimationName(AvatarContext.Category.Face, face_mot), 1, delegate()
 		{
-			int load_count2 = load_count;
-			load_count = load_count2 - 1;
+			load_count--;
 		});
 		load_count++;
 		this.ChangeAnime(this.m_context.GetAnimationName(AvatarContext.Category.Body, body_mot), 0, delegate()
 		{
-			int load_count2 = load_count;
-			load_count = load_count2 - 1;
+			load_count--;
 		});
 		load_count++;
 		this.ChangeBase(this.m_context.GetBaseAnimationName(motion.backflip, this.m_context.BodyType), delegate()
 		{
-			int load_count2 = load_count;
-			load_count = load_count2 - 1;
+			load_count--;
 		});
 		while (load_count != 0)
 		{
@@ -854,46 +841,39 @@ public class AvatarBase : Sprite
 		load_count++;
 		this.LoadTexture(this.m_context, AvatarContext.TextureType.Arms, delegate()
 		{
-			int load_count2 = load_count;
-			load_count = load_count2 - 1;
+			load_count--;
 		});
 		load_count++;
 		this.LoadTexture(this.m_context, AvatarContext.TextureType.Body, delegate()
 		{
-			int load_count2 = load_count;
-			load_count = load_count2 - 1;
+			load_count--;
 		});
 		load_count++;
 		this.LoadTexture(this.m_context, AvatarContext.TextureType.Face, delegate()
 		{
-			int load_count2 = load_count;
-			load_count = load_count2 - 1;
+			load_count--;
 		});
 		load_count++;
 		this.LoadTexture(this.m_context, AvatarContext.TextureType.Head, delegate()
 		{
-			int load_count2 = load_count;
-			load_count = load_count2 - 1;
+			load_count--;
 		});
 		if (this.m_context.BackSide)
 		{
 			load_count++;
 			this.LoadTexture(this.m_context, AvatarContext.TextureType.BackBody, delegate()
 			{
-				int load_count2 = load_count;
-				load_count = load_count2 - 1;
+				load_count--;
 			});
 			load_count++;
 			this.LoadTexture(this.m_context, AvatarContext.TextureType.BackFace, delegate()
 			{
-				int load_count2 = load_count;
-				load_count = load_count2 - 1;
+				load_count--;
 			});
 			load_count++;
 			this.LoadTexture(this.m_context, AvatarContext.TextureType.BackHead, delegate()
 			{
-				int load_count2 = load_count;
-				load_count = load_count2 - 1;
+				load_count--;
 			});
 		}
 		while (load_count != 0)

@@ -216,9 +216,9 @@ public class CommandResult : IEnumerable< ComValue >
 	/// </summary>
 	public bool TryGetBool( string key, ref bool value )
 	{
-		if( m_data.TryGetValue( key, out object value2 ) == true )
+		if( m_data.TryGetValue( key, out object raw ) == true )
 		{
-			value	= System.Convert.ToBoolean( value2 );
+			value	= System.Convert.ToBoolean( raw );
 			return( true );
 		}
 
@@ -230,9 +230,9 @@ public class CommandResult : IEnumerable< ComValue >
 	/// </summary>
 	public bool TryGetString( string key, ref string value )
 	{
-		if( m_data.TryGetValue( key, out object value2 ) == true )
+		if( m_data.TryGetValue( key, out object raw ) == true )
 		{
-			value	= System.Convert.ToString( value2 );
+			value	= System.Convert.ToString( raw );
 			return( true );
 		}
 
@@ -244,9 +244,9 @@ public class CommandResult : IEnumerable< ComValue >
 	/// </summary>
 	public bool TryGetInt( string key, ref int value )
 	{
-		if( m_data.TryGetValue( key, out object value2 ) == true )
+		if( m_data.TryGetValue( key, out object raw ) == true )
 		{
-			value	= System.Convert.ToInt32( value2 );
+			value	= System.Convert.ToInt32( raw );
 			return( true );
 		}
 
@@ -264,9 +264,9 @@ public class CommandResult : IEnumerable< ComValue >
     /// </summary>
     public bool TryGetLong(string key, ref long value)
     {
-        if (m_data.TryGetValue(key, out object value2) == true)
+        if (m_data.TryGetValue(key, out object raw) == true)
         {
-            value = System.Convert.ToInt64(value2);
+            value = System.Convert.ToInt64(raw);
             return (true);
         }
 
@@ -278,9 +278,9 @@ public class CommandResult : IEnumerable< ComValue >
 	/// </summary>
 	public bool TryGetFloat( string key, ref float value )
 	{
-		if( m_data.TryGetValue( key, out object value2 ) == true )
+		if( m_data.TryGetValue( key, out object raw ) == true )
 		{
-			value	= System.Convert.ToSingle( value2 );
+			value	= System.Convert.ToSingle( raw );
 			return( true );
 		}
 
@@ -292,9 +292,9 @@ public class CommandResult : IEnumerable< ComValue >
 	/// </summary>
 	public bool TryGetDouble( string key, ref double value )
 	{
-		if( m_data.TryGetValue( key, out object value2 ) == true )
+		if( m_data.TryGetValue( key, out object raw ) == true )
 		{
-			value	= System.Convert.ToDouble( value2 );
+			value	= System.Convert.ToDouble( raw );
 			return( true );
 		}
 
@@ -306,11 +306,11 @@ public class CommandResult : IEnumerable< ComValue >
 	/// </summary>
 	public bool TryGetDateTime( string key, ref System.DateTime value )
 	{
-		if( m_data.TryGetValue( key, out object value2 ) == true )
+		if( m_data.TryGetValue( key, out object raw ) == true )
 		{
 			// On a failed parse, value is overwritten with DateTime.MinValue by TryParse and false
 			// is returned.
-			return( System.DateTime.TryParse( System.Convert.ToString( value2 ), out value ) );
+			return( System.DateTime.TryParse( System.Convert.ToString( raw ), out value ) );
 		}
 
 		return( false );

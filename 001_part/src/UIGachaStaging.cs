@@ -318,16 +318,16 @@ public class UIGachaStaging : MonoBehaviour {
                 m_layout.GotoAndPlayMovie("_root.jank_result_s" + i, "gold");
             }
 
-            int num2 = MaxRarity();
-            if (num2 > Work.db.rarities[0].id) {
-                label = "surprise" + string.Format("{0:00}", num2 - 1);
+            int maxRarity = MaxRarity();
+            if (maxRarity > Work.db.rarities[0].id) {
+                label = "surprise" + string.Format("{0:00}", maxRarity - 1);
             }
             break;
         case Type.Mission:
-            int num3 = MaxRarity();
+            int maxMissionRarity = MaxRarity();
             // Missions use only two intensities, depending on whether the top rarity passes the
             // second table entry.
-            if (num3 > Work.db.rarities[1].id) {
+            if (maxMissionRarity > Work.db.rarities[1].id) {
                 label = "surprise03";
             } else {
                 label = "surprise01";

@@ -1060,11 +1060,11 @@ public static class Work
 				}
 				else
 				{
-					BtBossData data2 = new BtBossData();
-					data2.Clear();
-					data2.Import(param);
-					data2.indexID = GetBossCount();
-					m_btBossData.Add( data2 );
+					BtBossData newData = new BtBossData();
+					newData.Clear();
+					newData.Import(param);
+					newData.indexID = GetBossCount();
+					m_btBossData.Add( newData );
 					Debug.Log("new boss data:"+key);
 				}
 			}
