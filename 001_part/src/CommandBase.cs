@@ -225,7 +225,7 @@ public abstract class CommandBase : MonoBehaviour
 
 				// m_parameters may still be null here if the subclass set no parameters before
 				// this point.
-				m_command.ExecuteAsync((IDictionary<string, object>)m_parameters, null, OnEndCommand, (MonoBehaviour)this);
+				m_command.ExecuteAsync(m_parameters, null, OnEndCommand, this);
 			}
 			else
 			{

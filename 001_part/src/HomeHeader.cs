@@ -171,9 +171,9 @@ public class HomeHeader : MonoBehaviour
 
     private void OnTapAlert()
     {
-        // Same tutorial threshold as UpdateAlertBtn (0x5dc is 1500), so the button does nothing
-        // while it is shown as off.
-        if (Work.tutorial.Step < 1500)
+        // Same tutorial threshold as UpdateAlertBtn, so the button does nothing while it is shown
+        // as off.
+        if (Work.tutorial.Step < CSDEF.TUTORIAL.TUTORIAL_STEP_OVER)
         {
             return;
         }
@@ -299,7 +299,7 @@ public class HomeHeader : MonoBehaviour
     }
     protected virtual void UpdateAlertBtn()
     {
-        bool flag = Work.tutorial.Step < 0x5dc;
+        bool flag = Work.tutorial.Step < CSDEF.TUTORIAL.TUTORIAL_STEP_OVER;
         s_alertLocker.RemoveAll(i => i == null);
         if ((s_alertLocker.Count != 0) || flag)
         {

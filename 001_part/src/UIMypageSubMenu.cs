@@ -105,7 +105,7 @@ public class UIMypageSubMenu : MonoBehaviour
 			}
 
 			// The date_setting entry is held back until tutorial step 1500.
-			if(data.label == "date_setting" && Work.tutorial.Step < 1500){
+			if(data.label == "date_setting" && Work.tutorial.Step < CSDEF.TUTORIAL.TUTORIAL_STEP_OVER){
 				continue;
 			}
 
