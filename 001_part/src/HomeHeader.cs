@@ -299,9 +299,9 @@ public class HomeHeader : MonoBehaviour
     }
     protected virtual void UpdateAlertBtn()
     {
-        bool flag = Work.tutorial.Step < CSDEF.TUTORIAL.TUTORIAL_STEP_OVER;
+        bool inTutorial = Work.tutorial.Step < CSDEF.TUTORIAL.TUTORIAL_STEP_OVER;
         s_alertLocker.RemoveAll(i => i == null);
-        if ((s_alertLocker.Count != 0) || flag)
+        if ((s_alertLocker.Count != 0) || inTutorial)
         {
             m_layout.GotoAndPlayMovie("btn_alert_base", "off", false);
             // -1 never equals a real count, so the badge is redrawn as soon as the lock or
@@ -312,8 +312,8 @@ public class HomeHeader : MonoBehaviour
         {
             m_alert.num = Work.homeInfo.alertCount;
             // flag is always false in this branch, so only the count decides.
-            m_layout.GotoAndPlayMovie("badge_caution_base", ((m_alert.num != 0) && !flag) ? "visible" : "invisible", false);
-            m_layout.GotoAndPlayMovie("btn_alert_base", ((m_alert.num != 0) && !flag) ? "normal" : "none", false);
+            m_layout.GotoAndPlayMovie("badge_caution_base", ((m_alert.num != 0) && !inTutorial) ? "visible" : "invisible", false);
+            m_layout.GotoAndPlayMovie("btn_alert_base", ((m_alert.num != 0) && !inTutorial) ? "normal" : "none", false);
         }
     }
 }

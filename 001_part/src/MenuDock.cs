@@ -152,8 +152,8 @@ public class MenuDock : UIParts
 		m_layout.SetNumberMovie("_root.footer_set.btn_gacha_base.btn_gacha.counter_stock_present.counter", num);
 		m_layout.GotoAndPlayMovie("_root.footer_set.btn_friend_base.btn_friend.badge_caution_base", (Work.homeInfo.recordCounter.community != 0) ? "visible" : "invisible");
 		m_layout.GotoAndPlayMovie("_root.footer_set.btn_menu_base.btn_guild.badge_caution_base", (Work.homeInfo.recordCounter.menu != 0) ? "visible" : "invisible");
-		bool flag = BackEventNotice.IsInActiveListByName("MainMenu");
-		SetActiveBackBtn(!flag);
+		bool onMainMenu = BackEventNotice.IsInActiveListByName("MainMenu");
+		SetActiveBackBtn(!onMainMenu);
 	}
 
 	public static void ShowMarquee(string message)

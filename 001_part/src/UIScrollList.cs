@@ -491,9 +491,9 @@ public class UIScrollList : MonoBehaviour, IEnumerable, IEnumerable<UIListItem>
 		// 内外の表示判定
 		foreach (UIListItem item in m_itemList)
 		{
-			bool flag = Utility.Intersect(rect, item.viewRect);
+			bool visible = Utility.Intersect(rect, item.viewRect);
 			// SetActive is called only on change, and every transition is marked skip first.
-			if (flag != item.gameObject.activeSelf)
+			if (visible != item.gameObject.activeSelf)
 			{
 				if (item.transitionList != null)
 				{
@@ -502,7 +502,7 @@ public class UIScrollList : MonoBehaviour, IEnumerable, IEnumerable<UIListItem>
 						if(tr != null) tr.skip = true;
 					}
 				}
-				item.gameObject.SetActive(flag);
+				item.gameObject.SetActive(visible);
 			}
 		}
 	}
