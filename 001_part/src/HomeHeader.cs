@@ -311,7 +311,7 @@ public class HomeHeader : MonoBehaviour
         else if (m_alert.num != Work.homeInfo.alertCount)
         {
             m_alert.num = Work.homeInfo.alertCount;
-            // flag is always false in this branch, so only the count decides.
+            // inTutorial is always false in this branch, so only the count decides.
             m_layout.GotoAndPlayMovie("badge_caution_base", ((m_alert.num != 0) && !inTutorial) ? "visible" : "invisible", false);
             m_layout.GotoAndPlayMovie("btn_alert_base", ((m_alert.num != 0) && !inTutorial) ? "normal" : "none", false);
         }
