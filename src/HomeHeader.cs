@@ -255,7 +255,7 @@ public class HomeHeader : MonoBehaviour
             TimeSpan span = TimeSpan.FromSeconds((double) userdata.staminaRecoverSecond);
             if (span.TotalSeconds > 0.0)
             {
-                int num = Mathf.FloorToInt(Convert.ToSingle(span.TotalSeconds));
+                int seconds = Mathf.FloorToInt(Convert.ToSingle(span.TotalSeconds));
                 if (span.TotalMinutes < 1.0)
                 {
                     str = Lang.Get(Lang.Home.RecoveryTimeS);
@@ -270,7 +270,7 @@ public class HomeHeader : MonoBehaviour
                 }
                 // Arguments are seconds, minutes and hours, e.g. 3725 s gives 5, 2, 1. The chosen
                 // text decides which of them appear.
-                str = string.Format(str, num % 60, Mathf.FloorToInt((float) (num / 60)) % 60, Mathf.FloorToInt((float) (num / 0xe10)));
+                str = string.Format(str, seconds % 60, seconds / 60 % 60, seconds / 3600);
             }
         }
         m_staminaTimer.text = str;
