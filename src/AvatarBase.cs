@@ -59,13 +59,9 @@ public class AvatarBase : Sprite
 	protected override void OnDestroy()
 	{
 		base.OnDestroy();
-		using (Dictionary<AvatarContext.TextureType, Texture2D>.Enumerator enumerator = this.m_cacheTexture.GetEnumerator())
+		foreach (KeyValuePair<AvatarContext.TextureType, Texture2D> keyValuePair in this.m_cacheTexture)
 		{
-			while (enumerator.MoveNext())
-			{
-				KeyValuePair<AvatarContext.TextureType, Texture2D> keyValuePair = enumerator.Current;
-				UnityEngine.Resources.UnloadAsset(keyValuePair.Value);
-			}
+			UnityEngine.Resources.UnloadAsset(keyValuePair.Value);
 		}
 		// Set before the sheet is released so that later motion changes and effect attachment see
 		// the avatar as gone.
@@ -136,29 +132,21 @@ public class AvatarBase : Sprite
 			// Indices are removed from highest to lowest so earlier removals do not shift the ones
 			// still pending.
 			fired.Reverse();
-			using (List<int>.Enumerator enumerator2 = fired.GetEnumerator())
+			foreach (int index in fired)
 			{
-				while (enumerator2.MoveNext())
-				{
-					int index = enumerator2.Current;
-					this.m_updateCallbacks.RemoveAt(index);
-				}
+				this.m_updateCallbacks.RemoveAt(index);
 			}
 		}
 	}
 	private void LateUpdate()
 	{
 		this.RebuildTexture();
-		using (List<AvatarBase.AvatarHookEffect>.Enumerator enumerator = this.m_effects.GetEnumerator())
+		foreach (AvatarBase.AvatarHookEffect avatarHookEffect in this.m_effects)
 		{
-			while (enumerator.MoveNext())
+			if (avatarHookEffect.ef_obj != null)
 			{
-				AvatarBase.AvatarHookEffect avatarHookEffect = enumerator.Current;
-				if (avatarHookEffect.ef_obj != null)
-				{
-					// Attached effects are kept unrotated even when the part they hang on rotates.
-					avatarHookEffect.ef_obj.transform.localRotation = Quaternion.identity;
-				}
+				// Attached effects are kept unrotated even when the part they hang on rotates.
+				avatarHookEffect.ef_obj.transform.localRotation = Quaternion.identity;
 			}
 		}
 	}
@@ -491,13 +479,9 @@ public class AvatarBase : Sprite
 		if (this.m_textureSheet != null && !this.m_textureSheet.IsCreated())
 		{
 			this.m_textureSheet.Create();
-			using (Dictionary<AvatarContext.TextureType, Texture2D>.Enumerator enumerator = this.m_cacheTexture.GetEnumerator())
+			foreach (KeyValuePair<AvatarContext.TextureType, Texture2D> keyValuePair in this.m_cacheTexture)
 			{
-				while (enumerator.MoveNext())
-				{
-					KeyValuePair<AvatarContext.TextureType, Texture2D> keyValuePair = enumerator.Current;
-					this.OnLoadTexture(keyValuePair.Key, keyValuePair.Value);
-				}
+				this.OnLoadTexture(keyValuePair.Key, keyValuePair.Value);
 			}
 		}
 	}
@@ -585,13 +569,9 @@ public class AvatarBase : Sprite
 		// Effects are moved to the scene root during the swap so they survive the part objects
 		// being rebuilt, and are re-hooked after loading.
 		this.m_effects.RemoveAll((AvatarBase.AvatarHookEffect s) => s.ef_obj == null);
-		using (List<AvatarBase.AvatarHookEffect>.Enumerator enumerator = this.m_effects.GetEnumerator())
+		foreach (AvatarBase.AvatarHookEffect effect in this.m_effects)
 		{
-			while (enumerator.MoveNext())
-			{
-				AvatarBase.AvatarHookEffect effect = enumerator.Current;
-				effect.ef_obj.transform.parent = sceneRoot;
-			}
+			effect.ef_obj.transform.parent = sceneRoot;
 		}
 		Spr.AnimationFinished = null;
 		Spr.Pause();
@@ -638,13 +618,9 @@ public class AvatarBase : Sprite
 				ssPart.OnUserDataKey += this.OnUserDataKey;
 			}
 		}
-		using (List<AvatarBase.AvatarHookEffect>.Enumerator enumerator = this.m_effects.GetEnumerator())
+		foreach (AvatarBase.AvatarHookEffect avatarHookEffect in this.m_effects)
 		{
-			while (enumerator.MoveNext())
-			{
-				AvatarBase.AvatarHookEffect avatarHookEffect = enumerator.Current;
-				this.AttachEffect(avatarHookEffect.ef_obj, avatarHookEffect.hookId);
-			}
+			this.AttachEffect(avatarHookEffect.ef_obj, avatarHookEffect.hookId);
 		}
 		if (owner != null)
 		{

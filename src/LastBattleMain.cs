@@ -211,12 +211,9 @@ public class LastBattleMain : BattleBase
 	private void OnEnableStatePlayerWait()
 	{
 		this._player.CallGetUp(this._boss.bossBtData.kind);
-		using (List<BattlePlayerMob>.Enumerator enumerator = this._playerMobs.GetEnumerator())
+		foreach (BattlePlayerMob mob in this._playerMobs)
 		{
-			while (enumerator.MoveNext())
-			{
-				enumerator.Current.CallGetUp(this._boss.bossBtData.kind);
-			}
+			mob.CallGetUp(this._boss.bossBtData.kind);
 		}
 	}
 
@@ -292,12 +289,9 @@ public class LastBattleMain : BattleBase
 		UIEscapePopup.Close();
 		this.ChangeAvaterDepth(true);
 		this._player.ClearAbnomality();
-		using (List<BattlePlayerMob>.Enumerator enumerator = this._playerMobs.GetEnumerator())
+		foreach (BattlePlayerMob mob in this._playerMobs)
 		{
-			while (enumerator.MoveNext())
-			{
-				enumerator.Current.ClearAbnomality();
-			}
+			mob.ClearAbnomality();
 		}
 		this._UIMenu.SetVisible(UIMenu.Visiblity.ChatOnly);
 		// Animation slot 19 is used as the source of the defeat sound label.
@@ -341,12 +335,9 @@ public class LastBattleMain : BattleBase
 		Work.handAttack.Clear(true);
 		Work.handEnchant.Clear(true);
 		this._player._PlayerWin();
-		using (List<BattlePlayerMob>.Enumerator enumerator2 = this._playerMobs.GetEnumerator())
+		foreach (BattlePlayerMob mob in this._playerMobs)
 		{
-			while (enumerator2.MoveNext())
-			{
-				enumerator2.Current._PlayerWin();
-			}
+			mob._PlayerWin();
 		}
 	}
 
