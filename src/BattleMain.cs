@@ -1177,57 +1177,55 @@ public class BattleMain : BattleBase
                     Work.battleData.BossActionData.Add(tmp_action_data);
                 }
             }
+        }
 
-            // turn_end_status_list is read from the whole result inside the loop over boss
-            // actions, so with more than one boss it is applied once per entry.
-            var user_action_list = result.GetChildren("turn_end_status_list");
-            if (user_action_list != null)
+        var user_action_list = result.GetChildren("turn_end_status_list");
+        if (user_action_list != null)
+        {
+            //自分以外の状態変化があるので、各々にターンエンドを実行させなければならない。
+            foreach (var user_action in user_action_list)
             {
-                //自分以外の状態変化があるので、各々にターンエンドを実行させなければならない。
-                foreach (var user_action in user_action_list)
+                int user_id = user_action.GetInt("user_id", 0);
+                int npc_id = user_action.GetInt("npc_id", 0);
+                var tar = user_action.GetChild("turn_end_status");
+                if (tar != null)
                 {
-                    int user_id = user_action.GetInt("user_id", 0);
-                    int npc_id = user_action.GetInt("npc_id", 0);
-                    var tar = user_action.GetChild("turn_end_status");
-                    if (tar != null)
+                    if (Work.myPlayer.userID == user_id)
                     {
-                        if (Work.myPlayer.userID == user_id)
+                        _player.ImportTurnEndStatus(tar);
+                        int tmp_buff_damage_hp = 0;
+                        int tmp_buff_recovery_hp = 0;
+                        tar.TryGetInt("buff_damage_hp", out tmp_buff_damage_hp);
+                        tar.TryGetInt("buff_recovery_hp", out tmp_buff_recovery_hp);
+                        if (tmp_buff_recovery_hp > 0 || tmp_buff_damage_hp > 0)
                         {
-                            _player.ImportTurnEndStatus(tar);
-                            int tmp_buff_damage_hp = 0;
-                            int tmp_buff_recovery_hp = 0;
-                            tar.TryGetInt("buff_damage_hp", out tmp_buff_damage_hp);
-                            tar.TryGetInt("buff_recovery_hp", out tmp_buff_recovery_hp);
-                            if (tmp_buff_recovery_hp > 0 || tmp_buff_damage_hp > 0)
-                            {
-                                // The net HP change is clamped to the range 0 to lifeMax. For
-                                // example, life 50, damage 80 and recovery 10 gives max(0, -20) =
-                                // 0.
-                                Work.myPlayer.SetLife(Math.Min(Work.myPlayer.lifeMax, Math.Max(0, Work.myPlayer.life - tmp_buff_damage_hp + tmp_buff_recovery_hp)));
-                            }
+                            // The net HP change is clamped to the range 0 to lifeMax. For
+                            // example, life 50, damage 80 and recovery 10 gives max(0, -20) =
+                            // 0.
+                            Work.myPlayer.SetLife(Math.Min(Work.myPlayer.lifeMax, Math.Max(0, Work.myPlayer.life - tmp_buff_damage_hp + tmp_buff_recovery_hp)));
+                        }
+                    }
+                    else
+                    {
+                        BattlePlayerMob m = null;
+                        // A user_id of 0 marks an NPC ally, which is matched by npc_id
+                        // instead.
+                        if (user_id != 0)
+                        {
+                            m = _playerMobs.Find((BattlePlayerMob i) => { return (i.data.userID == user_id); });
                         }
                         else
                         {
-                            BattlePlayerMob m = null;
-                            // A user_id of 0 marks an NPC ally, which is matched by npc_id
-                            // instead.
-                            if (user_id != 0)
-                            {
-                                m = _playerMobs.Find((BattlePlayerMob i) => { return (i.data.userID == user_id); });
-                            }
-                            else
-                            {
-                                m = _playerMobs.Find((BattlePlayerMob i) => { return (i.data.npcID == npc_id); });
-                            }
-                            if (m != null)
-                            {
-                                m.ImportTurnEndStatus(tar);
-                            }
+                            m = _playerMobs.Find((BattlePlayerMob i) => { return (i.data.npcID == npc_id); });
+                        }
+                        if (m != null)
+                        {
+                            m.ImportTurnEndStatus(tar);
                         }
                     }
                 }
-                this.UpdateUIMenu(false, true, false, false);
             }
+            this.UpdateUIMenu(false, true, false, false);
         }
 
         var boss_data = result.GetChildren("boss");
