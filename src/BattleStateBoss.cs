@@ -16,10 +16,11 @@ public class BattleStateBoss : BattleStateMachine
 	{
 		base.OnDisable();
 
-
         // Sent with no arguments. Because this sits in OnDisable, Clear also triggers it when this
-        // phase is enabled, unless the lock or retire flag is set, in which case the base returns
-        // early but this send still runs.
+        // phase is enabled, unless the lock or retire flag is set, as in the base.
+        if (Work.battleData.battleRetireFlag || BattleState.Instance.lockFlag) {
+            return;
+        }
         var comArgs = new System.Collections.Generic.Dictionary<string, object>();
         BattleState.Instance.battleManager.GetBattleComController().Send(BATTLE_COM_COMMAND.EXEC_OFFENSE_WEAPON, comArgs);
 

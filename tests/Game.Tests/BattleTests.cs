@@ -205,14 +205,23 @@ public class BattleTests : IDisposable
 	}
 
 	// Retire from the battle menu: the escape popup's yes sends Retire and goes home; the room forgets him.
-	[Fact]
-	public void RetireFromTheMenu()
+	// In the boss's turn, leaving it sends no weapon command.
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void RetireFromTheMenu(bool inBossTurn)
 	{
 		Start(1);
+		if (inBossTurn)
+		{
+			Attack();
+			Assert.True(Host.RunUntil(() => BattleState.Instance.battleStateBoss.enabled, 900), "no boss turn");
+		}
 		Assert.True(Host.Tap("in_hit_btn_menu"));
 		Assert.True(Host.Tap("in_hit_btn_yes"));
 		Assert.True(Host.RunUntilScene("MainMenu", 600));
 		Assert.Equal(1, Count("boss_battle.Retire"));
+		Assert.Equal(0, Count("boss_battle.ExecOffenseWeapon"));
 		Assert.Equal(0, Server.RoomId());
 	}
 
