@@ -344,10 +344,11 @@ public class UIEquipDetail : MonoBehaviour {
 		// 表示中では無さそう.
 		else
 		{
-			// The new screen's object is held in m_lock so the lock guards in this method and in
-			// Close return early during the same frame, before Destroy takes effect.
-			m_lock = UIEquipReinforce.Create(m_reinforcePref, m_equipData);
-			Destroy(gameObject);
+			// Close saves a changed favourite first. The new screen's object is then held in
+			// m_lock so the lock guards in this method and in Close return early until then.
+			Object screen = UIEquipReinforce.Create(m_reinforcePref, m_equipData);
+			Close();
+			m_lock = screen;
 		}
 	}
 
@@ -371,8 +372,9 @@ public class UIEquipDetail : MonoBehaviour {
 		// 表示中では無さそう.
 		else
 		{
-			m_lock = UIEquipEvolution.Create(m_evolutionPref, m_equipData);
-			Destroy(gameObject);
+			Object screen = UIEquipEvolution.Create(m_evolutionPref, m_equipData);
+			Close();
+			m_lock = screen;
 		}
 	}
 

@@ -196,6 +196,16 @@ public class EquipTests : IDisposable
 		Assert.Equal(new[] { 1 }, ((JsonArray)p["unset_list"]).Select(n => (int)n));
 		Assert.False((bool)ServerEquip(1)["favorite"]);
 		Assert.Empty(All<UIEquipDetail>());
+
+		// locked again, then off to the reinforce screen: the favourite is saved on the way
+		TapAt(Slot(0), true);
+		Tap("in_hit_lock");
+		TapIn(One<UIEquipDetail>(), "in_hit_btn_build_up");
+		Idle();
+		Assert.Equal(new[] { 1 }, ((JsonArray)Request("equip.SetFavorite")["set_list"]).Select(n => (int)n));
+		Assert.True((bool)ServerEquip(1)["favorite"]);
+		Assert.Empty(All<UIEquipDetail>());
+		One<UIEquipReinforce>();
 	}
 
 	// ---- reinforce ----
