@@ -93,8 +93,6 @@ public class BattleDemo : MonoBehaviour
     {
         demoElapsedTime += Time.deltaTime;
 
-        // The general events are inside this check, so they only fire when event data has been
-        // loaded.
         if (m_event != null)
         {
             for (int i = 0; i < m_event.m_events.Length; ++i)
@@ -107,15 +105,15 @@ public class BattleDemo : MonoBehaviour
                     OnEvent(m_event.m_events[i].name, m_event.m_events[i].general_message ,m_event.m_events[i].general_trans);
                 }
             }
+        }
 
-            foreach (Event g_event in m_general_event)
+        // The built-in events fire with or without event data.
+        foreach (Event g_event in m_general_event)
+        {
+            if (g_event.time < demoElapsedTime && g_event.time >= demoElapsedTimePrev)
             {
-                if (g_event.time < demoElapsedTime && g_event.time >= demoElapsedTimePrev)
-                {
-                    OnEvent(g_event.name, g_event.fu_message ,g_event.effect_trans);
-                }
+                OnEvent(g_event.name, g_event.fu_message ,g_event.effect_trans);
             }
-
         }
         demoElapsedTimePrev = demoElapsedTime;
     }
