@@ -214,9 +214,11 @@ public class BattlePlayerMob : BattlePlayerBase
 	/// </summary>
 	public override void ImportUseProtectorCommand(CommandResult param, System.Action endFunc = null)
 	{
-		// With a null param, endFunc is never called.
 		if (param != null) {
 			InitProtectorSkill( param.GetInt( "equip_skill_id", 0 ), endFunc );
+		}
+		else if (endFunc != null) {
+			endFunc();
 		}
 	}
 	/// <summary>
@@ -249,7 +251,7 @@ public class BattlePlayerMob : BattlePlayerBase
 		// Assumes the skill exists in the master data; skill.name is read without a null check.
 		SkillBalloon.Create(trans, SkillBalloon.Type.Protector, skill.name, this, delegate{
 			StartCoroutine(CoInitProtectorSkill( prot_skill, delegate() {
-				endFunc();
+				if (endFunc != null) endFunc();
 
 			}));
 		});
@@ -279,14 +281,14 @@ public class BattlePlayerMob : BattlePlayerBase
 		// at once.
 		if (arms_skill == 0 || !m_skill_success_flag) {
 			StartCoroutine(CoInitAttack(damage_total, equip_id, arms_type, attribute, arms_skill, delegate() {
-				endFunc();
+				if (endFunc != null) endFunc();
 			}));
 		}
 		else {
 			SkillInfo skill = Work.db_master.GetSkill( arms_skill );
 			SkillBalloon.Create(trans, SkillBalloon.Type.Arms, skill.name, this, delegate{
 				StartCoroutine(CoInitAttack(damage_total, equip_id, arms_type, attribute, arms_skill, delegate() {
-					endFunc();
+					if (endFunc != null) endFunc();
 				}));
 			});
 		}
