@@ -85,10 +85,10 @@ public static class UIScreen
 				Debug.LogWarning("orientation set ScreenOrientation.Unknown");
 				return;
 			}
-			Screen.orientation = value;
-			
 			// Unityは向きを変えてもautorotateを自動的に設定してくれない
 			autorotate = value == ScreenOrientation.AutoRotation;
+			// Set after autorotate, whose setter writes AutoRotation or Portrait.
+			Screen.orientation = value;
 		}
 	}
 
